@@ -1,0 +1,38 @@
+using System.Xml.Serialization;
+
+namespace OblaRa.Pilot.Recipe
+{
+    public class BatchBlobAreas
+    {
+        [XmlAttribute]
+        public string Name { get; set; }
+
+        [XmlAttribute]
+        public string Layer { get; set; }
+
+        public RectArea RectArea { get; set; }
+        /// <summary>
+        /// For a null or other-type argument the null-conditional yields null, so such an argument
+        /// equals this only when Name and Layer are both null.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var recipe = obj as BatchBlobAreas;
+            if (Name != recipe?.Name) return false;
+            if (Layer != recipe?.Layer) return false;
+            if (recipe != null && !RectArea.Equals(recipe.RectArea)) return false;
+            return true;
+        }
+
+        public override int GetHashCode()
+        {
+            var hashCode = 17;
+            // Name and Layer must be non-null here. A null RectArea is left out of the hash.
+            hashCode = hashCode * 23 + Name.GetHashCode();
+            hashCode = hashCode * 23 + Layer.GetHashCode();
+            if (RectArea != null)
+                hashCode = hashCode * 23 + RectArea.GetHashCode();
+            return hashCode;
+        }
+    }
+}

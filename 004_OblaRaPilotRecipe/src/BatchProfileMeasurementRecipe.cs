@@ -1,0 +1,29 @@
+using System.Xml.Serialization;
+
+namespace OblaRa.Pilot.Recipe
+{
+    /// <summary>
+    /// The kneepoint subtype is listed for XmlSerializer. BatchProfile must be non-null on this
+    /// instance for Equals and GetHashCode.
+    /// </summary>
+    [XmlInclude(typeof(BatchKneepointRecipe))]
+    public class BatchProfileMeasurementRecipe : BatchMeasurementRecipe
+    {
+        public BatchProfile BatchProfile { get; set; }
+
+        public override bool Equals(object obj)
+        {
+            if (!(obj is BatchProfileMeasurementRecipe recipe)) return false;
+            if (!BatchProfile.Equals(recipe.BatchProfile)) return false;
+            if (!base.Equals(recipe)) return false;
+            return true;
+        }
+
+        public override int GetHashCode()
+        {
+            var hashCode = unchecked(17 * 23 + BatchProfile.GetHashCode());
+            hashCode = hashCode * 23 + base.GetHashCode();
+            return hashCode;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace OblaRa.Pilot.Recipe
+{
+    /// <summary>
+    /// Saved by name. Changing a name invalidates stored configurations.
+    /// </summary>
+    public enum Filter
+    {
+        None,
+        Cutoff,
+    }
+}

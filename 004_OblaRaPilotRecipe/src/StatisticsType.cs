@@ -1,0 +1,24 @@
+namespace OblaRa.Pilot.Recipe
+{
+    /// <summary>
+    /// Values run 0 to 14 in declaration order; insert new members only at the end.
+    /// </summary>
+    public enum StatisticsType : int
+    {
+        Min,
+        Max,
+        Average,
+        Median,
+        AverageMax10,
+        MaxIntensity,
+        LastPoint,
+        Edge,
+        RemoveOutliers,
+        None,
+        MaxDiffInWindow,
+        MaxAbs,
+        EdgeDown,
+        EdgeUp,
+        ISO
+    }
+}
