@@ -28,7 +28,7 @@ namespace OblaRa.Pilot.Recipe
         {
             if (!(obj is ArithmeticAverageRecipe recipe)) return false;
             if (!base.Equals(recipe)) return false;
-            // Operand must be non-null on this instance, here and in GetHashCode.
+            // Operand must be non-null on this instance.
             if (!Operand.Equals(recipe.Operand)) return false;
             if (Math.Abs(StartLocation - recipe.StartLocation) > double.Epsilon) return false;
             if (recipe.Mode != Mode) return false;
@@ -42,7 +42,7 @@ namespace OblaRa.Pilot.Recipe
             var hashCode = unchecked(17 * 23 + base.GetHashCode());
             hashCode = hashCode * 23 + StartLocation.GetHashCode();
             hashCode = hashCode * 23 + EndLocation.GetHashCode();
-            hashCode = hashCode * 23 + Operand.GetHashCode();
+            hashCode = hashCode * 23 + (Operand?.GetHashCode() ?? 0);
             hashCode = hashCode * 23 + Mode.GetHashCode();
             return hashCode;
         }

@@ -18,7 +18,7 @@ namespace OblaRa.Pilot.Recipe
         {
             if (!(obj is ArithmeticLogicUnitRecipe recipe)) return false;
             if (!base.Equals(recipe)) return false;
-            // Both operands must be non-null on this instance, here and in GetHashCode.
+            // Both operands must be non-null on this instance.
             if (!Operand1.Equals(recipe.Operand1)) return false;
             if (!Operand2.Equals(recipe.Operand2)) return false;
             if (!Operator.Equals(recipe.Operator)) return false;
@@ -28,8 +28,8 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             var hashCode = unchecked(17 * 23 + base.GetHashCode());
-            hashCode = hashCode * 23 + Operand1.GetHashCode();
-            hashCode = hashCode * 23 + Operand2.GetHashCode();
+            hashCode = hashCode * 23 + (Operand1?.GetHashCode() ?? 0);
+            hashCode = hashCode * 23 + (Operand2?.GetHashCode() ?? 0);
             hashCode = hashCode * 23 + Operator.GetHashCode();
             return hashCode;
         }

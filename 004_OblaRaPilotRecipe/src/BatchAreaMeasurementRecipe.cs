@@ -20,7 +20,7 @@ namespace OblaRa.Pilot.Recipe
         public override bool Equals(object obj)
         {
             if (!(obj is BatchAreaMeasurementRecipe recipe)) return false;
-            // RectArea must be non-null on this instance before it is compared or hashed.
+            // RectArea must be non-null on this instance before it is compared.
             if (!RectArea.Equals(recipe.RectArea)) return false;
             if (!base.Equals(recipe)) return false;
             return true;
@@ -28,7 +28,7 @@ namespace OblaRa.Pilot.Recipe
 
         public override int GetHashCode()
         {
-            var hashCode = unchecked(17 * 23 + RectArea.GetHashCode());
+            var hashCode = unchecked(17 * 23 + (RectArea?.GetHashCode() ?? 0));
             hashCode = hashCode * 23 + base.GetHashCode();
             return hashCode;
         }

@@ -28,8 +28,8 @@ namespace OblaRa.Pilot.Recipe
         {
             var hashCode = 17;
             // Name and Layer must be non-null here. A null RectArea is left out of the hash.
-            hashCode = hashCode * 23 + Name.GetHashCode();
-            hashCode = hashCode * 23 + Layer.GetHashCode();
+            hashCode = hashCode * 23 + (Name?.GetHashCode() ?? 0);
+            hashCode = hashCode * 23 + (Layer?.GetHashCode() ?? 0);
             if (RectArea != null)
                 hashCode = hashCode * 23 + RectArea.GetHashCode();
             return hashCode;

@@ -7,7 +7,7 @@ namespace OblaRa.Pilot.Recipe
         [XmlAttribute]
         public string EdgeDirection { get; set; }
         /// <summary>
-        /// EdgeDirection is compared by string value and must be non-null for hashing.
+        /// EdgeDirection is compared by string value.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -19,7 +19,7 @@ namespace OblaRa.Pilot.Recipe
 
         public override int GetHashCode()
         {
-            var hashCode = unchecked(17 * 23 + EdgeDirection.GetHashCode());
+            var hashCode = unchecked(17 * 23 + (EdgeDirection?.GetHashCode() ?? 0));
             hashCode = hashCode * 23 + base.GetHashCode();
             return hashCode;
 

@@ -22,7 +22,7 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             var hashCode = unchecked(17 * 23 + base.GetHashCode());
-            hashCode = hashCode * 23 + Points.GetHashCode();
+            hashCode = hashCode * 23 + (Points?.GetHashCode() ?? 0);
             return hashCode;
         }
     }

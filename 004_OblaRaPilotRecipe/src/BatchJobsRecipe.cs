@@ -24,6 +24,7 @@ namespace OblaRa.Pilot.Recipe
                 {
                     // Width converts to whole 2048-pixel sweeps, so 5000 gives 2. A value of zero
                     // or below leaves the sweep count unchanged.
+                    maxWidthInPixels = value;
                     sweepCount = value / 2048;
                 }
             }
@@ -102,12 +103,11 @@ namespace OblaRa.Pilot.Recipe
             hashCode = hashCode * 23 + StartPosY.GetHashCode();
             hashCode = hashCode * 23 + StartPosSweep.GetHashCode();
             hashCode = hashCode * 23 + LineHeightInMicrometers.GetHashCode();
-            // A null HeadParameters is skipped. Stitching must be non-null, which its initializer
-            // provides.
+            // A null HeadParameters is skipped.
             if (HeadParameters != null)
                 hashCode = hashCode * 23 + HeadParameters.GetHashCode();
             hashCode = hashCode * 23 + SweepCount.GetHashCode();
-            hashCode = hashCode * 23 + Stitching.GetHashCode();
+            hashCode = hashCode * 23 + (Stitching?.GetHashCode() ?? 0);
             hashCode = hashCode * 23 + ExtraLinesStart.GetHashCode();
             hashCode = hashCode * 23 + ExtraLinesEnd.GetHashCode();
             return hashCode;

@@ -29,7 +29,7 @@ namespace OblaRa.Pilot.Recipe
             if (Math.Abs(LineDistanceThreshold - recipe.LineDistanceThreshold) > double.Epsilon) return false;
             if (recipe.Dir != Dir) return false;
             if (recipe.MinIntensity != MinIntensity) return false;
-            // ReferenceTarget and Roi must be non-null on this instance, here and in GetHashCode.
+            // ReferenceTarget and Roi must be non-null on this instance.
             if (!ReferenceTarget.Equals(recipe.ReferenceTarget)) return false;
             if (!Roi.Equals(recipe.Roi)) return false;
 
@@ -42,8 +42,8 @@ namespace OblaRa.Pilot.Recipe
             hashCode = hashCode * 23 + LineDistanceThreshold.GetHashCode();
             hashCode = hashCode * 23 + Dir.GetHashCode();
             hashCode = hashCode * 23 + MinIntensity.GetHashCode();
-            hashCode = hashCode * 23 + ReferenceTarget.GetHashCode();
-            hashCode = hashCode * 23 + Roi.GetHashCode();
+            hashCode = hashCode * 23 + (ReferenceTarget?.GetHashCode() ?? 0);
+            hashCode = hashCode * 23 + (Roi?.GetHashCode() ?? 0);
             return hashCode;
         }
     }

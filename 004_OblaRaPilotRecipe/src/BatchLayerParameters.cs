@@ -31,8 +31,7 @@ namespace OblaRa.Pilot.Recipe
 
         public override int GetHashCode()
         {
-            // Name must be non-null here, although Equals accepts null names.
-            var hashCode = unchecked(17 * 23 + Name.GetHashCode());
+            var hashCode = unchecked(17 * 23 + (Name?.GetHashCode() ?? 0));
             hashCode = hashCode * 23 + Layer.GetHashCode();
             hashCode = hashCode * 23 + Value.GetHashCode();
             hashCode = hashCode * 23 + Filter.GetHashCode();

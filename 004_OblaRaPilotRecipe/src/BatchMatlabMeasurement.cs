@@ -31,9 +31,8 @@ namespace OblaRa.Pilot.Recipe
 
         public override int GetHashCode()
         {
-            // ModuleName and FunctionName must be non-null for hashing.
-            var hashCode = unchecked(17 * 23 + ModuleName.GetHashCode());
-            hashCode = hashCode * 23 + FunctionName.GetHashCode();
+            var hashCode = unchecked(17 * 23 + (ModuleName?.GetHashCode() ?? 0));
+            hashCode = hashCode * 23 + (FunctionName?.GetHashCode() ?? 0);
             hashCode = hashCode * 23 + NumberOfOutputs.GetHashCode();
             hashCode = hashCode * 23 + base.GetHashCode();
             return hashCode;

@@ -34,10 +34,10 @@ namespace OblaRa.Pilot.Recipe
 
         public override int GetHashCode()
         {
-            var hashCode = unchecked(17 * 23 + Name.GetHashCode());
-            hashCode = hashCode * 23 + Input.GetHashCode();
-            hashCode = hashCode * 23 + CorrectionY.GetHashCode();
-            hashCode = hashCode * 23 + CorrectionX.GetHashCode();
+            var hashCode = unchecked(17 * 23 + (Name?.GetHashCode() ?? 0));
+            hashCode = hashCode * 23 + (Input?.GetHashCode() ?? 0);
+            hashCode = hashCode * 23 + (CorrectionY?.GetHashCode() ?? 0);
+            hashCode = hashCode * 23 + (CorrectionX?.GetHashCode() ?? 0);
             return hashCode;
         }
     }

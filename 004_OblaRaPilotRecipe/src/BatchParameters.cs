@@ -37,7 +37,10 @@ namespace OblaRa.Pilot.Recipe
                 // Same 2048-pixel rule as in BatchJobsRecipe: 4096 sets two sweeps, and values of
                 // zero or below are ignored.
                 if (value > 0)
+                {
+                    maxWidthInPixels = value;
                     sweepCount = value / 2048;
+                }
             }
         }
 
@@ -161,10 +164,10 @@ namespace OblaRa.Pilot.Recipe
             hashCode = hashCode * 23 + StartPosY.GetHashCode();
             hashCode = hashCode * 23 + StartPosSweep.GetHashCode();
             hashCode = hashCode * 23 + LineHeightInMicrometers.GetHashCode();
-            hashCode = hashCode * 23 + SystemCalibrationZ.GetHashCode();
-            hashCode = hashCode * 23 + SystemCalibrationZCompensation.GetHashCode();
+            hashCode = hashCode * 23 + (SystemCalibrationZ?.GetHashCode() ?? 0);
+            hashCode = hashCode * 23 + (SystemCalibrationZCompensation?.GetHashCode() ?? 0);
 
-            hashCode = hashCode * 23 + SystemCalibrationIntensity.GetHashCode();
+            hashCode = hashCode * 23 + (SystemCalibrationIntensity?.GetHashCode() ?? 0);
             hashCode = hashCode * 23 + (SystemCalibrationFlatness?.GetHashCode() ?? 0);
             hashCode = hashCode * 23 + (BlobAreas?.GetHashCode() ?? 0);
 
@@ -181,7 +184,7 @@ namespace OblaRa.Pilot.Recipe
             hashCode = hashCode * 23 + RemoveUncertainPoints.GetHashCode();
             hashCode = hashCode * 23 + HalfStepEnabled.GetHashCode();
             hashCode = hashCode * 23 + SweepCount.GetHashCode();
-            hashCode = hashCode * 23 + Stitching.GetHashCode();
+            hashCode = hashCode * 23 + (Stitching?.GetHashCode() ?? 0);
             hashCode = hashCode * 23 + RemoveOverlappingPointsInJobs.GetHashCode();
             hashCode = hashCode * 23 + ExtraLinesStart.GetHashCode();
             hashCode = hashCode * 23 + ExtraLinesEnd.GetHashCode();

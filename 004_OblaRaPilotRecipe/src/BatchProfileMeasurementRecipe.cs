@@ -4,7 +4,7 @@ namespace OblaRa.Pilot.Recipe
 {
     /// <summary>
     /// The kneepoint subtype is listed for XmlSerializer. BatchProfile must be non-null on this
-    /// instance for Equals and GetHashCode.
+    /// instance for Equals.
     /// </summary>
     [XmlInclude(typeof(BatchKneepointRecipe))]
     public class BatchProfileMeasurementRecipe : BatchMeasurementRecipe
@@ -21,7 +21,7 @@ namespace OblaRa.Pilot.Recipe
 
         public override int GetHashCode()
         {
-            var hashCode = unchecked(17 * 23 + BatchProfile.GetHashCode());
+            var hashCode = unchecked(17 * 23 + (BatchProfile?.GetHashCode() ?? 0));
             hashCode = hashCode * 23 + base.GetHashCode();
             return hashCode;
         }

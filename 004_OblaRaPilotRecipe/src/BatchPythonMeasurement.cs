@@ -28,11 +28,9 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             int hash = 17;
-            // Throws when any of the three strings is null, unlike Equals, which accepts null
-            // values.
-            hash = (hash * 23) + this.PythonFile.GetHashCode();
-            hash = (hash * 23) + this.PythonExe.GetHashCode();
-            hash = (hash * 23) + this.PythonFunction.GetHashCode();
+            hash = (hash * 23) + (this.PythonFile?.GetHashCode() ?? 0);
+            hash = (hash * 23) + (this.PythonExe?.GetHashCode() ?? 0);
+            hash = (hash * 23) + (this.PythonFunction?.GetHashCode() ?? 0);
             hash = (hash * 23) + base.GetHashCode();
             return hash;
         }

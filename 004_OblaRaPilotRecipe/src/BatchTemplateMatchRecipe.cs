@@ -22,8 +22,7 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             int hash = 17;
-            // Throws when TemplateFile is null, even though Equals accepts a null value.
-            hash = (hash * 23) + this.TemplateFile.GetHashCode();
+            hash = (hash * 23) + (this.TemplateFile?.GetHashCode() ?? 0);
             hash = (hash * 23) + base.GetHashCode();
             return hash;
         }

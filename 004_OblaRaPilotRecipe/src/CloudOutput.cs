@@ -27,8 +27,7 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             int hash = 17;
-            // Throws when Format is null.
-            hash = (hash * 23) + this.Format.GetHashCode();
+            hash = (hash * 23) + (this.Format?.GetHashCode() ?? 0);
             hash = (hash * 23) + this.DebugPointLevel.GetHashCode();
             return hash;
         }

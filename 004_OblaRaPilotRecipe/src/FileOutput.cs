@@ -27,8 +27,7 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             int hash = 17;
-            // Throws when Path is null.
-            hash = (hash * 23) + this.Path.GetHashCode();
+            hash = (hash * 23) + (this.Path?.GetHashCode() ?? 0);
             hash = (hash * 23) + this.DaysStored.GetHashCode();
             return hash;
         }

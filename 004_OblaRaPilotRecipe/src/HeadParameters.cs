@@ -23,8 +23,7 @@ namespace OblaRa.Pilot.Recipe
 
         /// <summary>
         /// Copy constructor. Nested groups go through their own copy constructors, so editing the
-        /// copy does not change the source head. Each nested group in another must be non-null, or
-        /// the copy throws.
+        /// copy does not change the source head. A null nested group stays null.
         /// </summary>
         public HeadParameters(HeadParameters another)
         {
@@ -37,12 +36,12 @@ namespace OblaRa.Pilot.Recipe
             this.Gain = another.Gain;
             this.PulseFrequency = another.PulseFrequency;
             this.PulseDivider = another.PulseDivider;
-            this.SensorRoi = new SensorRoi(another.SensorRoi);
-            this.PeakCore = new PeakCore(another.PeakCore);
-            this.Filtering = new Filtering(another.Filtering);
-            this.HDR = new HDR(another.HDR);
-            this.Layers = new Layers(another.Layers);
-            this.ZCompensation = new ZCompensation(another.ZCompensation);
+            this.SensorRoi = another.SensorRoi == null ? null : new SensorRoi(another.SensorRoi);
+            this.PeakCore = another.PeakCore == null ? null : new PeakCore(another.PeakCore);
+            this.Filtering = another.Filtering == null ? null : new Filtering(another.Filtering);
+            this.HDR = another.HDR == null ? null : new HDR(another.HDR);
+            this.Layers = another.Layers == null ? null : new Layers(another.Layers);
+            this.ZCompensation = another.ZCompensation == null ? null : new ZCompensation(another.ZCompensation);
             this.EncoderPulseWidth = another.EncoderPulseWidth;
             this.EncoderZeroPosition= another.EncoderZeroPosition;
             this.AgcPulseWidthLimit = another.AgcPulseWidthLimit;
@@ -239,12 +238,10 @@ namespace OblaRa.Pilot.Recipe
             hash = (hash * 23) + this.Gain.GetHashCode();
             hash = (hash * 23) + this.PulseFrequency.GetHashCode();
             hash = (hash * 23) + this.PulseDivider.GetHashCode();
-            // SensorRoi, PeakCore and the later nested groups must be non-null, or hashing throws.
-            hash = (hash * 23) + this.SensorRoi.GetHashCode();
-            hash = (hash * 23) + this.PeakCore.GetHashCode();
-            // Name is hashed without a null guard, so a head with no name throws here, while the
-            // optional strings below are skipped when null.
-            hash = (hash * 23) + this.Name.GetHashCode();
+            hash = (hash * 23) + (this.SensorRoi?.GetHashCode() ?? 0);
+            hash = (hash * 23) + (this.PeakCore?.GetHashCode() ?? 0);
+            // The optional strings below are skipped when null.
+            hash = (hash * 23) + (this.Name?.GetHashCode() ?? 0);
             if (this.IPAddress != null)
             {
                 hash = (hash * 23) + this.IPAddress.GetHashCode();
@@ -275,11 +272,11 @@ namespace OblaRa.Pilot.Recipe
             hash = (hash * 23) + this.DetectMissingFirstLayer.GetHashCode();
             hash = (hash * 23) + this.DetectMissingFirstLayerX.GetHashCode();
             hash = (hash * 23) + this.DetectMissingFirstLayerMinLength.GetHashCode();
-            hash = (hash * 23) + this.Filtering.GetHashCode();
-            hash = (hash * 23) + this.HDR.GetHashCode();
+            hash = (hash * 23) + (this.Filtering?.GetHashCode() ?? 0);
+            hash = (hash * 23) + (this.HDR?.GetHashCode() ?? 0);
             hash = (hash * 23) + this.MaximumNumberOfPoints.GetHashCode();
-            hash = (hash * 23) + this.Layers.GetHashCode();
-            hash = (hash * 23) + this.ZCompensation.GetHashCode();
+            hash = (hash * 23) + (this.Layers?.GetHashCode() ?? 0);
+            hash = (hash * 23) + (this.ZCompensation?.GetHashCode() ?? 0);
             return hash;
         }
         #endregion

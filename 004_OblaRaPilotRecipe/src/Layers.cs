@@ -182,11 +182,9 @@ namespace OblaRa.Pilot.Recipe
         {
             int hash = 17;
             hash = (hash * 23) + this.Enabled.GetHashCode();
-            // Throws if any list string was set to null, for example by XML with an explicit null
-            // value assigned in code.
-            hash = (hash * 23) + this.RefractiveIndexList.GetHashCode();
-            hash = (hash * 23) + this.MaxThicknessList.GetHashCode();
-            hash = (hash * 23) + this.IntensityTypeList.GetHashCode();
+            hash = (hash * 23) + (this.RefractiveIndexList?.GetHashCode() ?? 0);
+            hash = (hash * 23) + (this.MaxThicknessList?.GetHashCode() ?? 0);
+            hash = (hash * 23) + (this.IntensityTypeList?.GetHashCode() ?? 0);
             return hash;
         }
     }

@@ -46,7 +46,7 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             var ret = 17;
-            ret = ret * 23 + Roi.GetHashCode();
+            ret = ret * 23 + (Roi?.GetHashCode() ?? 0);
 
             return ret;
         }

@@ -32,14 +32,10 @@ namespace OblaRa.Pilot.Recipe
             return true;
         }
 
-        /// <summary>
-        /// Name.GetHashCode throws when Name is null, so instances used as dictionary keys need a
-        /// name.
-        /// </summary>
         public override int GetHashCode()
         {
             var ret = 17;
-            ret = ret * 23 + Name.GetHashCode();
+            ret = ret * 23 + (Name?.GetHashCode() ?? 0);
 
             return ret;
         }

@@ -36,8 +36,8 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             var ret = 17;
-            // Throws when Name is null. Recipe.SetOutput always assigns a name such as "L1".
-            ret = ret * 23 + Name.GetHashCode();
+            // Recipe.SetOutput always assigns a name such as "L1".
+            ret = ret * 23 + (Name?.GetHashCode() ?? 0);
 
             return ret;
         }

@@ -39,7 +39,7 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             var ret = 17;
-            ret = ret * 23 + XRoi.GetHashCode();
+            ret = ret * 23 + (XRoi?.GetHashCode() ?? 0);
             ret = ret * 23 + Target.GetHashCode();
 
             return ret;

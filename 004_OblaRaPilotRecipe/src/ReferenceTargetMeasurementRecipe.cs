@@ -32,7 +32,7 @@ namespace OblaRa.Pilot.Recipe
         {
             var ret = 17;
             ret = ret * 23 + base.GetHashCode();
-            ret = ret * 23 + ReferenceTarget.GetHashCode();
+            ret = ret * 23 + (ReferenceTarget?.GetHashCode() ?? 0);
             
             return ret;
         }

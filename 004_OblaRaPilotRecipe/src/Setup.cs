@@ -61,7 +61,7 @@ namespace OblaRa.Pilot.Recipe
         {
             var ret = 17;
             ret = ret * 23 + Version.GetHashCode();
-            ret = ret * 23 + Heads.GetHashCode();
+            ret = ret * 23 + (Heads?.GetHashCode() ?? 0);
 
             return ret;
         }

@@ -1,7 +1,7 @@
 namespace OblaRa.Pilot.Recipe
 {
     /// <summary>
-    /// Values run 0 to 14 in declaration order; insert new members only at the end.
+    /// Values run from 0 in declaration order; insert new members only at the end.
     /// </summary>
     public enum StatisticsType : int
     {
@@ -19,6 +19,8 @@ namespace OblaRa.Pilot.Recipe
         MaxAbs,
         EdgeDown,
         EdgeUp,
-        ISO
+        ISO,
+        Render,
+        Resonance
     }
 }

@@ -44,8 +44,7 @@ namespace OblaRa.Pilot.Recipe
         {
             var ret = 17;
             ret = ret * 23 + base.GetHashCode();
-            // A null Ipv4Address throws here.
-            ret = ret * 23 + Ipv4Address.GetHashCode();
+            ret = ret * 23 + (Ipv4Address?.GetHashCode() ?? 0);
             ret = ret * 23 + Port.GetHashCode();
 
             return ret;

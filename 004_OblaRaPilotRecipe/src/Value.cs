@@ -1,7 +1,7 @@
 namespace OblaRa.Pilot.Recipe
 {
     /// <summary>
-    /// Members take implicit values 0 to 3, so reordering them changes stored numbers.
+    /// Members take implicit values in declaration order, so reordering them changes stored numbers.
     /// </summary>
     public enum Value : int
     {
@@ -9,5 +9,8 @@ namespace OblaRa.Pilot.Recipe
         Z,
         LayerCount,
         IntensityAndZ,
+        Enabled,
+        Disabled,
+        External1,
     }
 }

@@ -156,9 +156,8 @@ namespace OblaRa.Pilot.Recipe.Utils
                 var key = x.Key;
                 var value = x.Value;
                 
-                // A null value throws here.
                 hash = hash * 23 + key.GetHashCode();
-                hash = hash * 23 + value.GetHashCode();
+                hash = hash * 23 + (value?.GetHashCode() ?? 0);
             }
             
             return hash;
