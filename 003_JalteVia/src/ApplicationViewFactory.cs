@@ -8,7 +8,7 @@ internal static class ApplicationViewFactory
     {
         switch(framework)
         {
-            case JalteVia.View.UiFramework.Wpf:
+            case JalteVia.View.UiFramework.WPF:
                 {
                     return new JalteVia.View.WPF.ApplicationView(width, height);
                 }

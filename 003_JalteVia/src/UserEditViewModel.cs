@@ -72,7 +72,7 @@ internal class UserEditViewModel : INotifyPropertyChanged
 
 		var accessLevels = new List<string>();
 
-		foreach (UserManagementViewModel.AccessLevel accessLevel in Enum.GetValues(typeof(UserManagementViewModel.AccessLevel)))
+		foreach (UserManagementViewModel.AccessLevel accessLevel in Enum.GetValues(typeof(UserManagementViewModel.AccessLevel)).Cast<UserManagementViewModel.AccessLevel>().Distinct())
 		{
 			accessLevels.Add(accessLevel.GetDescription());
 

@@ -157,5 +157,42 @@ namespace mountainsLib {
         bool ApplyTemplateOnFolder([In, MarshalAs(UnmanagedType.Interface)] CoTemplateOnFolder pTemplateOnfolderInfo, [In, MarshalAs(UnmanagedType.Interface)] CoTemplatePostTreatment pTemplatePostTreatment);
         [DispId(76), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         bool SaveXMLEnumFeatureFile();
+        /// <summary>
+        /// Properties AxMountainX reads and writes, with the DispIds it gives them.
+        /// </summary>
+        [DispId(19)]
+        UserInterfaceMode UIMode { get; [param: In] set; }
+        [DispId(28)]
+        bool EnableOnIdleTimer { get; [param: In] set; }
+        [DispId(35)]
+        UserMode UserMode { get; [param: In] set; }
+        [DispId(42)]
+        bool EnableCommandFileTimer { get; [param: In] set; }
+        [DispId(44)]
+        bool RunningCommandFileHidden { get; [param: In] set; }
+        [DispId(52)]
+        bool EnableRibbonFrameTheme { get; [param: In] set; }
+        [DispId(57)]
+        bool EnableRestoreSettings { get; [param: In] set; }
+        [DispId(-518)]
+        string Caption { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(67)]
+        string SpyFileName { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(32)]
+        IPreferences Preferences { [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(33)]
+        IMntDocument Document { [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(56)]
+        IAcquisition Acquisition { [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(66)]
+        IMinidocs Minidocs { [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(6)]
+        int MajorVersion { get; }
+        [DispId(7)]
+        int MinorVersion { get; }
+        [DispId(8)]
+        int RevisionNumber { get; }
+        [DispId(9)]
+        int BuildNumber { get; }
     }
 }

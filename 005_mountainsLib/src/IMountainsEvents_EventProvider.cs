@@ -803,12 +803,10 @@ namespace mountainsLib
 	    
 
 		/// <summary>
-		/// Runs Finalize directly and then suppresses finalization, so the finalizer does not run a
-		/// second time for this instance.
+		/// Suppresses finalization for this instance.
 		/// </summary>
 		public void Dispose()
 		{
-			Finalize();
 			GC.SuppressFinalize(this);
 		}
 	}

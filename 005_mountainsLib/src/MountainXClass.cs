@@ -127,5 +127,60 @@ namespace mountainsLib
         public virtual extern bool SubstituteStudiableWithStudiable([In, MarshalAs(UnmanagedType.Interface)] IStudiable pStudiable, [In] int studiableID);
         [DispId(0x4a), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         public virtual extern bool SubstituteStudiableWithStudiableUsingName([In, MarshalAs(UnmanagedType.Interface)] IStudiable pStudiable, [In, MarshalAs(UnmanagedType.BStr)] string studiableName);
+        /// <summary>
+        /// IMountains properties and the IMountainsEvents_Event events, supplied by the COM object.
+        /// </summary>
+        [DispId(19)]
+        public virtual extern UserInterfaceMode UIMode { get; [param: In] set; }
+        [DispId(28)]
+        public virtual extern bool EnableOnIdleTimer { get; [param: In] set; }
+        [DispId(35)]
+        public virtual extern UserMode UserMode { get; [param: In] set; }
+        [DispId(42)]
+        public virtual extern bool EnableCommandFileTimer { get; [param: In] set; }
+        [DispId(44)]
+        public virtual extern bool RunningCommandFileHidden { get; [param: In] set; }
+        [DispId(52)]
+        public virtual extern bool EnableRibbonFrameTheme { get; [param: In] set; }
+        [DispId(57)]
+        public virtual extern bool EnableRestoreSettings { get; [param: In] set; }
+        [DispId(-518)]
+        public virtual extern string Caption { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(67)]
+        public virtual extern string SpyFileName { [return: MarshalAs(UnmanagedType.BStr)] get; }
+        [DispId(32)]
+        public virtual extern IPreferences Preferences { [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(33)]
+        public virtual extern IMntDocument Document { [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(56)]
+        public virtual extern IAcquisition Acquisition { [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(66)]
+        public virtual extern IMinidocs Minidocs { [return: MarshalAs(UnmanagedType.Interface)] get; }
+        [DispId(6)]
+        public virtual extern int MajorVersion { get; }
+        [DispId(7)]
+        public virtual extern int MinorVersion { get; }
+        [DispId(8)]
+        public virtual extern int RevisionNumber { get; }
+        [DispId(9)]
+        public virtual extern int BuildNumber { get; }
+        public virtual extern event IMountainsEvents_OnDocumentTitleChangedEventHandler OnDocumentTitleChanged;
+        public virtual extern event IMountainsEvents_OnDocumentModifiedEventHandler OnDocumentModified;
+        public virtual extern event IMountainsEvents_OnStatusTextChangedEventHandler OnStatusTextChanged;
+        public virtual extern event IMountainsEvents_OnSelectedStudiableChangedEventHandler OnSelectedStudiableChanged;
+        public virtual extern event IMountainsEvents_OnGetFullScreenStateEventHandler OnGetFullScreenState;
+        public virtual extern event IMountainsEvents_OnChangeFullScreenStateEventHandler OnChangeFullScreenState;
+        public virtual extern event IMountainsEvents_OnGetRunCommandFileHiddenEventHandler OnGetRunCommandFileHidden;
+        public virtual extern event IMountainsEvents_OnGetShowSplashScreenEventHandler OnGetShowSplashScreen;
+        public virtual extern event IMountainsEvents_OnRunAcquisitionEventHandler OnRunAcquisition;
+        public virtual extern event IMountainsEvents_OnHideLauncherSplashScreenEventHandler OnHideLauncherSplashScreen;
+        public virtual extern event IMountainsEvents_OnRestartAfterSettingsRestoreEventHandler OnRestartAfterSettingsRestore;
+        public virtual extern event IMountainsEvents_OnLanguageChangedEventHandler OnLanguageChanged;
+        public virtual extern event IMountainsEvents_OnUnitChangedEventHandler OnUnitChanged;
+        public virtual extern event IMountainsEvents_OnNewDocumentEventHandler OnNewDocument;
+        public virtual extern event IMountainsEvents_OnSaveDocumentEventHandler OnSaveDocument;
+        public virtual extern event IMountainsEvents_OnPrintDocumentEventHandler OnPrintDocument;
+        public virtual extern event IMountainsEvents_OnTemplateAppliedEventHandler OnTemplateApplied;
+        public virtual extern event IMountainsEvents_OnTemplateOnFolderAppliedEventHandler OnTemplateOnFolderApplied;
     }
 }

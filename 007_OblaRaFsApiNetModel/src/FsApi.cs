@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 namespace OblaRa.FsApiNet.Model {
-    public class FsApi {
+    public partial class FsApi {
         #region Structs and enum definitions
 
         /// <summary>

@@ -56,9 +56,9 @@ namespace JalteVia.ViewModel
             {
                 var fileData = CipherHolder.StringCipher.Decrypt(File.ReadAllText(applicationIndx));
                 int version = 0;
-                if (fileData.Length > 12 && fileData.Contains("version:")) // At minimum we need "version:n"
+                if (fileData.Length > 12 && fileData.Contains("Version\":")) // At minimum we need "version:n"
                 {
-                    int versionIndxStart = fileData.IndexOf("version:", 0, StringComparison.Ordinal) + 8 + 1;
+                    int versionIndxStart = fileData.IndexOf("Version\":", 0, StringComparison.Ordinal) + 8 + 1;
                     int versionIndxNext = fileData.IndexOf(",", versionIndxStart, StringComparison.Ordinal);
                     version = int.Parse(fileData.Substring(versionIndxStart, versionIndxNext - versionIndxStart));
                 }
@@ -91,15 +91,12 @@ namespace JalteVia.ViewModel
 
         public void InitializeView()
         {
-            View = new UserManagementView
-            {
-                DataContext = this
-            };
+            View = new UserManagementView();
 
             View.SelectUserEvent += UserSelected;
 
             var anonymousLevelList = new List<string> { "Disabled" };
-            foreach (AccessLevel anonymousAccessLevel in Enum.GetValues(typeof (AccessLevel)))
+            foreach (AccessLevel anonymousAccessLevel in Enum.GetValues(typeof (AccessLevel)).Cast<AccessLevel>().Distinct())
             {
                 anonymousLevelList.Add(anonymousAccessLevel.GetDescription());
             }
@@ -109,6 +106,8 @@ namespace JalteVia.ViewModel
                 SelectedAnonymousLevel = AnonymousLevels.First();
             }
             SelectedUser = Users.First();
+            // Bound last: the lists above raise no change notification.
+            View.DataContext = this;
         }
 
         #region User
@@ -366,7 +365,18 @@ namespace JalteVia.ViewModel
             [Description("Advanced Operator")]
             AdvancedOperator,
             [Description("Admininstrator")]
-            Admin
+            Admin,
+            // Names 008 gates its features with, each at the level its use implies.
+            [Description("Admininstrator")]
+            Power = Admin,
+            [Description("Admininstrator")]
+            ServiceMode = Admin,
+            [Description("Admininstrator")]
+            MaintananceUser = Admin,
+            [Description("Advanced Operator")]
+            ProcessEngineer = AdvancedOperator,
+            [Description("Advanced Operator")]
+            Manufacturing = AdvancedOperator
         }
 
         #endregion // Command

@@ -529,7 +529,7 @@ namespace JalteVia.View.WPF
             FSMessageBox messageBoxView = new FSMessageBox(caption, message, options);
             // The message box is always modal, can be closed, and is owned by the given owner or
             // else by the main window. Its Result is read only after ShowDialog has returned.
-            this.ShowIndependently(messageBoxView, true, true, false, options.Owner ?? Application.Current.MainWindow);   //if no owner is specified use the application main window
+            this.ShowIndependently(messageBoxView, true, true, false, (object)options.Owner ?? Application.Current.MainWindow);   //if no owner is specified use the application main window
 
             return messageBoxView.Result;
         }

@@ -13,7 +13,7 @@ namespace JalteVia.View.WPF
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
 
-    public class FSMessageBox : UserControl, IView, INotifyPropertyChanged, IComponentConnector
+    public partial class FSMessageBox : UserControl, IView, INotifyPropertyChanged, IComponentConnector
     {
         private readonly string header;
         private readonly string message;
@@ -221,7 +221,7 @@ namespace JalteVia.View.WPF
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            this.Result = FSMessageBoxResult.Ok;
+            this.Result = this.IsNoVisible ? FSMessageBoxResult.Yes : FSMessageBoxResult.Ok;
             ((Window)this.Parent).DialogResult = new bool?(true);
             if (this.Completed == null)
             {
@@ -288,48 +288,5 @@ namespace JalteVia.View.WPF
             }
             this.PropertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
         }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            Uri resourceLocator = new Uri(ResourceLoader.GetString(9983), UriKind.Relative);
-            Application.LoadComponent(this, resourceLocator);
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.RootGrid = (Grid)target;
-                    this.RootGrid.Loaded += (RoutedEventHandler)RootGrid_Loaded;
-                    break;
-                case 2:
-                    ((Button)target).Click += (RoutedEventHandler)OkButton_Click;
-                    break;
-                case 3:
-                    ((Button)target).Click += (RoutedEventHandler)NoButton_Click;
-                    break;
-                case 4:
-                    ((Button)target).Click += (RoutedEventHandler)CancelButton_Click;
-                    break;
-                default:
-                    this._contentLoaded = true;
-                    break;
-            }
-        }
-
-        internal Grid RootGrid;
-
-        private bool _contentLoaded;
     }
 }

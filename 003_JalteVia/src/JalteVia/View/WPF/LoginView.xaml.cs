@@ -12,7 +12,7 @@ namespace JalteVia.View.WPF
     using System.Windows.Ink;
     using System.Windows.Markup;
 
-    public class LoginView : UserControl, IView, IComponentConnector
+    public partial class LoginView : UserControl, IView, IComponentConnector
     {
         private bool resizable;
 
@@ -62,39 +62,6 @@ namespace JalteVia.View.WPF
             }
             LoginView.CallSiteCache.SetPasswordSite.Target(LoginView.CallSiteCache.SetPasswordSite, dataContext, ((PasswordBox)sender).Password);
         }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            Uri resourceLocator = new Uri(ResourceLoader.GetString(9908), UriKind.Relative);
-            Application.LoadComponent(this, resourceLocator);
-        }
-
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            if (connectionId == 1)
-            {
-                this.PasswordBox = (PasswordBox)target;
-                this.PasswordBox.PasswordChanged += (RoutedEventHandler)PasswordBox_PasswordChanged;
-            }
-            else
-            {
-                this._contentLoaded = true;
-            }
-        }
-
-        internal PasswordBox PasswordBox;
-
-        private bool _contentLoaded;
 
         private static class CallSiteCache
         {

@@ -10,7 +10,7 @@ namespace JalteVia.View.WPF
     using System.Windows.Ink;
     using System.Windows.Markup;
 
-    public class UserManagementView : UserControl, IView, IComponentConnector
+    public partial class UserManagementView : UserControl, IView, IComponentConnector
     {
         private bool resizable;
 
@@ -56,38 +56,5 @@ namespace JalteVia.View.WPF
             }
             this.SelectUserEvent(addedItem);
         }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            Uri resourceLocator = new Uri(ResourceLoader.GetString(9999), UriKind.Relative);
-            Application.LoadComponent(this, resourceLocator);
-        }
-
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [DebuggerNonUserCode]
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            if (connectionId == 1)
-            {
-                this.ListUserItems = (ListView)target;
-                this.ListUserItems.SelectionChanged += (SelectionChangedEventHandler)ListUserItems_SelectionChanged;
-            }
-            else
-            {
-                this._contentLoaded = true;
-            }
-        }
-
-        internal ListView ListUserItems;
-
-        private bool _contentLoaded;
     }
 }

@@ -1,0 +1,11 @@
+namespace JalteVia.View
+{
+    /// <summary>
+    /// The shell's state; Busy shows the wait cursor.
+    /// </summary>
+    public enum ApplicationState
+    {
+        Normal,
+        Busy
+    }
+}
