@@ -19,7 +19,7 @@ namespace OblaRa.Tests
             api.Discover(ref count, out var ids, 1000);
 
             Assert.Equal(new List<string> { Camera }, ids);
-            Assert.Equal(CameraStatusCode.Ok, api.Connect(ids[0], "192.168.0.10"));
+            Assert.Equal(CameraStatusCode.Ok, api.Connect(ids[0], "127.0.0.1"));
             Assert.Equal(CameraStatusCode.Ok, api.IsConnected(ids[0]));
         }
 

@@ -10,7 +10,7 @@ using OblaRa.XYScanner.Model;
 internal class BatchJobViewModel : INotifyPropertyChanged
 {
     #region Fields
-    public event OblaRa.XYScanner.ViewModel.CompletedHandler Completed;
+    public event JalteVia.ViewModel.CompletedHandler Completed;
     private ICommand _okCommand;
     private ICommand _cancelCommand;
     private string _jobName = "";

@@ -12,6 +12,7 @@ using JalteVia.View;
 using System.Windows.Forms;
 using NLog;
 using System.Drawing;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 class FlatnessCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
 {

@@ -18,6 +18,8 @@ using OblaRa.XYScanner.ViewModel;
 using Newtonsoft.Json;
 using JalteVia.Model;
 using JalteVia.View;
+using PilotSDK.Model;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
 {

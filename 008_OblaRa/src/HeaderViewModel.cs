@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Input;
 using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.ViewModel;
-using OblaRa.XYScanner.ViewModel.ButtonInterface;
 using JalteVia.Model;
 
 /// <summary>

@@ -12,6 +12,8 @@ using OblaRa.XYScanner.Model;
 using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.ViewModel;
 using JalteVia.View;
+using PilotSDK.Model;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 internal class IntensityCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
 {

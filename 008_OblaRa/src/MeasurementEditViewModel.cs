@@ -14,9 +14,11 @@ using OblaRa.XYScanner.View.Converters;
 using OblaRa.XYScanner.ViewModel;
 using JalteVia.Model;
 using JalteVia.View;
+using PilotSDK.Model;
 using Application = System.Windows.Forms.Application;
 using Cursor = System.Windows.Forms.Cursor;
 using Cursors = System.Windows.Forms.Cursors;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 internal class MeasurementEditViewModel : ViewModelBase, INotifyPropertyChanged
 {

@@ -11,7 +11,7 @@ using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.ViewModel;
 using JalteVia.Model;
 using JalteVia.View;
-using JalteVia.ViewModel.UserManagementViewModel;
+using static JalteVia.ViewModel.UserManagementViewModel;
 
 internal class MotorControlViewModel : ViewModelBase, INotifyPropertyChanged
 {

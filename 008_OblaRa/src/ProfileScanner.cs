@@ -12,6 +12,7 @@ using OblaRa.XYScanner.Model;
 using MathNet.Numerics;
 using MathNet.Numerics.LinearRegression;
 using NLog;
+using PilotSDK.Model;
 
 internal class ProfileScanner
 {

@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 /// <summary>
 /// Dialog model that exports the LDM recipe files, named after the scanner serial, into a chosen

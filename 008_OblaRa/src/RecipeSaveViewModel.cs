@@ -10,6 +10,7 @@ using OblaRa.XYScanner;
 using OblaRa.XYScanner.Model;
 using OblaRa.XYScanner.ViewModel;
 using JalteVia.View;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 /// <summary>
 /// View model for the save-as dialog; OK and Cancel both end by raising Completed, so the host

@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.ViewModel;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 /// <summary>
 /// View model for choosing a saved recipe file; the chosen full path is exposed in

@@ -1,4 +1,4 @@
-using JalteVia.ViewModel.UserManagementViewModel;
+using static JalteVia.ViewModel.UserManagementViewModel;
 using OblaRa.Pilot.Recipe;
 using OblaRa.XYScanner.ViewModel;
 using System;

@@ -1,6 +1,6 @@
 using OblaRa.Pilot.Recipe;
 using JalteVia.View;
-using JalteVia.ViewModel.UserManagementViewModel;
+using static JalteVia.ViewModel.UserManagementViewModel;
 using OblaRa.XYScanner.View.Converters;
 using OblaRa.XYScanner.ViewModel;
 using System;

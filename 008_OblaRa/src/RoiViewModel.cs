@@ -7,6 +7,7 @@ using System.Windows.Input;
 using OblaRa.Pilot.Recipe;
 using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.ViewModel;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 internal class RoiViewModel : ViewModelBase, INotifyPropertyChanged
 {

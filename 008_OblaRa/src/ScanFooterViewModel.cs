@@ -16,6 +16,7 @@ using JalteVia.Model;
 using JalteVia.View;
 using JalteVia.ViewModel;
 using NLog;
+using PilotSDK.Model;
 using Cursor = System.Windows.Forms.Cursor;
 using Cursors = System.Windows.Forms.Cursors;
 using RelayCommand = OblaRa.XYScanner.ViewModel.RelayCommand;

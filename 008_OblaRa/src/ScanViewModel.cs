@@ -14,6 +14,7 @@ using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.View.Converters;
 using OblaRa.XYScanner.ViewModel;
 using NLog;
+using PilotSDK.Model;
 
 internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
 {

@@ -11,6 +11,7 @@ using OblaRa.XYScanner.Model;
 using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.ViewModel;
 using JalteVia.View;
+using PilotSDK.Model;
 
 internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
 {

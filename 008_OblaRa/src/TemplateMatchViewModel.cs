@@ -5,6 +5,7 @@ using System.Windows.Input;
 using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.ViewModel;
 using JalteVia.View;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 internal class TemplateMatchViewModel : ViewModelBase
 {

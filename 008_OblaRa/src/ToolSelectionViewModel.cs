@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 /// <summary>
 /// Dialog model for picking a probe-tool type and naming a new parameter set; the view closes when

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using JalteVia.Model;
 using OblaRa.XYScanner.ViewModel;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 // ReSharper disable once CheckNamespace
 internal class UnitsSettingsViewModel : INotifyPropertyChanged

@@ -10,6 +10,8 @@ using OblaRa.FsApiNet.Model;
 using OblaRa.XYScanner.Model;
 using OblaRa.XYScanner.View;
 using OblaRa.XYScanner.ViewModel;
+using PilotSDK.Model;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
 {

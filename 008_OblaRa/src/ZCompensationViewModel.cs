@@ -13,11 +13,11 @@ class ZCompensationViewModel : INotifyPropertyChanged
     /// <summary>
     /// Raised on OK; a subscriber must read the edited values from this instance and apply them.
     /// </summary>
-    public event OblaRa.XYScanner.ViewModel.CompletedHandler Completed;
+    public event JalteVia.ViewModel.CompletedHandler Completed;
     /// <summary>
     /// Raised on Cancel; the head parameters were never changed, so nothing needs undoing.
     /// </summary>
-    public event OblaRa.XYScanner.ViewModel.CompletedHandler Cancelled;
+    public event JalteVia.ViewModel.CompletedHandler Cancelled;
     private ICommand _okCommand;
     private ICommand _cancelCommand;
     private double _XDarkToBrightMul;

@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Windows;
 using System.Windows.Threading;
-using XYScanner.Model.Oblara;
-using XYScanner.Model;
 using PilotSDK.Model;
-using XYScanner.Model.ModelClass;
 using OblaRa.XYScanner.Model;
 
 namespace OblaRa.XYScanner.Model

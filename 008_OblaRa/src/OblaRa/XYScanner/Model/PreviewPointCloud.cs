@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 using Arction.Wpf.Charting;
 using Arction.Wpf.Charting.Series3D;
-using OblaRa.FsApiNet.Model.FsApi;
+using static OblaRa.FsApiNet.Model.FsApi;
 using OblaRa.XYScanner.View.Converters;
 
 namespace OblaRa.XYScanner.Model;

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows;
+using PilotSDK.Model;
 
 namespace OblaRa.XYScanner.Model
 {

@@ -263,7 +263,7 @@ namespace OblaRa.XYScanner.Model
 
                     foreach (OpenWithType type in Enum.GetValues(typeof(OpenWithType)))
                     {
-                        if (GetDescription(type) != typeString) continue;
+                        if (type.GetDescription() != typeString) continue;
                         
                         OpenWithType = type;
                         return true;
@@ -361,7 +361,7 @@ namespace OblaRa.XYScanner.Model
 
         public string GetOpenWithType()
         {
-            return GetDescription(OpenWithType);
+            return OpenWithType.GetDescription();
         }
     }
 }

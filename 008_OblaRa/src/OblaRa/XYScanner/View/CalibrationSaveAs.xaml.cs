@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using OblaRa.Pilot.Recipe.ParamSetting;
 using JalteVia.View;
 
 namespace OblaRa.XYScanner.View

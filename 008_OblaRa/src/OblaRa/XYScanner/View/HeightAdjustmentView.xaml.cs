@@ -1,4 +1,4 @@
-using OblaRa.FsApiNet.Model.FsApi;
+using static OblaRa.FsApiNet.Model.FsApi;
 using OblaRa.XYScanner.View.Converters;
 using JalteVia.View;
 using System;

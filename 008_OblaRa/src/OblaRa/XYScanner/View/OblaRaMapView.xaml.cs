@@ -1,4 +1,3 @@
-using JalteVia.Util;
 using JalteVia.View;
 using MntAxLib;
 using mountainsLib;

@@ -13,6 +13,7 @@ using Arction.Wpf.Charting.Titles;
 using Arction.Wpf.Charting.Views.View3D;
 using OblaRa.XYScanner.Model;
 using OblaRa.XYScanner.View.Converters;
+using OblaRa.XYScanner.ViewModel;
 using JalteVia.View;
 using MaterialDesignThemes.Wpf;
 using NLog;

@@ -1,4 +1,3 @@
-using OblaRa.XYScanner.Controller;
 using JalteVia.View;
 using System.Windows.Controls;
 

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using System.Windows.Media;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 namespace OblaRa.XYScanner.ViewModel
 {

@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using PilotSDK.Model;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 namespace OblaRa.XYScanner.ViewModel
 {

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Threading;
+using PilotSDK.Model;
 
 namespace OblaRa.XYScanner.ViewModel
 {

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Arction.Wpf.BindableCharting;
 using OblaRa.XYScanner.ViewModel;
+using CompletedHandler = JalteVia.ViewModel.CompletedHandler;
 
 
 namespace OblaRa.XYScanner.ViewModel
