@@ -232,8 +232,8 @@ internal class AboutViewModel : INotifyPropertyChanged
     private void ShowAboutBox()
     {
         // Does nothing if the application state is null, but throws if the state exists and
-        // MainWindowView is null.
-        AppServices.State?.MainWindowView.ShowAboutBox();
+        // MapView is null.
+        AppServices.State?.MapView.ShowAboutBox();
     }
 
     /// <summary>

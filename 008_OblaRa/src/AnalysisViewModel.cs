@@ -296,10 +296,10 @@ internal class AnalysisViewModel : ViewModelBase, INotifyPropertyChanged
                 if (AppServices.State.IsOblaRaMap)
                 {
                     AnalysisViewControl.ShowOblaRaMap();
-                    AppServices.State.LoadSurfaceFileToOblaRaMap(filePath, minidocUnconditional,
+                    AppServices.State.OpenFile(filePath, minidocUnconditional,
                         overrideMinidocFolder);
                 }
-                else if (AppServices.State.IsOblaRaMapInstalled)
+                else if (AppServices.State.IsOblaRaMap)
                 {
                     message = StringTableLoader.GetString(7597);
                 }
@@ -371,7 +371,7 @@ internal class AnalysisViewModel : ViewModelBase, INotifyPropertyChanged
                                 // The results CSV runs after the Map load and is named from the
                                 // file name without its extension.
                                 if (scannerRecipe.OblaRaMapResultsCSVEnabled)
-                                    AppServices.State.OblaRaMapResultRouter.GenerateResultsCSVFile(
+                                    AppServices.State.MountainsControl.WriteReport(
                                         scannerRecipe.OblaRaMapResultsCSVFolder,
                                         Path.GetFileNameWithoutExtension(filepath));
                             }

@@ -22,7 +22,7 @@ internal class AppServices
     private ScannerViewModel _scannerViewModel;
     private AnalysisViewModel _analysisViewModel;
     private RecipeViewModel _recipeViewModel;
-    private CalibrationViewModel _calibrationViewModel;
+    private HeadCalibrationViewModel _calibrationViewModel;
     private ScanFooterViewModel _scanFooterViewModel;
     private HeaderViewModel _headerViewModel;
     private ScanViewModel _scanViewModel;
@@ -64,7 +64,7 @@ internal class AppServices
         Instance._scannerViewModel = new ScannerViewModel(scanner);
         Instance._analysisViewModel = new AnalysisViewModel(scanner, engine);
         Instance._recipeViewModel = new RecipeViewModel(scanner, engine);
-        Instance._calibrationViewModel = new CalibrationViewModel(scanner, engine);
+        Instance._calibrationViewModel = new HeadCalibrationViewModel(scanner, engine);
         Instance._motorControlViewModel = new MotorControlViewModel(scanner, engine);
         Instance._scanFooterViewModel = new ScanFooterViewModel(scanner, engine);
         Instance._headerViewModel = new HeaderViewModel(engine);
@@ -140,7 +140,7 @@ internal class AppServices
 
     public static RecipeViewModel Measure => Instance._recipeViewModel;
 
-    public static CalibrationViewModel Measurement => Instance._calibrationViewModel;
+    public static HeadCalibrationViewModel Measurement => Instance._calibrationViewModel;
 
     public static ScanFooterViewModel Image => Instance._scanFooterViewModel;
 
@@ -172,7 +172,7 @@ internal class AppServices
 
     private static void InitializeRecipes()
     {
-        Measure.coa();
+        Measure.InitializeSensorOptions();
     }
 
     #endregion

@@ -136,7 +136,7 @@ class FlatnessCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
         if (System.IO.File.Exists(AppConst.MirrorFlatnessSmoothPointCloudFile))
             System.IO.File.Delete(AppConst.MirrorFlatnessSmoothPointCloudFile);
 
-        AppServices.Image.ClearData(false, true);
+        AppServices.Image.InitializeMeasurement(false, true);
     }
 
     private void Next()

@@ -97,6 +97,11 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
     /// </summary>
     private bool CanStart => !isScanning && currentStep == CalibrationStep.None;
 
+    /// <summary>
+    /// Read by the footer and the recipes tab: no lines arriving and no step running.
+    /// </summary>
+    public bool NotMeasuring => CanStart;
+
     private bool CanRunHeight => !isScanning && lastCompletedStep >= CalibrationStep.Flatness;
 
     private bool CanRunFlatness => !isScanning && lastCompletedStep >= CalibrationStep.HeadRotation;
@@ -207,7 +212,7 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
 
         // When bnr fails, WaitBatchReady is set, so the next tick ends the step with whatever
         // rotation result the scanner holds.
-        if (AppServices.Image.bnr(true, true))
+        if (AppServices.Image.InitializeMeasurement(true, true))
         {
             System.Windows.Forms.Application.UseWaitCursor = true;
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
@@ -511,7 +516,7 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
                     // Returns Z to the start height. The moves add up to 300, so this moves -300.
                     scannerLink.MoveZAxis(-totalOffset, 80000);
                     saved = AverageCalibrationFiles(files, calibFileZ);
-                    scannerLink.__nb50c70715eb4c08cb9cacfe3();
+                    scannerLink.WaitForZSettled();
                     // Recalibrates against the averaged file so that calResult reflects the stored
                     // data.
                     fsapi.FieldCalibrationStart(logDirectory, calibFileX, calibFileZ, grooveDepths, ref calResult);
@@ -679,7 +684,7 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
 
     private void BeginSystemCalibration()
     {
-        if (!AppServices.Image.bnr(true, true))
+        if (!AppServices.Image.InitializeMeasurement(true, true))
         {
             return;
         }

@@ -389,7 +389,7 @@ internal class MotorControlViewModel : ViewModelBase, INotifyPropertyChanged
         }
         if (IsPreviewRequested && !AppServices.Measure.IsCameraPreviewEnabled)
         {
-            AppServices.Measure.StartCameraPreview();
+            AppServices.Measure.ShowCameraPreview();
         }
         _scannerLink.Initialize(mode);
     }

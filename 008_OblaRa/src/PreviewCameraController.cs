@@ -35,7 +35,7 @@ internal class PreviewCameraController
 
         // Registration runs on every call, before the early return, so the stage always holds the
         // current height view.
-        AppServices.Stage.SetHeightAdjustmentView(heightAdjustmentView);
+        AppServices.Stage.SetHeightView(heightAdjustmentView);
 
         if (!created)
         {
@@ -44,7 +44,7 @@ internal class PreviewCameraController
 
         // The raw image view must exist before the signal view is initialized, since Initialize
         // takes that view.
-        AppServices.RawImage.InitializeView(AppServices.Stage.Api, AppServices.Stage.SensorName);
+        AppServices.RawImage.InitializeView(AppServices.Stage.api, AppServices.Stage.cameraId);
         previewCameraSignalView.Initialize(heightAdjustmentView, AppServices.RawImage.View);
         AppServices.Measure.InitializePreview();
         heightAdjustmentView.CreateChart();
@@ -97,6 +97,6 @@ internal class PreviewCameraController
             return;
         }
 
-        AppServices.Stage.ResizePreview(width, height);
+        AppServices.Stage.HeightView.SetSensorPixels(width, height);
     }
 }

@@ -25,7 +25,7 @@ class RecipeSaveViewModel : INotifyPropertyChanged
     private ScannerRecipe _recipe;
     private string _recipeName = "";
     private readonly FileSystemWatcher _recipeWatcher = new FileSystemWatcher();
-    private readonly ObservableCollection<RecipeViewModel.RecipeFileItem> _recipeFiles = new ObservableCollection<RecipeViewModel.RecipeFileItem>();
+    private readonly ObservableCollection<RecipeSelectViewModel.RecipeFileItem> _recipeFiles = new ObservableCollection<RecipeSelectViewModel.RecipeFileItem>();
 
     public RecipeSaveViewModel(string recipeFolder, Setup settings, ScannerRecipe recipe)
     {
@@ -101,7 +101,7 @@ class RecipeSaveViewModel : INotifyPropertyChanged
             AppServices.Settings.RecipePath = path;
             AppServices.Settings.Save();
             AppServices.Measure.IsDirty = false;
-            AppServices.Image.SetState(false, true);
+            AppServices.Image.InitializeMeasurement(false, true);
         }
 
         this.RunCompetedEvent();
@@ -131,7 +131,7 @@ class RecipeSaveViewModel : INotifyPropertyChanged
         for (int i = 0; i < allFile.Length; i++)
         {
             FileInfo file = allFile[i];
-            this._recipeFiles.Add(new RecipeViewModel.RecipeFileItem
+            this._recipeFiles.Add(new RecipeSelectViewModel.RecipeFileItem
             {
                 Name = Path.GetFileNameWithoutExtension(file.Name),
                 Time = file.LastWriteTime.ToString(StringTableLoader.GetString(1574)),
@@ -139,7 +139,7 @@ class RecipeSaveViewModel : INotifyPropertyChanged
             });
         }
 
-        foreach (RecipeViewModel.RecipeFileItem item in this._recipeFiles)
+        foreach (RecipeSelectViewModel.RecipeFileItem item in this._recipeFiles)
         {
             // The comparison is case-sensitive and has no break, so with several matches the last
             // one wins.

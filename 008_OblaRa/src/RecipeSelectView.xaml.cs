@@ -99,8 +99,8 @@ class RecipeSelectViewModel : INotifyPropertyChanged
     {
         RecipeViewModel mainViewModel = AppServices.Measure;
 
-        mainViewModel.LoadRecipeSummaryOfSelectedfile();
-        AppServices.Measure.SetLoadingUnwantedRecipe(false);
+        mainViewModel.RefreshAll();
+        AppServices.Measure.IsInitializing = false;
 
         // The summary load and the flag reset above run even when nothing is selected; in that
         // case Completed is not raised and the dialog stays open.
@@ -117,8 +117,8 @@ class RecipeSelectViewModel : INotifyPropertyChanged
         RecipeViewModel mainViewModel = AppServices.Measure;
 
         bool loadingUnwantedRecipe = false;
-        mainViewModel.SetLoadingUnwantedRecipe(loadingUnwantedRecipe);
-        AppServices.Measure.LoadRecipeSummaryOfSelectedfile();
+        mainViewModel.IsInitializing = loadingUnwantedRecipe;
+        AppServices.Measure.RefreshAll();
 
         this.Completed?.Invoke();
     }

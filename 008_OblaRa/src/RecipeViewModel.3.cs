@@ -285,7 +285,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             {
                 // Turning the preview off does not stop the timer here; the timer stops itself on
                 // its second tick.
-                Dispatcher?.Invoke(delegate () { ResolveUnsavedChanges(); });
+                Dispatcher?.Invoke(delegate () { ApplyPreviewMode(false); });
             }
 
             OnPropertyChanged("IsCameraPreviewEnabled");
@@ -300,7 +300,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         if (cmd)
         {
             refreshTimer.Interval = 1000;
-            Dispatcher?.Invoke(delegate () { ResetRawImageFlag(); });
+            Dispatcher?.Invoke(delegate () { IsRawImageEnabled = false; });
             cmd = false;
             return;
         }
@@ -405,7 +405,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
                 previewPointCloud = new PreviewPointCloud(false);
                 // Reuses the last scan's point cloud on the recipe chart instead of loading it
                 // again.
-                previewPointCloud.UseExistingData(RecipesPanel.Chart, AppServices.Scan.Result.PreviewPointCloud);
+                previewPointCloud.UseExistingData(RecipesPanel.Chart, AppServices.Scan.PreviewView.PreviewPointCloud);
             }
             else
                 previewPointCloud?.Dispose(RecipesPanel.Chart);
@@ -718,7 +718,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
                
             };
 
-            AppServices.Stage.ChangeParameterValue(newdata);
+            AppServices.Stage.WriteDoubleParameters(newdata);
 
             AppServices.Stage.UnlockCameraTriggering();
         }
@@ -746,7 +746,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         set { jobItems = value; }
     }
 
-    public RecipeFileItem SelectedListViewItem
+    public RecipeSelectViewModel.RecipeFileItem SelectedListViewItem
     {
         get { return selectedFile; }
         set
@@ -757,7 +757,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             // file path the selection change is dropped, not just the prompt.
             if (tempHasChanges && !IsDirty)
             {
-                if (selectedFile?.FilePath == null)
+                if (selectedFile?.FullPath == null)
                     return;
 
                 if (!isDirty && !IsInitializing)
@@ -786,7 +786,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
                         {
                             // The recipe is written to the file being left, before selectedFile is
                             // replaced; a failed write keeps the old selection.
-                            SaveRecipeToPath(selectedFile.FilePath);
+                            SaveRecipeToPath(selectedFile.FullPath);
                         } catch (Exception) { 
                             MessageService.Show("Please select a previous result from the list", "",
                                 new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
@@ -809,7 +809,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             OnPropertyChanged("SelectedMeasurementItem");
             // Reloads only when the chosen file path differs from the one already loaded, so
             // reselecting the same item keeps in-memory edits.
-            if (CurrentListItemName == null || selectedFile != null && CurrentListItemName != selectedFile.FilePath)
+            if (CurrentListItemName == null || selectedFile != null && CurrentListItemName != selectedFile.FullPath)
             {
                 LoadSelectedRecipe();
             }

@@ -263,7 +263,7 @@ internal partial class RecipeViewModel : ViewModelBase
             // is selected.
             OnPropertyChanged(nameof(RecipeZ));
             // Save Batch recipe and regenerate lut
-            RecipesPanel.GenerateLutFiles(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
+            RecipesPanel.ShowScannerChart(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
         }
     }
 
@@ -421,12 +421,12 @@ internal partial class RecipeViewModel : ViewModelBase
             }
             // Runs after the store so the coerced value is the one shown and used for the LUT
             // files.
-            coerceStartY();
+            LimitJobLengths();
             OnPropertyChanged(nameof(RecipeWidth));
             OnPropertyChanged(nameof(RecipeStartX));
             OnPropertyChanged(nameof(RecipeStartY));
 
-            RecipesPanel.GenerateLutFiles(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
+            RecipesPanel.ShowScannerChart(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
         }
     }
 
@@ -479,7 +479,7 @@ internal partial class RecipeViewModel : ViewModelBase
                 OnPropertyChanged(nameof(RecipeStartX));
                 OnPropertyChanged(nameof(RecipeStartY));
                 OnPropertyChanged(nameof(RecipeWidth));
-                RecipesPanel.GenerateLutFiles(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
+                RecipesPanel.ShowScannerChart(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
                 return;
             }
 
@@ -516,12 +516,12 @@ internal partial class RecipeViewModel : ViewModelBase
                 batchJobRecipe.StartPosSweep = valueToSave;
             }
             // Keeps the start and the sweep count consistent after either one changes.
-            coerceSweep();
+            LimitJobSweeps();
             OnPropertyChanged(nameof(RecipeStartX));
             OnPropertyChanged(nameof(RecipeStartY));
             OnPropertyChanged(nameof(RecipeWidth));
 
-            RecipesPanel.GenerateLutFiles(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
+            RecipesPanel.ShowScannerChart(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
         }
     }
 
@@ -597,7 +597,7 @@ internal partial class RecipeViewModel : ViewModelBase
                 HasChanges = true;
                 batchJobRecipe.SweepCount = valueToSave;
             }
-            coerceSweep();
+            LimitJobSweeps();
             OnPropertyChanged(nameof(RecipeWidth));
             OnPropertyChanged(nameof(RecipeStartX));
             OnPropertyChanged(nameof(RecipeStartY));
@@ -606,7 +606,7 @@ internal partial class RecipeViewModel : ViewModelBase
 
             OnPropertyChanged(nameof(RecipeSweepCount));
 
-            RecipesPanel.GenerateLutFiles(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
+            RecipesPanel.ShowScannerChart(scanner, recipe2, scannerRecipe, IsStitchingEnabled);
             UpdateEstimatedTime();
         }
     }

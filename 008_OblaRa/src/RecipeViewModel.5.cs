@@ -226,7 +226,7 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
             }
             if (this.cameraPreviewEnabled)
             {
-                this.RefreshHeightAdjustment();
+                this.PushZRangeToController();
             }
             this.OnPropertyChanged("IsRawImageEnabled");
             // Surface selection is reapplied only when raw view is turned off and no refresh timer
@@ -262,12 +262,12 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
         // The stage device is used only for a running master job without camera preview, or when
         // forced while the master job is selected and preview is off; every other case uses the
         // focus device and sets a status note.
-        if (!this.IsMasterJobSelected || this.IsCameraPreviewEnabled || !(AppServices.Scan.IsRunning() | force))
+        if (!this.IsMasterJobSelected || this.IsCameraPreviewEnabled || !(AppServices.Scan.HasValidCalibration() | force))
         {
             this.configuration.VerifyFocusDevice("");
             if (AppServices.Image != null)
             {
-                if (!AppServices.Scan.IsRunning())
+                if (!AppServices.Scan.HasValidCalibration())
                 {
                     AppServices.Image.NoteText = StringTableLoader.GetString(13387);
                     return;
@@ -783,7 +783,7 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
         }
     }
 
-    public ObservableCollection<RecipeViewModel.RecipeFileItem> FilesCollection
+    public ObservableCollection<RecipeSelectViewModel.RecipeFileItem> FilesCollection
     {
         get
         {

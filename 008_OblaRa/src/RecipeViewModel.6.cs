@@ -301,7 +301,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 		bool dirty = false;
 		try
 		{
-			recipe = Setup.FromXml(selectedFile.FullName);
+			recipe = Setup.FromXml(selectedFile.FullPath);
 		}
 		catch (Exception)
 		{
@@ -309,7 +309,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 			// screen are zeroed and the file is still shown as current.
 			dirty = true;
 		}
-		CurrentListItemName = selectedFile.FullName;
+		CurrentListItemName = selectedFile.FullPath;
 		HasChanges = false;
 		// If parsing fails and no recipe was loaded before, recipe stays null; the short-circuit
 		// on dirty keeps Heads from being read on it.
@@ -324,7 +324,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 			return;
 		}
 
-		scannerRecipe.Load(selectedFile.FullName);
+		scannerRecipe.Load(selectedFile.FullPath);
 		try
 		{
 			// If the scanner rejects the recipe, the screen values are zeroed and jobs are not
@@ -349,7 +349,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 	public void SelectCurrentRecipeFile()
 	{
 		string fileNameNoExtension = System.IO.Path.GetFileNameWithoutExtension(AppServices.Settings.RecipePath);
-		foreach (RecipeFileItem file in FilesCollection)
+		foreach (RecipeSelectViewModel.RecipeFileItem file in FilesCollection)
 		{
 			// The match is case sensitive and compares names without extension, so the first file
 			// with the same name wins.

@@ -122,7 +122,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         OnPropertyChanged(StringTableLoader.GetString(9499));
         OnPropertyChanged(StringTableLoader.GetString(9508));
 
-        AppServices.Calibration.Refresh();
+        AppServices.Calibration.NotifyPositionChanged();
 
         if (recipe2 != null)
         {
@@ -150,7 +150,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 
     public void ReleaseScanner()
     {
-        RecipesPanel.chartFactory.Release();
+        RecipesPanel.chartFactory.RefreshChart();
     }
 
     [System.Security.Permissions.PermissionSet(System.Security.Permissions.SecurityAction.Demand, Name =
@@ -178,7 +178,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             NotifyFilters.FileName | NotifyFilters.DirectoryName
                                    | NotifyFilters.LastWrite | NotifyFilters.LastAccess;
 
-        recipeFolderWatcher.Filter = "*.json";
+        recipeFolderWatcher.Filter = "*.xys";
 
         // Handlers are added on every call, so calling this more than once makes each event reload
         // the list several times. Renames are not subscribed, but a rename changes the file name
@@ -238,14 +238,14 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         var directoryInfo = new DirectoryInfo(recipeFolderWatcher.Path);
         // Files are sorted by name so the list order stays the same after every change in the
         // folder.
-        var fileInfo = directoryInfo.GetFiles("*.json").OrderBy(p => p.Name).ToArray();
+        var fileInfo = directoryInfo.GetFiles("*.xys").OrderBy(p => p.Name).ToArray();
         for (int i = 0; i < fileInfo.Length; i++)
         {
-            RecipeFileItem model = new RecipeFileItem
+            RecipeSelectViewModel.RecipeFileItem model = new RecipeSelectViewModel.RecipeFileItem
             {
                 Name = Path.GetFileNameWithoutExtension(fileInfo[i].Name),
                 Time = fileInfo[i].LastWriteTime.ToString("yyyy-MM-dd-HH:mm:ss"),
-                Path = fileInfo[i].DirectoryName + "\\" + fileInfo[i].Name
+                FullPath = fileInfo[i].DirectoryName + "\\" + fileInfo[i].Name
             };
             files.Add(model);
         }
@@ -267,7 +267,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 
     private void DeleteSelectedRecipe()
     {
-        if (selectedFile?.Path == null)
+        if (selectedFile?.FullPath == null)
         {
             return;
         }
@@ -284,9 +284,9 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             // finish. If File.Delete throws, it stays true.
             isDirty = true;
             HasChanges = false;
-            File.Delete(selectedFile.Path);
+            File.Delete(selectedFile.FullPath);
             // A companion .txt file with the same base name is removed too, if it exists.
-            string recipeToDelete = Path.ChangeExtension(selectedFile.Path, ".txt");
+            string recipeToDelete = Path.ChangeExtension(selectedFile.FullPath, ".txt");
             if ((recipeToDelete != null) && File.Exists(recipeToDelete))
             {
                 File.Delete(recipeToDelete);
@@ -297,8 +297,8 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             AppServices.Settings.Save();
 
             SelectedJob = StringTableLoader.GetString(9291);
-            AppServices.Image.LoadSelectedRecipePath(false, true);
-            RefreshHeightAdjustment();
+            AppServices.Image.InitializeMeasurement(false, true);
+            PushZRangeToController();
             isDirty = false;
         }
         else
@@ -311,7 +311,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     {
         IsDirty = true;
 
-        if (selectedFile?.Path == null)
+        if (selectedFile?.FullPath == null)
         {
             return;
         }
@@ -326,7 +326,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         {
             // The current editor state is written into the selected file before it becomes the
             // active recipe. A failure is reported as a selection error.
-            SaveRecipeToPath(selectedFile.Path);
+            SaveRecipeToPath(selectedFile.FullPath);
             AppServices.Scan.ShowRecipeInfo = true;
         }
         catch (Exception)
@@ -337,13 +337,13 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         }
 
         string oldRecipeName = Path.GetFileNameWithoutExtension(AppServices.Settings.RecipePath);
-        string newSelectRecipeName = Path.GetFileNameWithoutExtension(selectedFile.Path);
+        string newSelectRecipeName = Path.GetFileNameWithoutExtension(selectedFile.FullPath);
 
         // When the selected recipe is already the active one, it is reloaded without asking for
         // confirmation.
         if ((oldRecipeName != null) && oldRecipeName.Equals(newSelectRecipeName))
         {
-            AppServices.Image.LoadSelectedRecipePath(false, true);
+            AppServices.Image.InitializeMeasurement(false, true);
             HasChanges = false;
             IsDirty = false;
             ResetUI(false);
@@ -356,9 +356,9 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             return;
         }
 
-        AppServices.Settings.RecipePath = selectedFile.Path;
+        AppServices.Settings.RecipePath = selectedFile.FullPath;
         AppServices.Settings.Save();
-        AppServices.Image.LoadSelectedRecipePath(false, true);
+        AppServices.Image.InitializeMeasurement(false, true);
         HasChanges = false;
         IsDirty = false;
         ResetUI(false);
@@ -374,7 +374,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             return;
         }
 
-        UpdateAttributes(recipe2.BatchParameters);
+        UpdateSystemCalibration(recipe2.BatchParameters);
 
         recipe2.Product.ChangeDelayNoMovement = 2;
         foreach (var head in recipe.Heads)
@@ -774,13 +774,13 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     {
         // This is checked before InitializePreview, so the image is added to the grid only the
         // first time. Later calls do not add it again.
-        bool isPreviewMissing = AppServices.Report.PreviewImage == null;
-        AppServices.Report.InitializePreview();
+        bool isPreviewMissing = AppServices.Report.previewCameraSignalView == null;
+        AppServices.Report.InitializeViews();
 
         if (isPreviewMissing)
         {
-            AppServices.Stage.HeightAdjustmentView.IsIntensity = true;
-            RecipesPanel.GridCameraSignalPreview.Children.Add(AppServices.Report.PreviewImage);
+            AppServices.Stage.HeightView.IsIntensity = true;
+            RecipesPanel.GridCameraSignalPreview.Children.Add(AppServices.Report.previewCameraSignalView);
             OnPropertyChanged(StringTableLoader.GetString(9841));
         }
 
@@ -788,7 +788,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 
         // Handlers are added on every call without being removed, so repeated previews stack
         // subscriptions.
-        AppServices.Stage.HeightAdjustmentView.IntensityChangedEvent += OnIntensityChanged;
+        AppServices.Stage.HeightView.IntensityChangedEvent += OnIntensityChanged;
         AppServices.Stage.LedDurationChanged += OnLedPulseWidthChanged;
     }
 

@@ -34,7 +34,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     private ICommand addJobCommand;
     private ICommand removeJobCommand;
     private double recipeLength;
-    private RecipeFileItem selectedFile;
+    private RecipeSelectViewModel.RecipeFileItem selectedFile;
     private Setup recipe;
     private OblaRa.Pilot.Recipe.Recipe recipe2;
     private bool cameraPreviewEnabled;
@@ -117,7 +117,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     private string hintColor;
 
     private readonly FileSystemWatcher recipeFolderWatcher = new FileSystemWatcher();
-    private readonly ObservableCollection<RecipeFileItem> files = new ObservableCollection<RecipeFileItem>();
+    private readonly ObservableCollection<RecipeSelectViewModel.RecipeFileItem> files = new ObservableCollection<RecipeSelectViewModel.RecipeFileItem>();
     private ObservableCollection<int> firLengthChoices = new ObservableCollection<int> { 2, 4, 6, 8, 10, 12, 14, 16 };
     private ObservableCollection<int> intensityLevels = new ObservableCollection<int> { 1, 2, 3, 4, 5, 6, 7, 8, 9 };
 
@@ -266,7 +266,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 
     public void RefreshAll()
     {
-        RefreshRecipeData();
+        NotifyAllPropertiesChanged();
     }
 
     /// <summary>
@@ -312,7 +312,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         get
         {
             return editZCompensationCommand ??
-                   (editZCompensationCommand = new RelayCommand(ExecuteCneCommand, null));
+                   (editZCompensationCommand = new RelayCommand(_ => ShowZCompensationParameters(), null));
         }
     }
 
@@ -321,7 +321,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         get
         {
             return saturationLimitCommand ??
-                   (saturationLimitCommand = new RelayCommand(ExecuteCndCommand, null));
+                   (saturationLimitCommand = new RelayCommand(_ => ApplyLedPulseSettings(), null));
         }
     }
 
@@ -382,14 +382,14 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     {
         get
         {
-            return minusStartWCommand ?? (minusStartWCommand = new RelayCommand(ExecuteCopCommand, null));
+            return minusStartWCommand ?? (minusStartWCommand = new RelayCommand(_ => ReduceRecipeWidth(), null));
         }
     }
     public ICommand PlusStartW
     {
         get
         {
-            return plusStartWCommand ?? (plusStartWCommand = new RelayCommand(ExecuteCooCommand, null));
+            return plusStartWCommand ?? (plusStartWCommand = new RelayCommand(_ => ExtendRecipeWidth(), null));
         }
     }
 
@@ -397,28 +397,28 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     {
         get
         {
-            return minusStartXCommand ?? (minusStartXCommand = new RelayCommand(ExecuteCoqCommand, null));
+            return minusStartXCommand ?? (minusStartXCommand = new RelayCommand(_ => ReduceStartX(), null));
         }
     }
     public ICommand PlusStartx
     {
         get
         {
-            return plusStartXCommand ?? (plusStartXCommand = new RelayCommand(ExecuteCorCommand, null));
+            return plusStartXCommand ?? (plusStartXCommand = new RelayCommand(_ => ExtendStartX(), null));
         }
     }
     public ICommand MinusStartY
     {
         get
         {
-            return minusStartYCommand ?? (minusStartYCommand = new RelayCommand(ExecuteConCommand, null));
+            return minusStartYCommand ?? (minusStartYCommand = new RelayCommand(_ => ReduceStartY(), null));
         }
     }
     public ICommand PlusStartY
     {
         get
         {
-            return plusStartYCommand ?? (plusStartYCommand = new RelayCommand(ExecuteComCommand, null));
+            return plusStartYCommand ?? (plusStartYCommand = new RelayCommand(_ => ExtendStartYToMaximum(), null));
         }
     }
 
@@ -426,14 +426,14 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     {
         get
         {
-            return minusStartLCommand ?? (minusStartLCommand = new RelayCommand(ExecuteCokCommand, null));
+            return minusStartLCommand ?? (minusStartLCommand = new RelayCommand(_ => DecreaseLength(), null));
         }
     }
     public ICommand PlusStartL
     {
         get
         {
-            return plusStartLCommand ?? (plusStartLCommand = new RelayCommand(ExecuteColCommand, null));
+            return plusStartLCommand ?? (plusStartLCommand = new RelayCommand(_ => ExtendRecipeLength(), null));
         }
     }
     #region Rear
@@ -444,42 +444,42 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     {
         get
         {
-            return minusStartYRCommand ?? (minusStartYRCommand = new RelayCommand(ExecuteCogCommand, null));
+            return minusStartYRCommand ?? (minusStartYRCommand = new RelayCommand(_ => DecreaseYResolution(), null));
         }
     }
     public ICommand PlusStartYR
     {
         get
         {
-            return plusStartYRCommand ?? (plusStartYRCommand = new RelayCommand(ExecuteCohCommand, null));
+            return plusStartYRCommand ?? (plusStartYRCommand = new RelayCommand(_ => IncreaseYResolution(), null));
         }
     }
     public ICommand MinusStartXR
     {
         get
         {
-            return minusStartXRCommand ?? (minusStartXRCommand = new RelayCommand(ExecuteCoiCommand, null));
+            return minusStartXRCommand ?? (minusStartXRCommand = new RelayCommand(_ => DecreaseXResolution(), null));
         }
     }
     public ICommand PlusStartXR
     {
         get
         {
-            return plusStartXRCommand ?? (plusStartXRCommand = new RelayCommand(ExecuteCojCommand, null));
+            return plusStartXRCommand ?? (plusStartXRCommand = new RelayCommand(_ => IncreaseXResolution(), null));
         }
     }
     public ICommand MinusStartZR
     {
         get
         {
-            return minusStartZRCommand ?? (minusStartZRCommand = new RelayCommand(ExecuteCofCommand, null));
+            return minusStartZRCommand ?? (minusStartZRCommand = new RelayCommand(_ => DecreaseZRange(), null));
         }
     }
     public ICommand PlusStartZR
     {
         get
         {
-            return plusStartZRCommand ?? (plusStartZRCommand = new RelayCommand(ExecuteCoeCommand, null));
+            return plusStartZRCommand ?? (plusStartZRCommand = new RelayCommand(_ => IncreaseZRange(), null));
         }
     }
     #endregion
@@ -488,23 +488,23 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     /// Adding a job is always allowed. Removal depends on CanExecuteCrl.
     /// </summary>
     public ICommand AddJobCommand =>
-        addJobCommand ?? (addJobCommand = new RelayCommand(ExecuteCpvCommand, obj => true));
+        addJobCommand ?? (addJobCommand = new RelayCommand(_ => ShowAddNewJob(), obj => true));
 
     public ICommand RemoveJobCommand =>
-        removeJobCommand ?? (removeJobCommand = new RelayCommand(ExecuteCpwCommand, CanExecuteCrl));
+        removeJobCommand ?? (removeJobCommand = new RelayCommand(_ => DeleteSelectedJob(), CanExecuteCrl));
 
     public ICommand SaveCommand =>
-        saveCommand ?? (saveCommand = new RelayCommand(ExecuteCplCommand, CanExecuteListItemCommand));
+        saveCommand ?? (saveCommand = new RelayCommand(_ => LoadSelectedRecipe2(), CanExecuteListItemCommand));
 
     public ICommand ChangeMinidoc =>
-        changeMinidocCommand ?? (changeMinidocCommand = new RelayCommand(ExecuteCptCommand, obj => true));
+        changeMinidocCommand ?? (changeMinidocCommand = new RelayCommand(_ => ShowMinidoc(), obj => true));
 
     public ICommand BrowseCsv
     {
         get
         {
             return browseCsvCommand ??
-                   (browseCsvCommand = new RelayCommand(ExecuteCpuCommand, obj => true));
+                   (browseCsvCommand = new RelayCommand(_ => BrowseResultsFolder(), obj => true));
         }
     }
 
@@ -513,7 +513,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         get
         {
             return editMeasurementRecipesCommand ??
-                   (editMeasurementRecipesCommand = new RelayCommand(ExecuteCovCommand, obj => true));
+                   (editMeasurementRecipesCommand = new RelayCommand(_ => ShowSaveRecipeDialog(), obj => true));
         }
     }
 
@@ -522,7 +522,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         get
         {
             return changeNextRecipeCommand ??
-                   (changeNextRecipeCommand = new RelayCommand(ExecuteCouCommand, obj => true));
+                   (changeNextRecipeCommand = new RelayCommand(_ => ShowRecipeSelectDialog(), obj => true));
         }
     }
 
@@ -531,10 +531,10 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     /// is not.
     /// </summary>
     public ICommand SaveAsCommand =>
-        saveAsCommand ?? (saveAsCommand = new RelayCommand(ExecuteCpnCommand, CanExecuteSelectedItem));
+        saveAsCommand ?? (saveAsCommand = new RelayCommand(_ => ShowRecipeSaveAs(), CanExecuteSelectedItem));
 
     public ICommand DeleteCommand =>
-        deleteCommand ?? (deleteCommand = new RelayCommand(ExecuteCpkCommand, CanExecuteSelectedItemAlt));
+        deleteCommand ?? (deleteCommand = new RelayCommand(_ => DeleteSelectedRecipe(), CanExecuteSelectedItemAlt));
 
     public bool IsWidthOverInterval
     {
@@ -575,7 +575,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
             OnPropertyChanged(StringTableLoader.GetString(14358));
             OnPropertyChanged(StringTableLoader.GetString(14398));
             // The report receives the current PreviewHeight together with the maximized flag.
-            AppServices.Report.SetMaximized(isPreviewHidden, PreviewHeight);
+            AppServices.Report.AdjustPreviewHeight(isPreviewHidden, PreviewHeight);
             AppServices.RawImage.IsMaximizeVisible = isPreviewHidden;
             OnPropertyChanged(StringTableLoader.GetString(15301));
         }

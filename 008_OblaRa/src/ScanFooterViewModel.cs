@@ -120,6 +120,11 @@ class ScanFooterViewModel : INotifyPropertyChanged
 
     #endregion Note Properties
 
+    /// <summary>
+    /// Set by the measurement view while the core saves a measurement.
+    /// </summary>
+    public bool IsTimeSaving { get; set; }
+
     #region MachineInitialization status Properties
 
     public bool IsCameraOk
@@ -215,7 +220,7 @@ class ScanFooterViewModel : INotifyPropertyChanged
     private ICommand _quickLoadCommand;
 
     public ICommand QuickLoadCommand => _quickLoadCommand ?? (_quickLoadCommand =
-                                            new RelayCommand(o => AppServices.Calibration.QuickLoad(), null));
+                                            new RelayCommand(o => AppServices.Calibration.EjectLoadPosition(), null));
 
 
     #endregion QuickLoad command
@@ -710,9 +715,9 @@ class ScanFooterViewModel : INotifyPropertyChanged
         }
 
         // A failed setup is retried once, and the retry's result is ignored.
-        if (!AppServices.Scan.SetupMeasurement(calibrationMode))
+        if (!AppServices.Scan.LoadRecipe(calibrationMode))
         {
-            AppServices.Scan.SetupMeasurement(calibrationMode);
+            AppServices.Scan.LoadRecipe(calibrationMode);
         }
 
         // A feed rate above 10000 counts as non-standard. Exactly 10000 is still standard.
@@ -733,9 +738,9 @@ class ScanFooterViewModel : INotifyPropertyChanged
             return false;
         }
 
-        AppServices.Measure.StartPreview();
-        AppServices.Measure.UpdateDisplayMode(calibrationMode);
-        AppServices.Scan.Chart.UpdateChart();
+        AppServices.Measure.ShowMotorControl();
+        AppServices.Measure.UpdateActiveDevice(calibrationMode);
+        AppServices.Scan.PreviewView.UpdateChart();
         return true;
     }
 
@@ -841,7 +846,7 @@ class ScanFooterViewModel : INotifyPropertyChanged
                 AppServices.Measure.IsInitializing = false;
                 if (recipeSelectViewModel.ClearOblaRaMap && AppServices.State.IsOblaRaMap)
                 {
-                    AppServices.State.MountainsLink.OpenMountainsDocument();
+                    AppServices.State.MapView.OpenMountainsDocument();
                 }
             }
             catch (SEHException e)
@@ -870,10 +875,10 @@ class ScanFooterViewModel : INotifyPropertyChanged
 
             appWindow.Close(settingsView);
             AppServices.Measure.ReleaseScanner();
-            AppServices.Scan.CalculateCurrentZoomFactor();
-            AppServices.Recipe.ReloadRecipe();
+            AppServices.Scan.NotifyAllProperties();
+            AppServices.Recipe.ResetScale();
             AppServices.Measure.NotifyAllPropertiesChanged();
-            AppServices.Scan.RenderChartData();
+            AppServices.Scan.RestorePreviewData();
         };
         _applicationEngine.ApplicationView.ShowIndependently(settingsView, true, true, false, null);
     }
@@ -919,11 +924,11 @@ class ScanFooterViewModel : INotifyPropertyChanged
             MotorControlView = { DataContext = AppServices.Calibration }
         };
         mirrorViewModel.AttachMirrorView(mirrorView);
-        AppServices.Stage.AttachHeightAdjustmentView(mirrorView.HeightAdjustmentView);
+        AppServices.Stage.SetHeightView(mirrorView.HeightAdjustmentView);
         mirrorViewModel.ApplyScanZLimits();
         mirrorViewModel.UpdateHeightAdjustment();
         // The scan range runs from 0 to WidthInterval truncated to an integer, so 12.9 gives 12.
-        AppServices.Stage.SetScanRange(0, (int)AppServices.Measure.WidthInterval);
+        AppServices.Stage.StartScan(0, (int)AppServices.Measure.WidthInterval);
 
         mirrorViewModel.Completed += () =>
         {
@@ -935,7 +940,7 @@ class ScanFooterViewModel : INotifyPropertyChanged
         bool mirrorConfirmed = _applicationEngine.ApplicationView.ShowIndependently(mirrorView, true, true, false, null);
         // The preview is restored whether or not the mirror step was confirmed. Head calibration
         // only follows a confirmed mirror step.
-        AppServices.Measure.RestorePreview();
+        AppServices.Measure.ShowMotorControl();
         if (!mirrorConfirmed)
             return;
 

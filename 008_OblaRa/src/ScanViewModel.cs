@@ -62,6 +62,17 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
         OnPropertyChanged(StringTableLoader.GetString(2062));
     }
 
+    /// <summary>
+    /// Gives the stage back the preview's own height view after a dialog borrowed it; without one
+    /// the borrowed view keeps receiving, since the callbacks do not check for null.
+    /// </summary>
+    public void DetachHeightAdjustmentView()
+    {
+        HeightView.RangeChangedEvent -= OnRangeChanged;
+        if (AppServices.Report.heightAdjustmentView != null)
+            HeightView = AppServices.Report.heightAdjustmentView;
+    }
+
     public HeightAdjustmentView HeightView { get; set; }
     /// <summary>
     /// The value shown is the absolute span of the visible Y range, or 0 before a view is attached.
@@ -253,7 +264,9 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
         Idle,
         Coarse,
         Fine,
-        Complete
+        Complete,
+        Standard,
+        High
     }
 
     int _bullshitFrames = 100;
@@ -610,6 +623,19 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
         {
             Logger.Error(StringTableLoader.GetString(2782));
         }
+    }
+
+    /// <summary>
+    /// Pauses grabbing while a camera parameter changes, without dropping the line subscribers.
+    /// </summary>
+    public void LockAndTrigger()
+    {
+        api.StopGrabbing(cameraId);
+    }
+
+    public void UnlockCameraTriggering()
+    {
+        BeginGrabbing();
     }
 
     public void StopGrabbing()

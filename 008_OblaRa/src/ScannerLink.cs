@@ -772,6 +772,15 @@ internal class ScannerLink : DeviceBase
         return true;
     }
 
+    /// <summary>
+    /// Takes control back to the GUI before ProfileScanner's moves; its following
+    /// SetRotationMode(true) hands control to the master again with the master's setup commands.
+    /// </summary>
+    public bool SetStartRecord()
+    {
+        return this.SetRotationMode(false);
+    }
+
     public bool MoveZAxis(int position, int destination = 80000)
     {
         if (!this.initialized)
@@ -975,7 +984,7 @@ internal class ScannerLink : DeviceBase
             return;
         }
         this.ReadDeviceInfo();
-        AppServices.Measure.cnv(false);
+        AppServices.Measure.UpdateActiveDevice(false);
     }
 
     private void ReadDeviceInfo()

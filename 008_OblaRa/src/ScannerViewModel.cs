@@ -294,6 +294,11 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
 
     public Scanner ScannerModel => _scanner;
 
+    /// <summary>
+    /// Set by the footer after each initialization: false when the motor runs above 10000.
+    /// </summary>
+    public bool IsStandardFeedRate { get; set; }
+
     public String JobName
     {
         get => _scanner.JobName;
@@ -729,7 +734,7 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
                 {
                     try
                     {
-                        AppServices.Image.SetColorRecipe(true);
+                        AppServices.Image.StartMeasurement(true);
                     }
                     catch (Exception)
                     {
@@ -869,7 +874,7 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
     public void RestorePreviewData()
     {
         PreviewView.PreviewPointCloud.RestoreData();
-        PreviewView.renderer.ProcessMatrix();
+        PreviewView.renderer.RefreshChart();
 
         ApplyRecipeToView();
         OnPropertyChanged(StringTableLoader.GetString(1979));
@@ -915,7 +920,7 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
             AppServices.Settings.Save();
 
             // If reloading fails, the rename and the countdown start are skipped.
-            if (!AppServices.Image.LoadRecipe(false, true))
+            if (!AppServices.Image.InitializeMeasurement(false, true))
             {
                 return;
             }
@@ -963,7 +968,7 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
             settings.RecipePath = updateRecipePath;
             AppServices.Settings.Save();
 
-            AppServices.Image.LoadRecipe(false, true);
+            AppServices.Image.InitializeMeasurement(false, true);
         };
 
         this.Dispatcher?.BeginInvoke(updateMeasurementOrRecipe);

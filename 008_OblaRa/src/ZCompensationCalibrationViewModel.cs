@@ -423,7 +423,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	private void Close(object obj)
 	{
 		timer?.Stop();
-		AppServices.Image.SetLive(false, true);
+		AppServices.Image.InitializeMeasurement(false, true);
 		Completed?.Invoke();
 	}
 

@@ -5,13 +5,13 @@ using System.Windows.Input;
 
 /// <summary>
 /// Dialog model for editing Z compensation values; it copies them from the head parameters and
-/// never writes them back itself.
+/// writes them back on OK.
 /// </summary>
 class ZCompensationViewModel : INotifyPropertyChanged
 {
     #region Fields
     /// <summary>
-    /// Raised on OK; a subscriber must read the edited values from this instance and apply them.
+    /// Raised on OK, after the edited values were written back to the head parameters.
     /// </summary>
     public event JalteVia.ViewModel.CompletedHandler Completed;
     /// <summary>
@@ -26,6 +26,7 @@ class ZCompensationViewModel : INotifyPropertyChanged
     private double _XBrightToDarkMul;
     private bool _interpolate;
     private double _threshold;
+    private readonly HeadParameters _parameters;
     #endregion
 
     public double Threshold
@@ -101,6 +102,7 @@ class ZCompensationViewModel : INotifyPropertyChanged
     /// </summary>
     public ZCompensationViewModel(HeadParameters parameters)
     {
+        _parameters = parameters;
         Threshold = parameters.ZCompensation.Threshold;
         Interpolate = parameters.ZCompensation.Interpolate;
         XBrightToDarkMul = parameters.ZCompensation.XBrightToDarkMul;
@@ -141,6 +143,13 @@ class ZCompensationViewModel : INotifyPropertyChanged
 
     private void OnOKCommand(object parameter)
     {
+        // The edits go back to the head parameters before the dialog is closed.
+        _parameters.ZCompensation.Threshold = Threshold;
+        _parameters.ZCompensation.Interpolate = Interpolate;
+        _parameters.ZCompensation.XBrightToDarkMul = XBrightToDarkMul;
+        _parameters.ZCompensation.XDarkToBrightMul = XDarkToBrightMul;
+        _parameters.ZCompensation.YBrightToDarkMul = YBrightToDarkMul;
+        _parameters.ZCompensation.YDarkToBrightMul = YDarkToBrightMul;
         FireOkEvent();
     }
 

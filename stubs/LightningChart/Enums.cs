@@ -14,6 +14,9 @@ namespace Arction.Wpf.Charting
     public enum ShapeType { Shape3D, Shape2D }
     // Warning is 30: MeasurementEditor logs what is above 30, the other handlers what is above Warning.
     public enum ChartMessageSeverity { Default, Info, Warning = 30, Error }
+    // The same levels under the two other names the code compares with.
+    public static class MessageSeverity { public const ChartMessageSeverity Warning = ChartMessageSeverity.Warning, Error = ChartMessageSeverity.Error; }
+    public static class Severity { public const ChartMessageSeverity Warning = ChartMessageSeverity.Warning, Error = ChartMessageSeverity.Error; }
     public enum PointsType3D { Points, CompactColored, CompactPointsColored }
     public enum MouseOverHighlight { None }
     public enum LinePattern { Solid, Dot }

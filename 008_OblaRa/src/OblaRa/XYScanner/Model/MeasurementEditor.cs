@@ -39,7 +39,7 @@ namespace OblaRa.XYScanner.Model
         private static int physicalMem;
         readonly MicrometerToUnitConverter mmToUnitConverter = new MicrometerToUnitConverter();
         public SerializableDictionary<BatchMeasurementRecipe, Out> Recipes = new SerializableDictionary<BatchMeasurementRecipe, Out>();
-        public event RotationUpdated RotationUpdatedEvent;
+        public event OblaRa.XYScanner.View.PcdView.RotationUpdated RotationUpdatedEvent;
 
         public bool Is3D => LcUltimate?.ActiveView == ActiveView.View3D;
 
@@ -1849,7 +1849,7 @@ namespace OblaRa.XYScanner.Model
         public bool UploadScannerMeasurement(string bmpFile)
         {
             // Nothing is loaded while the preview cloud is empty; the chart is left untouched.
-            if (AppServices.Scan.DataOutput.PreviewPointCloud.PointsAdded == 0)
+            if (AppServices.Scan.PreviewView.PreviewPointCloud.PointsAdded == 0)
             {
                 return false;
             }
@@ -1858,7 +1858,7 @@ namespace OblaRa.XYScanner.Model
 
             DeleteData();
 
-            var points = AppServices.Scan.DataOutput.PreviewPointCloud.CopySeries();
+            var points = AppServices.Scan.PreviewView.PreviewPointCloud.CopySeries();
             if (points.Length == 0)
             {
                 // EndUpdate is needed on this early exit to balance the BeginUpdate above.

@@ -30,7 +30,7 @@ namespace OblaRa.XYScanner.Model
             get { return sensorTypeHighSpeed; }
             set { sensorTypeHighSpeed = value; }
         }
-        public PreviewPointCloud PreviewPointCloud { get { return AppServices.Scan.Overlay.PreviewPointCloud; } }
+        public PreviewPointCloud PreviewPointCloud { get { return AppServices.Scan.PreviewView.PreviewPointCloud; } }
 
 
 
@@ -665,7 +665,7 @@ namespace OblaRa.XYScanner.Model
                 if (isFormClosing)
                     return;
 
-                AppServices.Scan.Overlay.PreparePointCloud();
+                AppServices.Scan.PreviewView.ClearScanData();
 
                 // Clear nFPS on first data packet
                 LinesFPS = 0;
@@ -772,7 +772,7 @@ namespace OblaRa.XYScanner.Model
             //If the row has not been drawn yet and checks if the row is in 
             if (reportedPosition < PreviewYSize && reportedPosition >= 0 && !rowDrawn[reportedPosition])
             {
-                if (AppServices.Scan.ContinueDrawingToPreviewPointCloud)
+                if (AppServices.Scan.PreviewEnabled)
                 {
                     // The buffer holds 4 bytes per pixel, PreviewXSize pixels per row.
                     int bufferPosition = reportedPosition * PreviewXSize * 4;
@@ -871,7 +871,7 @@ namespace OblaRa.XYScanner.Model
             // Render it
             if (isFormClosing) return;
 
-            AppServices.Scan.Overlay.AddRawProfile(Points, count, h, stepX, final_x, final_y, final_height, final_width);
+            AppServices.Scan.PreviewView.UpdatePointData(Points, count, h, stepX, final_x, final_y, final_height, final_width);
         }
 
         private void OnSavingProgress(string sensorId, double percentage)
@@ -951,7 +951,7 @@ namespace OblaRa.XYScanner.Model
                             if (!link.MoveZAxis(delta, 80000))
                                 return false;
 
-                            scannerLink.RefreshPosition();
+                            AppServices.Calibration.RefreshPosition();
                         }
 
                         // After the move the position is polled for about 3 seconds in total and
@@ -990,7 +990,7 @@ namespace OblaRa.XYScanner.Model
                     if (isFormClosing)
                         return false;
 
-                    AppServices.Scan.SetActiveJob(job.Value, job.Key);
+                    AppServices.Scan.ApplyRecipeToView(job.Value, job.Key);
                     link.VerifyStageDevice("");
                     Thread.Sleep(100);
                     link.VerifyTriggerMode();
@@ -1023,7 +1023,7 @@ namespace OblaRa.XYScanner.Model
             scannerLink.VerifyStageDevice("");
 
             AppServices.EnableTabWhenIdle();
-            AppServices.Scan.SetActiveJob(null, null);
+            AppServices.Scan.ApplyRecipeToView(null, null);
 
             // Clearing the start encoder value makes the next first job capture a fresh one.
             iWaitingForRestart = int.MaxValue;
@@ -1032,7 +1032,7 @@ namespace OblaRa.XYScanner.Model
 
             measurementSavingPercentage = 0;
 
-            AppServices.Scan.Overlay.UpdateChart();
+            AppServices.Scan.PreviewView.UpdateChart();
 
             doingNextScan = false;
             beforeDoingNextScan = null;
@@ -1210,7 +1210,7 @@ namespace OblaRa.XYScanner.Model
                 // Rotations are summed over chained measurements so they can be undone when the
                 // chain ends.
                 AddedMultilocationOffsets += ScannerRecipe.RotateAfterMeasurement;
-                link.RefreshPosition();
+                AppServices.Calibration.RefreshPosition();
                 link.WaitForRotationStop();
             }
 
@@ -1233,7 +1233,7 @@ namespace OblaRa.XYScanner.Model
                     pos = 2;
                 }
                 if (isFormClosing) return;
-                AppServices.Calibration.MoveToUnloadPosition(pos);
+                AppServices.Calibration.MoveToLoadPosition(pos);
             }
 
             link.VerifyStageDevice("");
@@ -1242,7 +1242,7 @@ namespace OblaRa.XYScanner.Model
                 return;
 
             AppServices.EnableTabWhenIdle();
-            AppServices.Scan.SetActiveJob(null, null);
+            AppServices.Scan.ApplyRecipeToView(null, null);
 
             iWaitingForRestart = int.MaxValue;
             StartNewSweep();
@@ -1254,7 +1254,7 @@ namespace OblaRa.XYScanner.Model
             if (isFormClosing)
                 return;
 
-            AppServices.Scan.Overlay.UpdateChart();
+            AppServices.Scan.PreviewView.UpdateChart();
 
             // A file marked _LJX_ is preferred as the latest result; a file marked _UAI_ is used
             // only when none is found.
@@ -1281,7 +1281,7 @@ namespace OblaRa.XYScanner.Model
                 }
             }
 
-            if (ScannerRecipe?.OpenWithType != OpenMode.None)
+            if (ScannerRecipe?.OpenWithType != OpenWithType.None)
             {
                 if (isFormClosing)
                     return;
@@ -1310,7 +1310,7 @@ namespace OblaRa.XYScanner.Model
                 if (beforeDoingNextScan == null)
                     beforeDoingNextScan = string.Copy(AppServices.Settings.RecipePath);
                 if (isFormClosing) return;
-                AppServices.Scan.StopRecipe();
+                AppServices.Scan.ScheduleRecipeSave();
                 doingNextScan = true;
                 waitingForRecipe++;
                 AppServices.Logger.Info(string.Format(StringTableLoader.GetString(52133), waitingForRecipe));
@@ -1327,7 +1327,7 @@ namespace OblaRa.XYScanner.Model
                         link.SetRotationAngle(-1 * AddedMultilocationOffsets);
                     if (isFormClosing)
                         return;
-                    AppServices.Scan.SetNewRecipe(beforeDoingNextScan);
+                    AppServices.Scan.ScheduleRecipePath(beforeDoingNextScan);
                 }
                 doingNextScan = false;
                 beforeDoingNextScan = null;
@@ -1356,7 +1356,7 @@ namespace OblaRa.XYScanner.Model
 
         void ReadFirmwareVersion()
         {
-            if (CreateApi(out string sensorId).GetDeviceVersion(sensorId, ref CameraFirmwareVersion) != CameraStatusCode.Ok)
+            if (CreateApi(out string sensorId).GetDeviceVersion(sensorId, out CameraFirmwareVersion) != CameraStatusCode.Ok)
                 CameraFirmwareVersion = StringTableLoader.GetString(52059);
         }
 

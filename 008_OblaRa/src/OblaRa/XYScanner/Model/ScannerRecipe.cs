@@ -18,7 +18,7 @@ namespace OblaRa.XYScanner.Model
 
         private bool dmk = true;
 
-        private readonly ObservableCollection<RecipeViewModel.RecipeFileItem> dml = new ObservableCollection<RecipeViewModel.RecipeFileItem>();
+        private readonly ObservableCollection<RecipeSelectViewModel.RecipeFileItem> dml = new ObservableCollection<RecipeSelectViewModel.RecipeFileItem>();
 
         private readonly FileSystemWatcher dmm = new FileSystemWatcher();
 
@@ -309,7 +309,7 @@ namespace OblaRa.XYScanner.Model
             for (int i = 0; i < files.Length; i++)
             {
                 var e = files[i];
-                dml.Add(new RecipeViewModel.RecipeFileItem
+                dml.Add(new RecipeSelectViewModel.RecipeFileItem
                 {
                     Name = Path.GetFileNameWithoutExtension(e.Name)
                 });
@@ -319,7 +319,7 @@ namespace OblaRa.XYScanner.Model
             // The reserved-prefix check sits inside the loop, so it only runs when the folder
             // holds at least one recipe file; with an empty folder any name, reserved or not,
             // returns false.
-            foreach (RecipeViewModel.RecipeFileItem e in dml)
+            foreach (RecipeSelectViewModel.RecipeFileItem e in dml)
             {
                 // The prefix test ignores case using current-culture rules, while the name match
                 // below is case-sensitive ordinal equality, so "Recipe" and "recipe" are treated

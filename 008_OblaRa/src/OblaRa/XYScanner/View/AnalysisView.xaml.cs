@@ -37,7 +37,7 @@ namespace OblaRa.XYScanner.View
             // added to this grid only when that state says a map exists.
             if (AppServices.State.IsOblaRaMap)
             {
-                OblaRaMapView fsMapView = AppServices.State.OblaRaMap;
+                OblaRaMapView fsMapView = AppServices.State.MapView;
                 Grid.SetRow(fsMapView, 2);
                 Grid.SetColumn(fsMapView, 0);
                 GridAnalysis.Children.Add(fsMapView);

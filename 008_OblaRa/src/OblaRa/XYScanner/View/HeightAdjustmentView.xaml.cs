@@ -728,6 +728,18 @@ namespace OblaRa.XYScanner.View
             axis.SetRange(min, max);
         }
 
+        private void HeightAdjustmentView_XRangeChanged(object sender, RangeChangedEventArgs e)
+        {
+            bool limitsApplied = false;
+            LimitAxisRange(this.MinZoomX, this.MaxZoomX, e.NewMin, e.NewMax, (AxisBase)sender, ref limitsApplied, false);
+        }
+
+        private void HeightAdjustmentView_YRangeChanged(object sender, RangeChangedEventArgs e)
+        {
+            bool limitsApplied = false;
+            LimitAxisRange(this.MinZoomY, this.MaxZoomY, e.NewMin, e.NewMax, (AxisBase)sender, ref limitsApplied, true);
+        }
+
         private void LightningChartUltimate1_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             this.ZoomToLimits();

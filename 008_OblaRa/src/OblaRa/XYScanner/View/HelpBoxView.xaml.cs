@@ -14,7 +14,7 @@ using Application = System.Windows.Application;
 
 namespace OblaRa.XYScanner.View
 {
-	public class HelpBoxView : UserControl, IView, IComponentConnector
+	public partial class HelpBoxView : UserControl, IView, IComponentConnector
 	{
 		public HelpBoxView()
 		{
@@ -187,55 +187,6 @@ namespace OblaRa.XYScanner.View
 			}
 		}
 
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		public void InitializeComponent()
-		{
-			if (this._contentLoaded)
-			{
-				return;
-			}
-			this._contentLoaded = true;
-			Uri resourceLocater = new Uri(StringTableLoader.GetString(19327), UriKind.Relative);
-			Application.LoadComponent(this, resourceLocater);
-		}
-
-		[DebuggerNonUserCode]
-		[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-		[EditorBrowsable(EditorBrowsableState.Never)]
-		void IComponentConnector.Connect(int connectionId, object target)
-		{
-			bool flag = connectionId == 1;
-			if (flag)
-			{
-				this.Browser = (WebBrowser)target;
-			}
-			else
-			{
-				bool flag2 = connectionId == 2;
-				if (flag2)
-				{
-					((Button)target).Click += this.ExportButton_Click;
-				}
-				else
-				{
-					bool flag3 = connectionId == 3;
-					if (flag3)
-					{
-						((Button)target).Click += this.CloseButton_Click;
-					}
-					else
-					{
-						this._contentLoaded = true;
-					}
-				}
-			}
-		}
-
 		private bool resizable;
-
-		internal WebBrowser Browser;
-
-		private bool _contentLoaded;
 	}
 }

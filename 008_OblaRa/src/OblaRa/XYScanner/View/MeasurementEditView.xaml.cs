@@ -447,6 +447,7 @@ namespace OblaRa.XYScanner.View
 
                 _timer.Stop();
                 _timer.Enabled = false;
+                _timer.Elapsed -= MoveItem;
             }
 
             _timerStarted = on;

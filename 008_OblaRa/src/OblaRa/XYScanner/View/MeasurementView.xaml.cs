@@ -556,7 +556,7 @@ namespace OblaRa.XYScanner.View
         private void OnPreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             var regex = new Regex("[^0-9a-zA-Z_]+", RegexOptions.IgnoreCase);
-            if (!regex.IsMatch(e.Text))
+            if (regex.IsMatch(e.Text))
                 e.Handled = true;
         }
 

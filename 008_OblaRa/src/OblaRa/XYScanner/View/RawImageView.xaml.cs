@@ -132,6 +132,14 @@ namespace OblaRa.XYScanner.View
             get { return _convertUmToUnit.ScaleToFine(MaxZ + 100); }
         }
 
+        /// <summary>
+        /// Size of the image area; RawImageViewModel announces both after a reset or a change of
+        /// the maximize control.
+        /// </summary>
+        public double ZoomScrollWidth => RawImageGrid.ActualWidth;
+
+        public double ZoomScrollHeight => RawImageGrid.ActualHeight;
+
         public bool Maximized
         {
             get { return _isMaximized; }
@@ -960,7 +968,7 @@ namespace OblaRa.XYScanner.View
             {
                 _lcRawImage.BeginUpdate();
                 _lcRawImage.ViewXY.YAxes[0].SetRange(MinZoomY, MaxZoomY);
-                _lcRawImage.ViewXY.XAxes[0].SetRange(MinZoomY, MaxZoomY);
+                _lcRawImage.ViewXY.XAxes[0].SetRange(0, _height);
                 _lcRawImage.EndUpdate();
             }
         }

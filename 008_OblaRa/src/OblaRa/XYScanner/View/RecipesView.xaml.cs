@@ -34,6 +34,7 @@ namespace OblaRa.XYScanner.View
             MeasurementJobGraph.Children.Add(Chart);
             Chart.IsEnabled = true;
             this.IsVisibleChanged += MeasurementView_IsVisibleChanged;
+            new ScrollIntoViewForListBox().Attach(MeasurementItems);
         }
 
         public string Header { get { return "Recipes"; } }

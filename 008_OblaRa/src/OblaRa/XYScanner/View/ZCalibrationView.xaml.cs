@@ -392,7 +392,7 @@ namespace OblaRa.XYScanner.View
                 }
             }
 
-            if (previous)
+            if (!previous)
             {
                 seriesCurrent.SetRangesXZ(p3dmMinMax.XMin, p3dmMinMax.XMax, p3dmMinMax.ZMin, p3dmMinMax.ZMax);
                 seriesCurrent.SetSize(numX, numY);

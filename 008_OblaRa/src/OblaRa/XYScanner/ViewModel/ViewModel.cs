@@ -92,7 +92,7 @@ internal class MiniDocSelectViewModel : INotifyPropertyChanged
         // Fills the list once from the current recipe; later recipe changes are not picked up.
         this._MiniDocs.Clear();
         // If the recipe yields null, the foreach throws; an empty array leaves the list empty.
-        AppServices.State.Recipe.GetMiniDocs(out string[] miniDocs);
+        AppServices.State.MapView.GetMiniDocs(out string[] miniDocs);
         foreach (string name in miniDocs)
         {
             _MiniDocs.Add(name);

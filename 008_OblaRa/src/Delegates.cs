@@ -1,0 +1,3 @@
+internal delegate void JobSelectedHandler(string jobName);
+
+internal delegate void LedDurationChangedEvent(double ledDuration);

@@ -1,0 +1,4 @@
+namespace OblaRa.XYScanner.Model
+{
+    public delegate void PolygonClicked();
+}
