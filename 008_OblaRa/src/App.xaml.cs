@@ -23,7 +23,8 @@ namespace OblaRa.XYScanner
                 return;
             }
 
-            AppServices.Initialize(engine, new Scanner());
+            var scanner = new Scanner();
+            AppServices.Initialize(engine, scanner);
 
             var view = engine.ApplicationView;
             view.AddTab(AppServices.Scan.PreviewView, "Scan");
@@ -35,7 +36,14 @@ namespace OblaRa.XYScanner
             AppServices.Image.SetFooterView(footer);
             view.SetFooter(footer);
 
-            ShutdownMode = ShutdownMode.OnLastWindowClose;
+            view.CloseRequested += () =>
+            {
+                scanner.Close();
+                return true;
+            };
+
+            // The shell window was created first (before the login), so it is MainWindow.
+            ShutdownMode = ShutdownMode.OnMainWindowClose;
             view.Show();
         }
     }

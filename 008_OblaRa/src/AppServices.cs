@@ -66,16 +66,16 @@ internal class AppServices
         Instance._recipeViewModel = new RecipeViewModel(scanner, engine);
         Instance._calibrationViewModel = new HeadCalibrationViewModel(scanner, engine);
         Instance._motorControlViewModel = new MotorControlViewModel(scanner, engine);
-        Instance._scanFooterViewModel = new ScanFooterViewModel(scanner, engine);
         Instance._headerViewModel = new HeaderViewModel(engine);
         Instance._rawImageViewModel = new RawImageViewModel(scanner);
         Instance._previewCameraController = new PreviewCameraController();
         Instance._scanViewModel = new ScanViewModel(scanner);
         Instance._aboutViewModel = new AboutViewModel();
         Instance._helpBoxViewModel = new HelpBoxViewModel();
-        // Runs last because it goes through the Measure accessor, which needs the recipe view
-        // model built above.
+        // Runs after the recipe view model is built, as it goes through the Measure accessor.
         InitializeRecipes();
+        // Last: its constructor opens the recipe dialog, whose OK path uses the view models above.
+        Instance._scanFooterViewModel = new ScanFooterViewModel(scanner, engine);
     }
 
     /// <summary>
