@@ -862,10 +862,9 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
                 }
             }
 
-            // Elapsed.Seconds is the seconds part of the elapsed time, not the total. This check
-            // clears currentStep so the step buttons become usable again, and it is evaluated even
-            // on the tick that just completed the step.
-            if (rotationStopwatch.Elapsed.Seconds > 30)
+            // This check clears currentStep so the step buttons become usable again, and it is
+            // evaluated even on the tick that just completed the step.
+            if (rotationStopwatch.Elapsed.TotalSeconds > 30)
             {
                 myScanner.WaitBatchReady = false;
                 Instruction = StringTableLoader.GetString(5489);

@@ -84,14 +84,13 @@ namespace OblaRa.XYScanner.ViewModel
 
         public string GetStopOffsets()
         {
-            // Joins with commas while ParseOffsets splits on semicolons, so this output is not
-            // read back by ParseOffsets.
-            return string.Join(",", EvenStops.Select(x => x.Offset).ToArray());
+            // Joins with semicolons, as ParseOffsets splits them.
+            return string.Join(";", EvenStops.Select(x => x.Offset).ToArray());
         }
 
         public string GetStopColors()
         {
-            return string.Join("@", EvenStops.Select(x => x.Color).ToArray());
+            return string.Join(";", EvenStops.Select(x => x.Color).ToArray());
         }
 
         /// <summary>
