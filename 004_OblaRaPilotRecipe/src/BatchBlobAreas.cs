@@ -27,7 +27,7 @@ namespace OblaRa.Pilot.Recipe
         public override int GetHashCode()
         {
             var hashCode = 17;
-            // Name and Layer must be non-null here. A null RectArea is left out of the hash.
+            // A null RectArea is left out of the hash.
             hashCode = hashCode * 23 + (Name?.GetHashCode() ?? 0);
             hashCode = hashCode * 23 + (Layer?.GetHashCode() ?? 0);
             if (RectArea != null)

@@ -14,7 +14,7 @@ namespace OblaRa.Pilot.Recipe
         public string Name { get; set; }
         /// <summary>
         /// Input and both corrections default to empty so they hash without null. Name has no
-        /// default and must be set before hashing or comparing.
+        /// default and must be set before comparing.
         /// </summary>
         [XmlAttribute]
         public string Input { get; set; } = string.Empty;

@@ -210,8 +210,8 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
             return;
         }
 
-        // When bnr fails, WaitBatchReady is set, so the next tick ends the step with whatever
-        // rotation result the scanner holds.
+        // When InitializeMeasurement fails, WaitBatchReady is set, so the next tick ends the step
+        // with whatever rotation result the scanner holds.
         if (AppServices.Image.InitializeMeasurement(true, true))
         {
             System.Windows.Forms.Application.UseWaitCursor = true;

@@ -305,7 +305,7 @@ internal class IntensityCalibrationViewModel : ViewModelBase, INotifyPropertyCha
 			MessageService.Show("Failed to save the calibration data at folder: " + text + StringTableLoader.GetString(28073), "Save files", new FSMessageBoxOptions
 			{
 				Severity = FSMessageSeverity.Warning,
-				SpecialOption = FSMessageBoxSpecialOption.Ok
+				SpecialOption = FSMessageBoxSpecialOption.OkOnly
 			});
 		}
 		// Save is disabled after one try, whether or not it succeeded, until a new run finishes.

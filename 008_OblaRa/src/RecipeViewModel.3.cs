@@ -768,7 +768,7 @@ partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
                     if (!saveChanges)
                     {
                         saveChanges = MessageService.Show(StringTableLoader.GetString(13228), "",
-                            new FSMessageBoxOptions { Style = FSMessageBoxStyle.OKCancel }) == FSMessageBoxResult.OK;
+                            new FSMessageBoxOptions { Style = FSMessageBoxStyle.OkCancel }) == FSMessageBoxResult.Ok;
                     }
 
                     if (saveChanges)

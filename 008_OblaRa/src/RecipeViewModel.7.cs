@@ -772,7 +772,7 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 
     public void ShowCameraPreview()
     {
-        // This is checked before InitializePreview, so the image is added to the grid only the
+        // This is checked before InitializeViews, so the image is added to the grid only the
         // first time. Later calls do not add it again.
         bool isPreviewMissing = AppServices.Report.previewCameraSignalView == null;
         AppServices.Report.InitializeViews();

@@ -577,7 +577,7 @@ class ScanFooterViewModel : INotifyPropertyChanged
             IsPreviewPending = false;
             if (MessageService.Show("Motor Controller is not initialized or camera is not ready! Do you want to initialize the Hardware? ",
                     StringTableLoader.GetString(5744),
-                    new FSMessageBoxOptions { Style = FSMessageBoxStyle.OkCancel, Severity = FSMessageSeverity.Info }) == FSMessageBoxResult.Ok)
+                    new FSMessageBoxOptions { Style = FSMessageBoxStyle.OkCancel, Severity = FSMessageSeverity.Information }) == FSMessageBoxResult.Ok)
             {
                 // Leaves without restoring IsPreviewPending, so it stays false.
                 if (!AppServices.Calibration.XIncCommand.CanExecute(null))
@@ -809,7 +809,7 @@ class ScanFooterViewModel : INotifyPropertyChanged
         if (AppServices.Measure.HasChanges)
         {
             if (MessageService.Show("Do you want to save parameter settings for new recipe?",
-                "", new FSMessageBoxOptions { Style = FSMessageBoxStyle.OkCancel, Severity = FSMessageSeverity.Info }) == FSMessageBoxResult.Ok)
+                "", new FSMessageBoxOptions { Style = FSMessageBoxStyle.OkCancel, Severity = FSMessageSeverity.Information }) == FSMessageBoxResult.Ok)
             {
                 AppServices.Measure.SaveCommand.Execute(null);
             }

@@ -13,12 +13,6 @@ namespace System.Windows.Interactivity
             OnAttached();
         }
 
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
-
         protected virtual void OnAttached()
         {
         }

@@ -50,8 +50,7 @@ namespace Arction.Wpf.Charting
     {
         public double Location;
         public double Value;
-        public string Text;
-        public BarSeriesValue(double location, double value, string text) { Location = location; Value = value; Text = text; }
+        public BarSeriesValue(double location, double value, string text) { Location = location; Value = value; }
     }
 
     public struct SurfacePoint
@@ -134,11 +133,9 @@ namespace Arction.Wpf.Charting
 
     public class AxisValuesBoundaries
     {
-        public double XMin { get; set; }
         public double XMax { get; set; }
-        public double YMin { get; set; }
         public double YMax { get; set; }
-        public void SetValues(double xMin, double xMax, double yMin, double yMax) { XMin = xMin; XMax = xMax; YMin = yMin; YMax = yMax; }
+        public void SetValues(double xMin, double xMax, double yMin, double yMax) { XMax = xMax; YMax = yMax; }
     }
 
     public class BitmapFill

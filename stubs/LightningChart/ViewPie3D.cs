@@ -7,14 +7,10 @@ namespace Arction.Wpf.Charting.Views.ViewPie3D
 
     public class PieSlice
     {
-        public string Title { get; set; }
-        public Color Color { get; set; }
         public double Value { get; set; }
 
         public PieSlice(string title, Color color, double value, ViewPie3D owner, bool showInLegend)
         {
-            Title = title;
-            Color = color;
             Value = value;
         }
     }

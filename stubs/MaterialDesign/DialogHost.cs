@@ -20,7 +20,6 @@ namespace MaterialDesignThemes.Wpf
 
     public class DialogClosingEventArgs : RoutedEventArgs
     {
-        public object Parameter { get; set; }
     }
 
     public class DialogHost : ContentControl
@@ -29,7 +28,7 @@ namespace MaterialDesignThemes.Wpf
 
         public DialogHost()
         {
-            CommandBindings.Add(new CommandBinding(CloseDialogCommand, (s, e) => DialogClosing?.Invoke(this, new DialogClosingEventArgs { Parameter = e.Parameter })));
+            CommandBindings.Add(new CommandBinding(CloseDialogCommand, (s, e) => DialogClosing?.Invoke(this, new DialogClosingEventArgs())));
         }
 
         public event DialogOpenedEventHandler DialogOpened;

@@ -10,7 +10,6 @@ namespace JalteVia.View
         Yes,
         No,
         Cancel,
-        Ok,
-        OK = Ok
+        Ok
     }
 }

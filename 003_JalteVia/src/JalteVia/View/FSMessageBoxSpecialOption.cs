@@ -9,7 +9,6 @@ namespace JalteVia.View
         DontShowAgainCheckbox,
         OkOnly,
         RestartRequired,
-        TopMost,
-        Ok = OkOnly
+        TopMost
     }
 }

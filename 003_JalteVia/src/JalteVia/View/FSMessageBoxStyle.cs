@@ -8,7 +8,6 @@ namespace JalteVia.View
         Ok,
         OkCancel,
         YesNo,
-        YesNoCancel,
-        OKCancel = OkCancel
+        YesNoCancel
     }
 }

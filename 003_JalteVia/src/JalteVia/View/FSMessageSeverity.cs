@@ -9,7 +9,6 @@ namespace JalteVia.View
         Warning,
         Error,
         Critical,
-        Question,
-        Info = Information
+        Question
     }
 }

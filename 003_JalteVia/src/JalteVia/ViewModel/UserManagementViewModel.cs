@@ -56,7 +56,7 @@ namespace JalteVia.ViewModel
             {
                 var fileData = CipherHolder.StringCipher.Decrypt(File.ReadAllText(applicationIndx));
                 int version = 0;
-                if (fileData.Length > 12 && fileData.Contains("Version\":")) // At minimum we need "version:n"
+                if (fileData.Length > 12 && fileData.Contains("Version\":")) // At minimum we need "Version":n
                 {
                     int versionIndxStart = fileData.IndexOf("Version\":", 0, StringComparison.Ordinal) + 8 + 1;
                     int versionIndxNext = fileData.IndexOf(",", versionIndxStart, StringComparison.Ordinal);
