@@ -71,11 +71,12 @@ internal class AppServices
         Instance._previewCameraController = new PreviewCameraController();
         Instance._scanViewModel = new ScanViewModel(scanner);
         Instance._aboutViewModel = new AboutViewModel();
-        Instance._helpBoxViewModel = new HelpBoxViewModel();
-        // Runs after the recipe view model is built, as it goes through the Measure accessor.
-        InitializeRecipes();
-        // Last: its constructor opens the recipe dialog, whose OK path uses the view models above.
+        // After the others: its constructor opens the recipe dialog, whose OK path uses the view
+        // models above and sets the sensor type.
         Instance._scanFooterViewModel = new ScanFooterViewModel(scanner, engine);
+        // Runs last because it goes through the Measure accessor and reads the sensor type that
+        // the footer's recipe dialog set.
+        InitializeRecipes();
     }
 
     /// <summary>
@@ -158,7 +159,10 @@ internal class AppServices
 
     public static AboutViewModel Theme => Instance._aboutViewModel;
 
-    public static HelpBoxViewModel HelpBox => Instance._helpBoxViewModel;
+    /// <summary>
+    /// Created on first use: its view navigates to the help address when it is built.
+    /// </summary>
+    public static HelpBoxViewModel HelpBox => Instance._helpBoxViewModel ??= new HelpBoxViewModel();
 
     public static GlobalSettings Settings => Instance._settings;
 

@@ -3,7 +3,8 @@ using JalteVia.View;
 
 /// <summary>
 /// Shows messages through the framework's application view (the content of the shell window),
-/// on the UI thread, so callers on worker threads may use it too.
+/// on the UI thread, so callers on worker threads may use it too; before the shell is shown,
+/// in a window of their own.
 /// </summary>
 internal static class MessageService
 {
@@ -16,8 +17,16 @@ internal static class MessageService
                 if (window.Content is IApplicationView view)
                     return view.ShowMessage(message, caption, options);
             }
-            // No shell window yet (before login): nothing can be shown.
-            return FSMessageBoxResult.None;
+            // No shell window yet: the framework's message box, shown without an owner.
+            var messageBox = new JalteVia.View.WPF.FSMessageBox(caption, message, options ?? new FSMessageBoxOptions());
+            new Window
+            {
+                Content = messageBox,
+                Title = caption,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                WindowStartupLocation = WindowStartupLocation.CenterScreen
+            }.ShowDialog();
+            return messageBox.Result;
         });
     }
 

@@ -9,11 +9,12 @@ namespace OblaRa.XYScanner.View
     public partial class DiskSpaceIndicatorView : UserControl
     {
         /// <summary>
-        /// Only loads its XAML; this control has no code of its own.
+        /// Loads its XAML and shows the monitor of the program's drive.
         /// </summary>
         public DiskSpaceIndicatorView()
         {
             InitializeComponent();
+            DataContext = new DiskSpaceMonitor();
         }
     }
 }
