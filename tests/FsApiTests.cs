@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using OblaRa.FsApiNet.Model;
 using Xunit;
 
@@ -45,20 +46,35 @@ namespace OblaRa.Tests
         }
 
         [Fact]
-        public void StartGrabbingDeliversTheFrameToProfileAndLineCallbacks()
+        public void GrabbingStreamsFramesToProfileAndLineCallbacksUntilStopped()
         {
             IList<FsApi.Point> profile = null;
             float[] z = null, intensity = null;
+            int frames = 0;
+            var received = new ManualResetEventSlim();
             api.SetParameter(Camera, FsApi.Constants.ParameterStringRoiWidth, 6);
             api.SetParameter(Camera, FsApi.Constants.ParameterStringBrightness, 50);
+            api.SetParameter(Camera, FsApi.Constants.ParameterStringFrameRate, 100);
             api.SetProfileCallback(Camera, (points, header) => profile = points);
-            api.SetLineCallback(Camera, 2, (layer, zValues, intensities, length, xStep, header) => { z = zValues; intensity = intensities; });
+            api.SetLineCallback(Camera, 2, (layer, zValues, intensities, length, xStep, header) =>
+            {
+                z = zValues;
+                intensity = intensities;
+                if (Interlocked.Increment(ref frames) == 3)
+                    received.Set();
+            });
 
             var status = api.StartGrabbing(Camera);
+            bool streamed = received.Wait(5000);
+            api.StopGrabbing(Camera);
+            int framesWhenStopped = frames;
+            Thread.Sleep(100);
             api.RemoveProfileCallback(Camera);
             api.RemoveLineCallback(Camera);
 
             Assert.Equal(CameraStatusCode.Ok, status);
+            Assert.True(streamed);
+            Assert.Equal(framesWhenStopped, frames);
             // The driver sends 6 points, every even one with intensity 0: FsApi drops those.
             Assert.Equal(new[] { 1f, 3f, 5f }, profile.Select(p => p.X));
             Assert.All(profile, p => Assert.Equal(50f, p.Intensity));

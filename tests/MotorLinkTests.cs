@@ -81,9 +81,10 @@ namespace OblaRa.Tests
         {
             using var motor = new Motor();
             Assert.True(motor.Link.MoveZAxis(1234));
+            Assert.True(motor.Link.MoveZAxis(-234));
             Assert.False(motor.Link.MoveZAxis(-1000001));
             Assert.True(motor.Link.TryReadEncoderValue(out int z));
-            Assert.Equal(1234, z);
+            Assert.Equal(1000, z);
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using OblaRa.FsApiNet.Model;
 using OblaRa.XYScanner.Model;
 using PilotSDK.Model;
 using Xunit;
@@ -86,16 +85,14 @@ namespace OblaRa.Tests
         }
 
         [Fact]
-        public void ScannerRegistersItsCallbacksWithTheCoreOnceTheSensorGivesItsType()
+        public void ScannerReadsTheSensorKindFromTheCameraAndRegistersItsCallbacksWithTheCore()
         {
             var scanner = new Scanner();
             scanner.SetCallBacks();
-            Assert.Equal(-1, Scanner.SensorType);
-            Assert.False(PilotCoreApi.ProfileHandles.ContainsKey(""));
-
-            new FsApi().SetParameter("camera0", "SensorType", 1220);
-            scanner.SetCallBacks();
-            Assert.True(scanner.IsCameraInitialized && Scanner.SensorTypeHighSpeed);
+            Assert.True(scanner.IsCameraInitialized);
+            Assert.Equal((1200, false), (Scanner.SensorType, Scanner.SensorTypeHighSpeed));
+            Assert.Equal(2048 * 6.0, scanner.CameraWidth);
+            Assert.Equal(544, scanner.FindZeroCrossingLine());
             // OnProfile itself cannot run under Mono: it reaches the preview (ScannerViewModel's
             // MeasurementView, a WPF type). The saving progress does reach the scanner.
             Assert.Equal("OnProfile", PilotCoreApi.ProfileHandles[""].Method.Name);

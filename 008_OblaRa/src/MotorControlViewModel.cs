@@ -389,7 +389,7 @@ internal class MotorControlViewModel : ViewModelBase, INotifyPropertyChanged
         }
         if (IsPreviewRequested && !AppServices.Measure.IsCameraPreviewEnabled)
         {
-            AppServices.Measure.ShowCameraPreview();
+            AppServices.Measure.IsCameraPreviewEnabled = true;
         }
         _scannerLink.Initialize(mode);
     }

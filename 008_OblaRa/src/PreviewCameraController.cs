@@ -67,6 +67,9 @@ internal class PreviewCameraController
         }
 
         AppServices.RawImage.RefreshView(_graphsExpanded);
+        // The raw image is acquired while the graphs are expanded.
+        if (_graphsExpanded)
+            AppServices.RawImage.StartAcquisition();
     }
 
     public void AdjustPreviewHeight(bool expanded, int height)

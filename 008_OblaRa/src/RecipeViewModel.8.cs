@@ -82,12 +82,16 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Switches the tab between camera preview and recipe view: the device, the note and the
-    /// preview height follow the flag.
+    /// Switches the tab between camera preview and recipe view: the sensor's line stream, the
+    /// device, the note and the preview height follow the flag.
     /// </summary>
     private void ApplyPreviewMode(bool enabled)
     {
         cameraPreviewEnabled = enabled;
+        if (enabled)
+            AppServices.Stage.StartScan(0, (int)WidthInterval);
+        else
+            AppServices.Stage.StopGrabbing();
         UpdateActiveDevice();
         AppServices.Report.AdjustPreviewHeight(isPreviewHidden, PreviewHeight);
         OnPropertyChanged(nameof(CameraSignalWindowHeight));

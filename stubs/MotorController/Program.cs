@@ -1,7 +1,7 @@
 // Stand-in for the motor controller that ScannerLink (008) drives: a TCP server on 127.0.0.1
 // speaking ScannerLink's plain-text protocol, one reply ending with CR per command. It answers the
-// commands ScannerLink sends, remembers the positions and values it is sent and reports them back;
-// a command it does not know gets "UNMATCHED".
+// commands ScannerLink sends, remembers the positions and values it is sent and reports them back
+// (Z as the sum of the relative Zmove steps); a command it does not know gets "UNMATCHED".
 // Usage: MotorController.exe [port (4001)] [seconds (120)]. It prints "listening <port>" when ready
 // and stops when a client that sent commands disconnects, or after the given seconds.
 using System;
@@ -114,7 +114,11 @@ namespace MotorController
                 case "GETYPOS":
                     return "OK " + Value("YPOS");
                 case "ZMOVPOS":
-                    return "OK " + Value("ZMOVE");
+                    return "OK " + Value("ZMOVPOS");
+                case "ZMOVE" when argument != null:
+                    // Z moves are relative: the position is the sum of the moves.
+                    values["ZMOVPOS"] = (long.Parse(Value("ZMOVPOS")) + long.Parse(argument)).ToString();
+                    return "OK";
                 case "XPOS" when argument == "?":
                     return "OK " + (-int.Parse(Value("XPOS")));
                 case "YPOS" when argument == "?":

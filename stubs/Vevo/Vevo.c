@@ -1,11 +1,14 @@
 /* Stand-in for the native sensor driver Vevo.dll that 007 FsApi imports (cdecl, exports named as
  * the DllImports in FsApi.cs). Not the real driver: it knows one camera, keeps every parameter set
  * on it (int, float, double, string; plain and per layer 0-9) in memory, gives a serial number and
- * a version, keeps data written to the sensor memory, and on StartGrabbing delivers one frame,
- * computed from the parameters it holds, through every registered callback. Calibration calls
- * answer success and do nothing. Built by 007's project into libVevo.dll.so (not on Windows). */
+ * a version, describes itself as one sensor kind, keeps data written to the sensor memory, and
+ * from StartGrabbing until StopGrabbing streams frames, computed from the parameters it holds,
+ * through every registered callback. Calibration calls answer success and do nothing. Built by 007's project into libVevo.dll.so (not on Windows). */
+#define _GNU_SOURCE
+#include <pthread.h>
 #include <stdint.h>
 #include <string.h>
+#include <unistd.h>
 
 enum { Ok = 0, Detected = 1, ParamValueInvalid = 2 }; /* CameraStatusCode */
 
@@ -37,6 +40,9 @@ typedef void (*FrameCb)(const char*, unsigned char*, int*, double*);
 static const char* camera = "camera0";
 static const char* ids[] = { "camera0" };
 static int connected, zstatus;
+static volatile int grabbing;
+static pthread_t streamThread;
+static pthread_mutex_t callbackLock = PTHREAD_RECURSIVE_MUTEX_INITIALIZER_NP;
 static unsigned int frameIndex;
 static unsigned char flash[128];
 static ProfileCb profileCb; static LineCb lineCb[10]; static BatchCb batchCb[10]; static RawImageCb rawCb;
@@ -44,8 +50,12 @@ static PeakCb peakCb; static PointCloudCb cloudCb; static FrameCb frameCb;
 
 /* One stored parameter: kind 'i', 'f', 'd' or 's', layer -1 for plain ones. */
 typedef struct { char kind; int layer; char name[128]; int i; float f; double d; char s[256]; } Param;
-static Param params[512];
-static int paramCount;
+/* The camera describes itself as a 1200 sensor: 2048 pixels of 6 µm, zero line at row 544. */
+static Param params[512] = {
+    { 'i', -1, "SensorType", 1200 }, { 'i', -1, "SensorResolutionX", 2048 },
+    { 'f', -1, "CalibratedXYResolution", 0, 6.0f }, { 'i', -1, "CalibrationDataIndexZero", 544 },
+};
+static int paramCount = 4;
 
 static Param* find(char kind, int layer, const char* name, int add) {
     for (int n = 0; n < paramCount; n++)
@@ -104,24 +114,25 @@ int _WriteSensorData(const char* id, const unsigned char* data, int length) {
 }
 int _ReadSensorData(const char* id, unsigned char** data, intptr_t* length) { *data = flash; *length = sizeof flash; return Ok; }
 
-int _SetProfileCallback(const char* id, ProfileCb cb) { profileCb = cb; return Ok; }
-int _SetLineCallback(const char* id, int layer, LineCb cb) { LAYER(layer); lineCb[layer] = cb; return Ok; }
-int _SetBatchCallback(const char* id, int layer, BatchCb cb) { LAYER(layer); batchCb[layer] = cb; return Ok; }
-int _SetRawImageCallback(const char* id, RawImageCb cb) { rawCb = cb; return Ok; }
-int _SetPeaksGrabbedCallback(const char* id, PeakCb cb) { peakCb = cb; return Ok; }
-int _SetPointCloudCallback(const char* id, PointCloudCb cb) { cloudCb = cb; return Ok; }
-int _SetFrameGrabbedCallback(const char* id, FrameCb cb) { frameCb = cb; return Ok; }
+#define SETCB(slot, cb) do { pthread_mutex_lock(&callbackLock); slot = cb; pthread_mutex_unlock(&callbackLock); return Ok; } while (0)
+int _SetProfileCallback(const char* id, ProfileCb cb) { SETCB(profileCb, cb); }
+int _SetLineCallback(const char* id, int layer, LineCb cb) { LAYER(layer); SETCB(lineCb[layer], cb); }
+int _SetBatchCallback(const char* id, int layer, BatchCb cb) { LAYER(layer); SETCB(batchCb[layer], cb); }
+int _SetRawImageCallback(const char* id, RawImageCb cb) { SETCB(rawCb, cb); }
+int _SetPeaksGrabbedCallback(const char* id, PeakCb cb) { SETCB(peakCb, cb); }
+int _SetPointCloudCallback(const char* id, PointCloudCb cb) { SETCB(cloudCb, cb); }
+int _SetFrameGrabbedCallback(const char* id, FrameCb cb) { SETCB(frameCb, cb); }
 
 /* One frame: width = ParameterStringRoiWidth (default 16) points, point i at (i, i / 2) with
  * intensity ParameterStringBrightness (default 100) on odd i and 0 (no peak) on even i; a line of
  * layer l holds z = i + l; the raw image is width x ParameterStringRoiHeight (default 8) bytes of
  * the brightness; the reception frequency is ParameterStringFrameRate (default 30). */
-int _StartGrabbing(const char* id) {
+static void sendFrame(const char* id) {
     static Point points[MAX_POINTS]; static Peak peaks[MAX_POINTS]; static float z[MAX_POINTS], in[MAX_POINTS];
     static unsigned char image[MAX_POINTS * MAX_ROWS];
     int width = intOr("ParameterStringRoiWidth", 16), height = intOr("ParameterStringRoiHeight", 8);
     int brightness = intOr("ParameterStringBrightness", 100), left = 0;
-    if (width < 0 || width > MAX_POINTS || height < 0 || height > MAX_ROWS) return ParamValueInvalid;
+    if (width < 0 || width > MAX_POINTS || height < 0 || height > MAX_ROWS) return;
     Header h = { 0 };
     h.ReceptionFrequency = intOr("ParameterStringFrameRate", 30); h.Index = frameIndex++; h.InputState = 1;
     double freq = h.ReceptionFrequency;
@@ -143,9 +154,36 @@ int _StartGrabbing(const char* id) {
     if (peakCb) { count = width; peakCb(id, peaks, &count, &left, &freq, &h.Index); }
     if (cloudCb) { count = width; cloudCb(id, points, &count, &left, &freq, &h.Index); }
     if (frameCb) frameCb(id, image, &bytes, &freq);
+}
+
+/* Like the device, frames stream on a thread of their own from StartGrabbing until StopGrabbing,
+ * at the frame rate held then. Callbacks are set and called under one lock, so a callback that is
+ * removed is not called afterwards. */
+static void* stream(void* unused) {
+    while (grabbing) {
+        pthread_mutex_lock(&callbackLock);
+        sendFrame(camera);
+        pthread_mutex_unlock(&callbackLock);
+        int rate = intOr("ParameterStringFrameRate", 30);
+        usleep(1000000 / (rate > 0 ? rate : 30));
+    }
+    return 0;
+}
+int _StartGrabbing(const char* id) {
+    int width = intOr("ParameterStringRoiWidth", 16), height = intOr("ParameterStringRoiHeight", 8);
+    if (width < 0 || width > MAX_POINTS || height < 0 || height > MAX_ROWS) return ParamValueInvalid;
+    if (grabbing) return Ok;
+    grabbing = 1;
+    return pthread_create(&streamThread, 0, stream, 0) ? (grabbing = 0, ParamValueInvalid) : Ok;
+}
+/* Called from a callback (the stream's own thread) it only ends the stream after that frame. */
+int _StopGrabbing(const char* id) {
+    if (!grabbing) return Ok;
+    grabbing = 0;
+    if (!pthread_equal(pthread_self(), streamThread)) pthread_join(streamThread, 0);
+    else pthread_detach(streamThread);
     return Ok;
 }
-int _StopGrabbing(const char* id) { return Ok; }
 int _ClearBatchBuffers(const char* id) { return Ok; }
 
 int _FieldCalibrationStart(const char* id, const char* xFile, const char* zFile, const double* grooves, int n, FieldCalibrationResults* r) {
