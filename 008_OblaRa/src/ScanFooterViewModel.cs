@@ -178,6 +178,24 @@ class ScanFooterViewModel : INotifyPropertyChanged
         _noZMotorCalibrateCommand ?? (_noZMotorCalibrateCommand =
             new RelayCommand(NoZMotorCalibrate, o => true));
 
+    private ICommand _intensityCalibrateCommand;
+
+    public ICommand IntensityCalibrateCommand =>
+        _intensityCalibrateCommand ?? (_intensityCalibrateCommand =
+            new RelayCommand(o => IntensityCalibration(), o => true));
+
+    private ICommand _zCompensationCalibrateCommand;
+
+    public ICommand ZCompensationCalibrateCommand =>
+        _zCompensationCalibrateCommand ?? (_zCompensationCalibrateCommand =
+            new RelayCommand(o => ZCompensationCalibration(), o => true));
+
+    private ICommand _mirrorPositionCalibrateCommand;
+
+    public ICommand MirrorPositionCalibrateCommand =>
+        _mirrorPositionCalibrateCommand ?? (_mirrorPositionCalibrateCommand =
+            new RelayCommand(o => MirrorPositionCalibration(), o => true));
+
 
     #endregion Calibration command
 
@@ -387,6 +405,19 @@ class ScanFooterViewModel : INotifyPropertyChanged
             return _applicationEngine.UserManagementModel.CanUserAccessFeature(
                        UserManagementViewModel.AccessLevel.Power)
                    && !m_ScannerLink.IsRotationEnabled();
+        }
+    }
+
+    /// <summary>
+    /// The calibrations that move the Z motor, for machines that have one.
+    /// </summary>
+    public bool ZMotorCalibrateVisible
+    {
+        get
+        {
+            return _applicationEngine.UserManagementModel.CanUserAccessFeature(
+                       UserManagementViewModel.AccessLevel.Power)
+                   && m_ScannerLink.IsRotationEnabled();
         }
     }
 
@@ -957,6 +988,51 @@ class ScanFooterViewModel : INotifyPropertyChanged
     }
 
     #endregion NoZMotorCalibration
+
+    #region ZMotorCalibration
+
+    private void IntensityCalibration()
+    {
+        var calibrationViewModel = new IntensityCalibrationViewModel();
+        var calibrationView = new IntensityCalibrationView { DataContext = calibrationViewModel };
+        calibrationViewModel.AttachView(calibrationView);
+        calibrationViewModel.Completed += () => _applicationEngine.ApplicationView.Close(calibrationView);
+        _applicationEngine.ApplicationView.ShowIndependently(calibrationView, true, true, false, null);
+    }
+
+    private void ZCompensationCalibration()
+    {
+        var calibrationViewModel = new ZCompensationCalibrationViewModel();
+        var calibrationView = new ZCompensationCalibrationView { DataContext = calibrationViewModel };
+        calibrationViewModel.Attach(calibrationView);
+        calibrationViewModel.Completed += () => _applicationEngine.ApplicationView.Close(calibrationView);
+        _applicationEngine.ApplicationView.ShowIndependently(calibrationView, true, true, false, null);
+    }
+
+    private void MirrorPositionCalibration()
+    {
+        var mirrorViewModel = new MirrorPositionViewModel(_mScanner, MirrorMode.Default);
+        var mirrorView = new MirrorPositionView
+        {
+            DataContext = mirrorViewModel,
+            HeightAdjustmentView = { DataContext = AppServices.Stage },
+            MotorControlView = { DataContext = AppServices.Calibration }
+        };
+        mirrorViewModel.Initialize(mirrorView);
+        // The view model reads the sensor's lines through the stage, shown in the view's height view.
+        AppServices.Stage.SetHeightView(mirrorView.HeightAdjustmentView);
+        mirrorViewModel.UpdateZRange();
+        AppServices.Stage.StartScan(0, (int)AppServices.Measure.WidthInterval);
+
+        mirrorViewModel.Completed += () =>
+        {
+            AppServices.Stage.DetachHeightAdjustmentView();
+            _applicationEngine.ApplicationView.Close(mirrorView);
+        };
+        _applicationEngine.ApplicationView.ShowIndependently(mirrorView, true, true, false, null);
+    }
+
+    #endregion ZMotorCalibration
 
     #endregion Private Implementation
 

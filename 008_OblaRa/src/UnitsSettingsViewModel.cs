@@ -13,6 +13,7 @@ internal class UnitsSettingsViewModel : INotifyPropertyChanged
     private System.Windows.Input.ICommand _okCommand;
     private System.Windows.Input.ICommand _cancelCommand;
     private System.Windows.Input.ICommand _manageUsersCommand;
+    private System.Windows.Input.ICommand _exportRecipesCommand;
 
     private readonly ApplicationEngine _applicationEngine;
     private bool _IsMetricUnit = false;
@@ -75,6 +76,15 @@ internal class UnitsSettingsViewModel : INotifyPropertyChanged
     }
 
 
+    private void OnExportRecipes()
+    {
+        var exportViewModel = new RecipeFolderViewModel(AppServices.Scan.ScannerModel);
+        var exportView = new OblaRa.XYScanner.View.RecipeFolderView { DataContext = exportViewModel };
+        exportViewModel.Completed += () => _applicationEngine.ApplicationView.Close(exportView);
+
+        _applicationEngine.ApplicationView.ShowIndependently(exportView, true, true, false, null);
+    }
+
     private void UserManagementViewDisplayCompleted()
     {
         _applicationEngine.ApplicationView.Close(_applicationEngine.UserManagementModel.View);
@@ -116,6 +126,13 @@ internal class UnitsSettingsViewModel : INotifyPropertyChanged
             return _manageUsersCommand ?? (_manageUsersCommand = new RelayCommand(this.ManageUsersCommandExecute, null));
         }
     }
+    public System.Windows.Input.ICommand ExportRecipesCommand
+    {
+        get
+        {
+            return _exportRecipesCommand ?? (_exportRecipesCommand = new RelayCommand(this.ExportRecipesCommandExecute, null));
+        }
+    }
     private void OkCommandExecute(Object obj)
     {
         OnOk();
@@ -127,6 +144,10 @@ internal class UnitsSettingsViewModel : INotifyPropertyChanged
     private void ManageUsersCommandExecute(Object obj)
     {
         OnManageUsers();
+    }
+    private void ExportRecipesCommandExecute(Object obj)
+    {
+        OnExportRecipes();
     }
 
     #endregion
