@@ -299,7 +299,7 @@ internal class AnalysisViewModel : ViewModelBase, INotifyPropertyChanged
                     AppServices.State.OpenFile(filePath, minidocUnconditional,
                         overrideMinidocFolder);
                 }
-                else if (AppServices.State.IsOblaRaMap)
+                else if (AppServices.State.IsOblaRaMapInstalled)
                 {
                     message = StringTableLoader.GetString(7597);
                 }

@@ -193,15 +193,16 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Writes the loaded recipe to the recipe file named in the settings.
+    /// Writes the tab's recipe back to the file it was loaded from, when that is the recipe file
+    /// named in the settings; a tab holding another file writes nothing.
     /// </summary>
     public void SaveRecipeToFile()
     {
-        if (recipe2 == null)
+        if (recipe2 == null || CurrentListItemName != AppServices.Settings.RecipePath)
         {
             return;
         }
-        SaveRecipeToPath(AppServices.Settings.RecipePath);
+        SaveRecipeToPath(CurrentListItemName);
     }
 
     /// <summary>
@@ -265,6 +266,9 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
         public void ConfirmExit()
         {
             Owner.applicationEngine.ApplicationView.Close(CloseRequest.MeasurementEditor);
+            // The editor closed with its edits copied into the recipe: the tab's save covers them.
+            if (CloseRequest.IsDirty)
+                Owner.HasChanges = true;
         }
     }
 

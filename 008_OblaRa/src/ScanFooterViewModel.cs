@@ -258,6 +258,24 @@ class ScanFooterViewModel : INotifyPropertyChanged
 
     #endregion Scan lock
 
+    #region Colour recipe
+
+    private bool _isColorRecipe;
+
+    /// <summary>
+    /// Set when the loaded recipe could not be started on the motor controller; the footer shows
+    /// its recipe button in the error colour while it is set.
+    /// </summary>
+    public bool IsColorRecipe => _isColorRecipe;
+
+    public void SetColorRecipe(bool isColorRecipe)
+    {
+        _isColorRecipe = isColorRecipe;
+        RaisePropertyChanged(nameof(IsColorRecipe));
+    }
+
+    #endregion Colour recipe
+
     #region Motor version
 
     public bool MotorVersion

@@ -734,7 +734,7 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
                 {
                     try
                     {
-                        AppServices.Image.StartMeasurement(true);
+                        AppServices.Image.SetColorRecipe(true);
                     }
                     catch (Exception)
                     {

@@ -43,7 +43,7 @@ namespace OblaRa.XYScanner.View
 		private void PreviewTextInputEventHandler(object sender, TextCompositionEventArgs e)
 		{
 			Regex regex = new Regex("[^0-9]+", RegexOptions.IgnoreCase);
-			if (regex.IsMatch(e.Text))
+			if (!regex.IsMatch(e.Text))
 			{
 				e.Handled = true;
 			}

@@ -50,6 +50,23 @@ namespace OblaRa.XYScanner.ViewModel
 
         public bool IsOblaRaMap => this.MapView != null;
 
+        /// <summary>
+        /// The analysis control is registered on this machine, under the class id AxMountainX
+        /// creates it by.
+        /// </summary>
+        public bool IsOblaRaMapInstalled
+        {
+            get
+            {
+                var clsid = (System.Windows.Forms.AxHost.ClsidAttribute)Attribute.GetCustomAttribute(
+                    typeof(AxmountainsLib.AxMountainX), typeof(System.Windows.Forms.AxHost.ClsidAttribute));
+                using (var key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"CLSID\" + clsid.Value))
+                {
+                    return key != null;
+                }
+            }
+        }
+
         public void OpenFile(string path, bool showSettingDialog = false, string autoName = null)
         {
             this.MapView?.OpenSurFile(path, showSettingDialog, autoName);
