@@ -46,6 +46,17 @@ namespace OblaRa.Tests
             }
         }
 
+        // The settings file shipped beside the exe (copied here by the build) holds only what a
+        // first run needs; the rest keeps the built-in values.
+        [Fact]
+        public void ShippedSettingsNameTheRecipesFolderAndKeepTheBuiltInValues()
+        {
+            var shipped = GlobalSettings.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "OblaRa.settings"));
+            Assert.Equal("Recipes\\", shipped.RecipeFolder);
+            var builtIn = new GlobalSettings();
+            Assert.Equal((builtIn.MTU, builtIn.ColorScheme), (shipped.MTU, shipped.ColorScheme));
+        }
+
         [Fact]
         public void SettingsLoadFailsAndKeepsTheValuesForAnUnknownMemberOrNoFile()
         {
