@@ -728,8 +728,8 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
 
                 WarningText = String.Empty;
 
-                // On a failed start the colour recipe is tried as a fallback. Its errors are
-                // swallowed, and the user is told only if the link is down.
+                // On a failed start the footer shows the recipe in its error colour. Errors there
+                // are swallowed, and the user is told only if the link is down.
                 if (!_scannerLink.StartBatch(item.Value, _scanner))
                 {
                     try
