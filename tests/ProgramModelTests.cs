@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using OblaRa.Pilot.Recipe;
 using OblaRa.XYScanner.Model;
 using PilotSDK.Model;
 using Xunit;
@@ -114,6 +115,36 @@ namespace OblaRa.Tests
 
             scanner.RemoveCallBacks();
             Assert.False(PilotCoreApi.ProfileHandles.ContainsKey("") || PilotCoreApi.ReferenceHandles.ContainsKey(""));
+        }
+
+        // The recipe a first run finds in Recipes names its calibrations relative to the program's
+        // folder, which is the working folder when the program is started from there.
+        [Fact]
+        public void ShippedRecipeLoadsAndItsZCalibrationGivesTheSensorRoiZRange()
+        {
+            string workingFolder = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            try
+            {
+                var recipe = Setup.FromXml(Path.Combine("Recipes", "Recipe1.xys"));
+                var head = recipe.Heads.Values.Single().HeadParameters;
+                Assert.True(File.Exists(head.CalibFileZ) && File.Exists(head.CalibFileX));
+                // SetRecipe's calibration readers build the message box options, which hold a WPF
+                // window: Mono cannot compile them, so this part runs where WPF does.
+                if (Type.GetType("System.Windows.Window, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35") == null)
+                    return;
+                var scanner = new Scanner();
+                scanner.SetCallBacks();
+                scanner.SetRecipe(recipe, new ScannerRecipe());
+                // Rows 244 to 844 of the sensor, at 2 µm a row from the zero line 544.
+                Assert.Equal(-600, scanner.minZ, 6);
+                Assert.Equal(600, scanner.maxZ, 6);
+                scanner.RemoveCallBacks();
+            }
+            finally
+            {
+                Environment.CurrentDirectory = workingFolder;
+            }
         }
 
         [Fact]

@@ -630,11 +630,11 @@ internal class MotorControlViewModel : ViewModelBase, INotifyPropertyChanged
         {
             int interval = AppServices.Measure.IsStitchingEnabled ? (int)AppServices.Measure.WidthInterval : StepX;
             // In fixed-step mode X snaps to the next multiple of StepX: a raw 2500 with StepX 1000
-            // goes to 3000. Otherwise the grid is counted from ScanAreaOffsetX using the stitching
-            // width when stitching is on.
+            // goes to 3000. Otherwise the displayed X (offset removed) goes to its next grid step,
+            // counted from ScanAreaOffsetX, using the stitching width when stitching is on.
             int target = IsFixedStep
                 ? ((int)_currentPosX / StepX + 1) * StepX
-                : _scannerLink.ScanAreaOffsetX + ((int)_currentPosX / interval + 1) * interval;
+                : _scannerLink.ScanAreaOffsetX + ((int)CurrentPosX / interval + 1) * interval;
             _scannerLink.MoveToPosition(target, (int)_currentPosY);
             WaitUntilSettled();
         }

@@ -927,7 +927,11 @@ class ScanFooterViewModel : INotifyPropertyChanged
             AppServices.Scan.NotifyAllProperties();
             AppServices.Recipe.ResetScale();
             AppServices.Measure.NotifyAllPropertiesChanged();
-            AppServices.Scan.RestorePreviewData();
+            // With no recipe loaded there is no preview to draw again.
+            if (AppServices.Scan.HasRecipe)
+            {
+                AppServices.Scan.RestorePreviewData();
+            }
         };
         _applicationEngine.ApplicationView.ShowIndependently(settingsView, true, true, false, null);
     }
@@ -1048,6 +1052,8 @@ class ScanFooterViewModel : INotifyPropertyChanged
             _applicationEngine.ApplicationView.Close(mirrorView);
         };
         _applicationEngine.ApplicationView.ShowIndependently(mirrorView, true, true, false, null);
+        // The shared motor panel goes back to the Recipes tab, as after the no-Z wizard's mirror step.
+        AppServices.Measure.ShowMotorControl();
     }
 
     #endregion ZMotorCalibration

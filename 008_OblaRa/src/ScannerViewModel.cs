@@ -294,6 +294,8 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
 
     public Scanner ScannerModel => _scanner;
 
+    public Boolean HasRecipe => _scanningRecipe != null;
+
     /// <summary>
     /// Set by the footer after each initialization: false when the motor runs above 10000.
     /// </summary>
