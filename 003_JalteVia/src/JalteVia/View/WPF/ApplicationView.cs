@@ -19,8 +19,8 @@ namespace JalteVia.View.WPF
     {
         #region Const
 
-        private const int GWL_EXSTYLE = -16;
-        private const int WS_EX_NOACTIVATE = 0x00080000;
+        private const int GWL_EXSTYLE = -20;
+        private const int WS_EX_NOACTIVATE = 0x08000000;
 
         #endregion
 
@@ -299,9 +299,9 @@ namespace JalteVia.View.WPF
         /// </summary>
         public void SelectPreviousTab()
         {
-            // previousTab is only updated inside SelectTab itself, so this re-selects the most
-            // recently selected tab. If SelectTab has never been called it is null, and the lookup
-            // will throw.
+            // previousTab is only updated inside SelectTab itself, so this re-selects the tab that
+            // was selected before the last SelectTab call. If none was recorded it is null, and the
+            // lookup will throw.
             this.SelectTab(previousTab);
         }
 
@@ -345,12 +345,13 @@ namespace JalteVia.View.WPF
             });
             this._tabs.Dispatcher?.Invoke(() =>
             {
+                // Remembered for SelectPreviousTab.
+                if (this._tabs.SelectedItem is TabItem currentItem && currentItem != tabItem)
+                    this.previousTab = currentItem.Content as IView;
                 this._tabs.SelectedItem = tabItem;
                 // Keeps the radio button in the header in step. Checking it raises
                 // TabPageSelection_Checked, which selects the same TabItem again without any harm.
                 this.SelectTabPage(view);
-                // Remembered for SelectPreviousTab.
-                this.previousTab = view;
             });
         }
 
