@@ -20,7 +20,7 @@ namespace OblaRa.Pilot.Recipe
             var recipe = obj as BatchBlobAreas;
             if (Name != recipe?.Name) return false;
             if (Layer != recipe?.Layer) return false;
-            if (recipe != null && !RectArea.Equals(recipe.RectArea)) return false;
+            if (recipe != null && !Equals(RectArea, recipe.RectArea)) return false;
             return true;
         }
 
