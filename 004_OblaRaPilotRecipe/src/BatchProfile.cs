@@ -25,8 +25,9 @@ namespace OblaRa.Pilot.Recipe
         public double Width { get; set; }
         public override bool Equals(object obj)
         {
-            // A null or other-type argument skips every check and counts as equal.
+            // A null or other-type argument never counts as equal.
             var recipe = obj as BatchProfile;
+            if (recipe == null) return false;
             if (recipe != null && Math.Abs(StartX - recipe.StartX) > double.Epsilon) return false;
             if (recipe != null && Math.Abs(StartY - recipe.StartY) > double.Epsilon) return false;
             if (recipe != null && Math.Abs(EndX - recipe.EndX) > double.Epsilon) return false;
