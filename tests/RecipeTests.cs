@@ -83,6 +83,9 @@ namespace OblaRa.Tests
             Assert.Equal(12.5f, again.Heads["Head1"].HeadParameters.LedPulseWidth);
             Assert.Equal(4096, again.Heads["Head1"].BatchParameters.MaxWidthInPixels);
             Assert.Equal("z.cal", again.Heads["Head1"].BatchParameters.SystemCalibrationZ);
+
+            // A head that cannot be read fails the load instead of giving a recipe with no heads.
+            Assert.Throws<System.InvalidOperationException>(() => Load(RecipeXml.Replace("LedPulseWidth=\"12.5\"", "LedPulseWidth=\"x\"")));
         }
 
         [Fact]

@@ -52,10 +52,10 @@ namespace OblaRa.Pilot.Recipe.Utils
                 catch(Exception e)
                 {
                     _logger.Error("Cannot read key from XML file. " + e.Message);
-                    // On a failure the dictionary is emptied, the error is logged and reading
-                    // stops without throwing. The reader may be left part-way through the element.
+                    // On a failure the dictionary is emptied, the error is logged and the exception
+                    // is rethrown. The reader may be left part-way through the element.
                     Clear();
-                    return;
+                    throw;
                 }
                 reader.ReadEndElement();
 
@@ -69,7 +69,7 @@ namespace OblaRa.Pilot.Recipe.Utils
                 {
                     _logger.Error("Cannot read value XML file. " + e.Message);
                     Clear();
-                    return;
+                    throw;
                 }
 
                 try
