@@ -23,23 +23,24 @@ internal class AboutViewModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// The view is created here with this instance as its DataContext, so bindings are live before
-    /// the version fields are filled.
+    /// The view is created here and gets this instance as its DataContext once the version fields
+    /// are filled.
     /// </summary>
     internal AboutViewModel()
     {
-        View = new OblaRa.XYScanner.View.AboutBoxView { DataContext = this };
+        View = new OblaRa.XYScanner.View.AboutBoxView();
         ScannerLink settings = ScannerLink.GetInstance();
         LoadLicenseItems();
         Version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
         // These assignments go to the backing fields, not the properties, so no PropertyChanged is
-        // raised; they are already set before the caller can show the view.
+        // raised; they are already set before the view gets its DataContext.
         _mversion = settings.GetZVersionText();
         _libraryVersion = settings.GetRotationVersionText();
         _cameraVersion = settings.GetCameraVersionText();
         // ZVersion is filled from the rotation version status, not from a Z version call; the Z
         // version text goes to Mversion.
         _ZVersion = settings.GetRotationVersionStatus();
+        View.DataContext = this;
     }
 
     private string _version;
