@@ -364,13 +364,15 @@ internal class AnalysisViewModel : ViewModelBase, INotifyPropertyChanged
                                 Logger.Info($"OblaRa Map対象ファイル「{filepath}」がValid OblaRa Map License Key探索下にあるので、Map起動");
                                 // Map loading uses the recipe's substitute flag. The minidoc
                                 // folder is passed only when it is enabled, and null otherwise.
-                                ThumbnailView(filepath, out _, scannerRecipe.OblaRaMapSubstitute,
+                                var loaded = ThumbnailView(filepath, out var loadMessage, scannerRecipe.OblaRaMapSubstitute,
                                     scannerRecipe.OblaRaMapMinidocEnabled
                                         ? scannerRecipe.OblaRaMapMinidoc
                                         : null);
-                                // The results CSV runs after the Map load and is named from the
-                                // file name without its extension.
-                                if (scannerRecipe.OblaRaMapResultsCSVEnabled)
+                                if (!loaded)
+                                    Logger.Error($"OblaRa Map file \"{filepath}\" could not be loaded: {loadMessage}");
+                                // The results CSV runs after a successful Map load and is named
+                                // from the file name without its extension.
+                                else if (scannerRecipe.OblaRaMapResultsCSVEnabled)
                                     AppServices.State.MountainsControl.WriteReport(
                                         scannerRecipe.OblaRaMapResultsCSVFolder,
                                         Path.GetFileNameWithoutExtension(filepath));
