@@ -121,9 +121,10 @@ internal class RecipeChartBuilder
     /// </summary>
     public bool LoadImageIntoAnnotation(string waferPath, string picturePath, AnnotationXY ann)
     {
+        System.Drawing.Image image = null;
         try
         {
-            System.Drawing.Image image = System.Drawing.Image.FromFile(picturePath);
+            image = System.Drawing.Image.FromFile(picturePath);
             BitmapImage bitmap = new BitmapImage();
 
             bitmap.BeginInit();
@@ -153,8 +154,10 @@ internal class RecipeChartBuilder
             MemoryStream memoryStream = new MemoryStream();
             // Aspect ratio is not preserved, so the picture is stretched to exactly the decode
             // size. The width therefore matches the divided width used for the physical size.
-            image = ResizeImage(image,
+            System.Drawing.Image resized = ResizeImage(image,
                 new System.Windows.Size(bitmap.DecodePixelWidth, bitmap.DecodePixelHeight), false);
+            image.Dispose();
+            image = resized;
             image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
             memoryStream.Position = 0;
             ann.Fill.Bitmap.Image = BitmapFrame.Create(memoryStream);
@@ -168,6 +171,10 @@ internal class RecipeChartBuilder
         {
             _logger.Error(ex);
             return false;
+        }
+        finally
+        {
+            image?.Dispose();
         }
     }
 
