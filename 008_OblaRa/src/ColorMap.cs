@@ -65,15 +65,15 @@ internal static class ColorMap
         if (color.G > 0)
         {
             if (color.R == 0)
-                return (255.0 * (0.250 * color.G * diff + min));
+                return (0.250 * color.G / 255.0 * diff + min);
 
-            return (255.0 * ((1.0 - 0.250 * color.G) * diff + min));
+            return ((1.0 - 0.250 * color.G / 255.0) * diff + min);
         }
 
         if (color.R > 0)
-            return (255.0 * ((0.250 * color.R + 0.5) * diff + min));
+            return ((0.250 * color.R / 255.0 + 0.75) * diff + min);
         else if (color.B > 0)
-            return (255.0 * ((2.0 - 0.250 * color.B) * diff + min));
+            return min;
 
         return min;
     }
