@@ -151,7 +151,7 @@ class FlatnessCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
             if(Scanner.SensorType == 1600)
             {
                 AppServices.Settings.FlatnessAreaOffset_1600X = oldOffsetX - 67000;
-                AppServices.Settings.FlatnessAreaOffset_1600Y = oldOffsetY - 20000;
+                AppServices.Settings.FlatnessAreaOffset_1600Y = oldOffsetY - 22000;
             }
             else if (Scanner.SensorType == 401)
             {
