@@ -627,7 +627,7 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
                     sb.Append(string.Format(StringTableLoader.GetString(5072), key));
                     foreach (double value in sums[key])
                     {
-                        sb.Append(string.Format(StringTableLoader.GetString(5076), value));
+                        sb.Append(string.Format(CultureInfo.InvariantCulture, StringTableLoader.GetString(5076), value));
                     }
                     sb.AppendLine();
                 }
