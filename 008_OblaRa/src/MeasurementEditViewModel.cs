@@ -782,8 +782,8 @@ internal class MeasurementEditViewModel : ViewModelBase, INotifyPropertyChanged
 			// Every new recipe gets a CSV output with the same name.
 			MeasurementEditor.AddRecipe(recipe, new CSVOut { Name = recipe.Name });
 			ReloadRecipesAndTools();
+			CurrentToolName = recipe.Name;
 			MeasurementEditor.SelectedRecipe = recipe;
-			CurrentToolName = MeasurementEditor.SelectedRecipe.Name;
 			MeasurementEditor.UpdateElements();
 			// A new template match tool enables viewing its image at once, without checking that
 			// the file exists.
