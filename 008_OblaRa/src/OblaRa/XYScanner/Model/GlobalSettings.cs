@@ -215,8 +215,8 @@ namespace OblaRa.XYScanner.Model
         #region Public methods
 
         /// <summary>
-        /// Always returns true, even when writing failed, because exceptions from ToFile are
-        /// swallowed; callers cannot learn from the result whether the file was written.
+        /// Returns false when writing failed; exceptions from ToFile are logged, so callers can
+        /// learn from the result whether the file was written.
         /// </summary>
         public bool Save()
         {
@@ -224,8 +224,10 @@ namespace OblaRa.XYScanner.Model
             {
                 ToFile(this, _settingsFile);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Log.Error($"Serialization to '{_settingsFile}' failed! Reason: {ex.Message}" + $"{Environment.NewLine}{ex.StackTrace}");
+                return false;
             }
             return true;
         }
