@@ -485,9 +485,10 @@ namespace OblaRa.XYScanner.Model
                 }
             }
 
+            Image image = null;
             try
             {
-                Image image = Image.FromFile(imageName);
+                image = Image.FromFile(imageName);
 
                 // This is ceiling division, giving the number of tiles needed to stay within the
                 // texture limit. For example, a width of 40000 with a limit of 16384 gives
@@ -543,6 +544,7 @@ namespace OblaRa.XYScanner.Model
                         var precrop = new Size(image.Width / number, image.Height / number2);
                         var pointPre = new System.Drawing.Point(i * image.Width / number, l * image.Height / number2);
                         Size size = new Size(array[index].Width / number, array[index].Height / number2);
+                        array[index].Dispose();
                         var point = new System.Drawing.Point(0, 0);
                         Bitmap bitmap = new Bitmap(size.Width, size.Height);
 
@@ -566,6 +568,7 @@ namespace OblaRa.XYScanner.Model
                         // BitmapFrame.Create reads it from the start.
                         bitmap2.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
                         memoryStream.Position = 0L;
+                        bitmap2.Dispose();
 
                         AnnotationXY annotationXY;
 
@@ -599,6 +602,10 @@ namespace OblaRa.XYScanner.Model
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                image?.Dispose();
             }
         }
 
