@@ -86,9 +86,9 @@ public class PreviewPointCloud
         ClearData(chart, otherPointCloud._tMinZ, otherPointCloud._tMaxZ);
 
         var pointIndex = 0;
-        // Stepping by 2 halves the source; an odd source length still fits because the target
-        // holds half of it, rounded down.
-        for (int i = 0; i < otherPointCloud._tPointLineSeries3D.PointsCompactColored.Length; i+=2)
+        // Stepping by 2 halves the source; the loop also stops once the target, which holds half
+        // of it rounded down, is full.
+        for (int i = 0; i < otherPointCloud._tPointLineSeries3D.PointsCompactColored.Length && pointIndex < _tPointLineSeries3D.PointsCompactColored.Length; i+=2)
         {
             _tPointLineSeries3D.PointsCompactColored[pointIndex] = otherPointCloud._tPointLineSeries3D.PointsCompactColored[i];
             pointIndex++;
