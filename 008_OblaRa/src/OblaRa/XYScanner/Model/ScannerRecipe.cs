@@ -276,7 +276,7 @@ namespace OblaRa.XYScanner.Model
 
         /// <summary>
         /// Returns true when the caller should not use recipeName: either it starts with the
-        /// reserved prefix, or a recipe of that exact name exists and the user answers No to
+        /// reserved prefix, or a recipe of that name (ignoring case) exists and the user answers No to
         /// overwriting it. Returns false when no file matches or the user agrees to overwrite.
         /// </summary>
         public bool DoesRecipeExits(string recipeName)
@@ -322,8 +322,8 @@ namespace OblaRa.XYScanner.Model
             foreach (RecipeSelectViewModel.RecipeFileItem e in dml)
             {
                 // The prefix test ignores case using current-culture rules, while the name match
-                // below is case-sensitive ordinal equality, so "Recipe" and "recipe" are treated
-                // as different recipes.
+                // below is case-insensitive ordinal equality, so "Recipe" and "recipe" are treated
+                // as the same recipe.
                 if (recipeName.StartsWith(StringTableLoader.GetString(51909), StringComparison.CurrentCultureIgnoreCase))
                 {
                     MessageService.Show(StringTableLoader.GetString(51921),
@@ -336,7 +336,7 @@ namespace OblaRa.XYScanner.Model
                     break;
                 }
 
-                if (!recipeName.Equals(e.Name))
+                if (!recipeName.Equals(e.Name, StringComparison.OrdinalIgnoreCase))
                 {
                     continue;
                 }
