@@ -275,7 +275,8 @@ namespace OblaRa.XYScanner.View
 
             try
             {
-                var image = System.Drawing.Image.FromFile(fileName);
+                using (var image = System.Drawing.Image.FromFile(fileName))
+                {
 
                 // Ceiling division: a 20000-pixel-wide image with a 16384 limit gives 2, and
                 // exactly 16384 gives 1.
@@ -286,15 +287,14 @@ namespace OblaRa.XYScanner.View
                 for (var iRow = 0; iRow < numberOfRows; iRow++)
                 {
                     // Update left for iRow
-                    for (var jj = iRow; jj >= 0; jj--)
+                    foreach (var tile in _annotationMatrix[xIndex].Values)
                     {
-                        for (var i = _annotationMatrix[jj].Values.Count - 1; i >= 0; i--)
-                        {
-                            double right = _annotationMatrix[jj][i].AxisValuesBoundaries.XMax;
-                            if (right > left)
-                                left = right;
-                        }
+                        double right = tile.AxisValuesBoundaries.XMax;
+                        if (right > left)
+                            left = right;
                     }
+
+                    bottom = 0;
 
 
                     for (var jCol = 0; jCol < numberOfCols; jCol++)
@@ -302,12 +302,9 @@ namespace OblaRa.XYScanner.View
                         // update bottom for jCol
                         for (var kk = jCol - 1; kk >= 0; kk--)
                         {
-                            for (var i = _annotationMatrix[kk].Values.Count - 1; i >= 0; i--)
-                            {
-                                double top = _annotationMatrix[kk][i].AxisValuesBoundaries.YMax;
-                                if (top > bottom)
-                                    bottom = top;
-                            }
+                            double top = _annotationMatrix[xIndex][iRow * numberOfCols + kk].AxisValuesBoundaries.YMax;
+                            if (top > bottom)
+                                bottom = top;
                         }
 
 
@@ -328,6 +325,7 @@ namespace OblaRa.XYScanner.View
                         var startPoint = new System.Drawing.Point((iRow) * image.Width / numberOfRows, (jCol) * image.Height / numberOfCols);
                         var targetSize = new System.Drawing.Size(b[index].Width / numberOfRows, b[index].Height / numberOfCols);
                         var targetPoint = new System.Drawing.Point(0, 0);
+                        b[index].Dispose();
 
                         var newImage = new Bitmap(targetSize.Width, targetSize.Height);
                         using (var graphics = Graphics.FromImage(newImage))
@@ -344,6 +342,7 @@ namespace OblaRa.XYScanner.View
                         var memoryStream = new MemoryStream();
                         bmp.Save(memoryStream, ImageFormat.Png);
                         memoryStream.Position = 0;
+                        bmp.Dispose();
 
                         var ann = index == 0 ? _annotationMatrix[xIndex][0] : CreateAnnotation(xIndex, index, Chart.ViewXY);
                         if (ann != null)
@@ -361,6 +360,7 @@ namespace OblaRa.XYScanner.View
                                 bottom + _xmicrometerToUnitConverter.ScaleToFine(height * 1000));
                         }
                     }
+                }
                 }
             }
             catch (Exception)
