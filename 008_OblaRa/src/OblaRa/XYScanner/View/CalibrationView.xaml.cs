@@ -61,13 +61,13 @@ namespace OblaRa.XYScanner.View {
         }
 
         /// <summary>
-        /// Accepts an optional sign, optional digits, an optional dot and at least one trailing
-        /// digit, e.g. "-3.5" or ".5", but not "5." or "-".
+        /// Accepts an optional sign, optional digits, an optional dot and optional trailing
+        /// digits, e.g. "-3.5", ".5", "5." or "-".
         /// </summary>
-        private static readonly Regex _regex = new Regex(@"^[+-]?\d*\.?\d+$", RegexOptions.IgnoreCase);
+        private static readonly Regex _regex = new Regex(@"^[+-]?\d*\.?\d*$", RegexOptions.IgnoreCase);
         /// <summary>
         /// Checks only the text just typed, not the whole box, so a lone "-" or "." keystroke is
-        /// rejected and a value like "-1.5" cannot be entered one key at a time.
+        /// accepted and a value like "-1.5" can be entered one key at a time.
         /// </summary>
         private void NumberValidationTextBox(object sender, System.Windows.Input.TextCompositionEventArgs e) {
             if (!_regex.IsMatch(e.Text)) {
