@@ -40,7 +40,7 @@ namespace Arction.Wpf.Charting
     public enum ContourLineType3D { None, ColorMap }
     public enum BitmapSmoothing { Bilinear, Medium }
     public enum BarsGrouping { ByLocation, Positive }
-    public enum AxisBinding { X }
+    public enum AxisBinding { X, Y }
     public enum SurfaceFillStyle { PalettedByY }
     public enum PaletteType { Gradient, Smooth }
     public enum LightedSurfaceSide { Front }

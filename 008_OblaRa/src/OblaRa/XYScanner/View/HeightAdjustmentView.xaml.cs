@@ -181,7 +181,7 @@ namespace OblaRa.XYScanner.View
             // the lowest double up to bandTop, the other from bandBottom up to 50000.
             validationBand1 = new Band(view, view.XAxes[0], view.YAxes[0])
             {
-                Binding = AxisBinding.X,
+                Binding = AxisBinding.Y,
                 ValueBegin = double.MinValue,
                 ValueEnd = bandTop,
                 ShowInLegendBox = false,
@@ -200,7 +200,7 @@ namespace OblaRa.XYScanner.View
 
             validationBand2 = new Band(view, view.XAxes[0], view.YAxes[0])
             {
-                Binding = AxisBinding.X,
+                Binding = AxisBinding.Y,
                 ValueBegin = bandBottom,
                 ValueEnd = 50000,
                 ShowInLegendBox = false,
@@ -225,7 +225,7 @@ namespace OblaRa.XYScanner.View
                 {
                     Text = "Average"
                 },
-                Binding = AxisBinding.X,
+                Binding = AxisBinding.Y,
                 ValueBegin = AverageZLevelLine,
                 ValueEnd = AverageZLevelLine,
                 Behind = true,
@@ -915,13 +915,13 @@ namespace OblaRa.XYScanner.View
             }
 
             var seriesPoints = zPoints.Select(PointToSeriesPoint).ToList();
-            // The average is taken on scaled Y values, used for the palette lookup, then scaled
-            // again before it is stored.
-            this.AverageZLevelLine = seriesPoints.Average(sp => sp.Y);
+            // The average is taken on unscaled Y values, scaled for the palette lookup, and scaled
+            // before it is stored.
+            this.AverageZLevelLine = zPoints.Average(p => p.Y);
             if (UsePalette)
             {
                 Color color = new Color();
-                bool found = this.valueRangePalette.GetColorByValue(this.AverageZLevelLine, ref color);
+                bool found = this.valueRangePalette.GetColorByValue(measureUnitConverter.ScaleToFine(this.AverageZLevelLine), ref color);
                 this.averageBand.Fill.Color = found ? color : new Color();
                 this.averageBand.BorderColor = this.averageBand.Fill.Color;
             }
@@ -940,7 +940,7 @@ namespace OblaRa.XYScanner.View
             return new SeriesPoint(
                 this.measureUnitConverter.ScaleToFine(point.X),
                 this.measureUnitConverter.ScaleToFine(point.Y),
-                UsePalette && this.valueRangePalette.GetColorByValue(point.Y, ref color) ? color : Colors.Black);
+                UsePalette && this.valueRangePalette.GetColorByValue(this.measureUnitConverter.ScaleToFine(point.Y), ref color) ? color : Colors.Black);
         }
 
         private void DisplayPointCloudIntensityPoints(IList<Point> points)
@@ -1026,9 +1026,8 @@ namespace OblaRa.XYScanner.View
         {
             var view = this.Chart.ViewXY;
 
-            // Assumes zPointsTmp keys run 0..Count-1 without gaps; a missing key in that range
-            // throws, because the indexer is used instead of TryGetValue.
-            for (int s = 0; s < this.zPointsTmp.Count; s++)
+            // Iterates only the layers present in zPointsTmp, so gaps in the keys are skipped.
+            foreach (int s in this.zPointsTmp.Keys)
             {
                 var series = view.PointLineSeries[s];
                 series.Clear();
@@ -1070,7 +1069,7 @@ namespace OblaRa.XYScanner.View
         {
             var view = this.Chart.ViewXY;
 
-            for (int s = 0; s < this.zPointsTmp.Count; s++)
+            foreach (int s in this.zPointsTmp.Keys)
             {
                 // Intensity series sit after all top-surface series, so index s + layersPoints;
                 // with layers off (layersPoints 1) layer 0 intensity is at index 1.
