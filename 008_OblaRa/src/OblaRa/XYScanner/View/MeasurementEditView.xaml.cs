@@ -334,8 +334,7 @@ namespace OblaRa.XYScanner.View
                 case MeasurementEditor.DrawToolMode.DrawLine:
                     // The canvas corners of the drawn rectangle are converted to chart coordinates
                     // before being reported, with 0 marking the first tool or search area.
-                    _measurementEditor.GetCoordinatesFromPosition((int)_startPoint.X, (int)_startPoint.Y, out double left, out double top);
-                    _measurementEditor.GetCoordinatesFromPosition((int)(_startPoint.X + _rect.Width), (int)(_startPoint.Y + _rect.Height), out double right, out double bottom);
+                    GetDrawnRectangle(out double left, out double top, out double right, out double bottom);
                     FinishAddToolEvent?.Invoke(left, top, right, bottom, 0);
                     _rect = null;
                     GraphCanvas.Children.Clear();
@@ -344,15 +343,13 @@ namespace OblaRa.XYScanner.View
                 // This mode keeps drawing enabled after the first area, so a second one can be
                 // drawn directly.
                 case MeasurementEditor.DrawToolMode.DrawTemplateSearchArea:
-                    _measurementEditor.GetCoordinatesFromPosition((int)_startPoint.X, (int)_startPoint.Y, out double sl, out double st);
-                    _measurementEditor.GetCoordinatesFromPosition((int)(_startPoint.X + _rect.Width), (int)(_startPoint.Y + _rect.Height), out double sr, out double sb);
+                    GetDrawnRectangle(out double sl, out double st, out double sr, out double sb);
                     FinishAddToolEvent?.Invoke(sl, st, sr, sb, 0);
                     _rect = null;
                     GraphCanvas.Children.Clear();
                     break;
                 case MeasurementEditor.DrawToolMode.DrawTemplateSearchArea2:
-                    _measurementEditor.GetCoordinatesFromPosition((int)_startPoint.X, (int)_startPoint.Y, out double ref1, out double ref2);
-                    _measurementEditor.GetCoordinatesFromPosition((int)(_startPoint.X + _rect.Width), (int)(_startPoint.Y + _rect.Height), out double ref3, out double ref4);
+                    GetDrawnRectangle(out double ref1, out double ref2, out double ref3, out double ref4);
                     // A final argument of 1 marks the second template search area, and drawing
                     // then ends.
                     FinishAddToolEvent?.Invoke(ref1, ref2, ref3, ref4, 1);
@@ -361,6 +358,20 @@ namespace OblaRa.XYScanner.View
                     SetDrawMode(false, 0);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Chart coordinates of the drawn rectangle's corners; a click without a drag gives a
+        /// rectangle of no size at the click.
+        /// </summary>
+        private void GetDrawnRectangle(out double left, out double top, out double right, out double bottom)
+        {
+            double rectLeft = Canvas.GetLeft(_rect);
+            double rectTop = Canvas.GetTop(_rect);
+            double rectWidth = double.IsNaN(_rect.Width) ? 0 : _rect.Width;
+            double rectHeight = double.IsNaN(_rect.Height) ? 0 : _rect.Height;
+            _measurementEditor.GetCoordinatesFromPosition((int)rectLeft, (int)rectTop, out left, out top);
+            _measurementEditor.GetCoordinatesFromPosition((int)(rectLeft + rectWidth), (int)(rectTop + rectHeight), out right, out bottom);
         }
 
         private void Chart_MouseMove(object sender, MouseEventArgs e)
@@ -625,8 +636,8 @@ namespace OblaRa.XYScanner.View
                     // Here the anchor holds the cursor's offset from the area's Left/Top corner,
                     // which GetEditMode reads to find the nearest edge. A later mouse-down
                     // overwrites it with the absolute cursor position that Move works from.
-                    _anchorX = x - area.RectArea.Left;
-                    _anchorY = y - area.RectArea.Top;
+                    _anchorX = x - area.RectArea.Left - deltaX;
+                    _anchorY = y - area.RectArea.Top - deltaY;
                     _anchorRecipe = batch;
                     GetEditMode(batch);
                     return;
