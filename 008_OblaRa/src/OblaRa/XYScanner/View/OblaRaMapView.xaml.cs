@@ -135,6 +135,9 @@ namespace OblaRa.XYScanner.View
             // instead of a substitution and is also what ApplyMinidoc receives.
             int id = 0;
 
+            if (_mountains == null)
+                CreateMountains();
+
             //Search through all Nodes
             for (int i = 0; i < _mountains.axMountainX1.Document.NodeArray.count; i++)
             {
@@ -153,12 +156,27 @@ namespace OblaRa.XYScanner.View
             if ((id > 0) && substitute)
                 _mountains.axMountainX1.SubstituteStudiable(file, id, FileFormat.IDFF_DS_SURF, MultiLayerOpeningMode.ML_LOAD_ALL_LAYERS);
             else
+            {
                 LoadMountains(file);
+                id = GetCurrentStudiableId();
+            }
 
             // The minidoc is applied after either the substitution or the plain load, to the id
-            // found before loading.
+            // of the studiable that is current after it.
             if (!String.IsNullOrEmpty(miniDoc))
                 _mountains.axMountainX1.ApplyMinidoc(miniDoc, id);
+        }
+
+        private int GetCurrentStudiableId()
+        {
+            int id = 0;
+            for (int i = 0; i < _mountains.axMountainX1.Document.NodeArray.count; i++)
+            {
+                IXStudiableNode studiableNode = _mountains.axMountainX1.Document.NodeArray.GetNode(i) as IXStudiableNode;
+                if (studiableNode != null && studiableNode.Studiable == _mountains.axMountainX1.Document.CurrentStudiable)
+                    id = studiableNode.BankID;
+            }
+            return id;
         }
 
         /// <summary>
