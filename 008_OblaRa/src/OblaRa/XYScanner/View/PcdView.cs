@@ -966,6 +966,10 @@ namespace OblaRa.XYScanner.View
 					{
 						Chart.View3D.Annotations.RemoveAt(Chart.View3D.Annotations.Count - 1);
 					}
+					if (annotationIndex >= Chart.View3D.Annotations.Count)
+					{
+						ClearMeasurement();
+					}
 				}
 			}
 		}
