@@ -482,6 +482,7 @@ namespace OblaRa.XYScanner.View
                 else
                     return;
 
+                OnPropertyChanged("ProfileHeight");
                 OnPropertyChanged("AllSizeLimitsApply");
 
                 // Notify parent the sizes have been changed
@@ -826,12 +827,14 @@ namespace OblaRa.XYScanner.View
 
             _lcRawImage.BeginUpdate();
             Image image;
+            GCHandle pinnedBytes;
             lock (_lockObject)
             {
+                pinnedBytes = GCHandle.Alloc(_rawImageBytes, GCHandleType.Pinned);
                 // The bitmap wraps _rawImageBytes directly with no copy, using _height as both the
                 // row length and the stride, so the array must stay unchanged and alive while the
-                // bitmap is read; that is why this runs under the lock.
-                var bitmap = new Bitmap(_height, _width, _height, PixelFormat.Format8bppIndexed, Marshal.UnsafeAddrOfPinnedArrayElement(_rawImageBytes, 0));
+                // bitmap is read; it is pinned until the bitmap has been saved.
+                var bitmap = new Bitmap(_height, _width, _height, PixelFormat.Format8bppIndexed, pinnedBytes.AddrOfPinnedObject());
                 const int downsampleMultiple = 4;
                 var Cur2DProfile = new List<SeriesPoint>();
 
@@ -931,6 +934,8 @@ namespace OblaRa.XYScanner.View
             // fill takes a WPF image.
             var memoryStream = new MemoryStream();
             image.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+            image.Dispose();
+            pinnedBytes.Free();
             memoryStream.Position= 0;
             _lcImageWpf.Fill.Bitmap.Image = BitmapFrame.Create(memoryStream);
             _lcImageWpf.Fill.BitmapSmoothing = BitmapSmoothing.Bilinear;
