@@ -116,8 +116,8 @@ namespace OblaRa.XYScanner.View
             SetData(data, width, height);
 
             // display whole data
-            m_chart.ViewXY.XAxes[0].SetRange(0, width);
-            m_chart.ViewXY.YAxes[0].SetRange(0, height);
+            m_chart.ViewXY.XAxes[0].SetRange(0, _converter.ScaleToFine(width));
+            m_chart.ViewXY.YAxes[0].SetRange(0, _converter.ScaleToFine(height));
 
             m_chart.EndUpdate();
 
@@ -142,6 +142,7 @@ namespace OblaRa.XYScanner.View
 
             // The whole range must be known before any color is picked, so this pass over the data
             // runs before the coloring pass.
+            m_intensityMinMax.Reset();
             for(var i= 0; i< numPoints; ++i)
             {
                 var value = data[i];
