@@ -135,8 +135,8 @@ namespace OblaRa.XYScanner.View
             double avgError = 0;
 
             // The extremes start inverted so that the first point sets both bounds. With no points
-            // at all they stay inverted, and the axis ranges below are computed from
-            // double.MaxValue and double.MinValue.
+            // at all they stay inverted; the Z span is then widened around zero below and the
+            // X axis range is left as it was.
             double minX = double.MaxValue;
             double maxX = double.MinValue;
             double minZ = double.MaxValue;
@@ -202,7 +202,8 @@ namespace OblaRa.XYScanner.View
 
             // Each axis is padded by 10% of its span on both sides, for example X 0..50 becomes
             // -5..55. When all X values are equal the padding is zero and both range ends match.
-            viewXY.XAxes[0].SetRange(minX - 0.1 * (maxX - minX), maxX + 0.1 * (maxX - minX));
+            if (minX <= maxX)
+                viewXY.XAxes[0].SetRange(minX - 0.1 * (maxX - minX), maxX + 0.1 * (maxX - minX));
             viewXY.YAxes[0].SetRange(minZ - 0.1 * (maxZ - minZ), maxZ + 0.1 * (maxZ - minZ));
 
             Chart.Title.Text = String.Format("Calibration Profile (Deviation from the best fit linear line: {0:f3} \u03BCm)", avgError);
