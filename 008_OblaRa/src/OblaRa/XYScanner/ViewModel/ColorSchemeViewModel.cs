@@ -127,7 +127,7 @@ namespace OblaRa.XYScanner.ViewModel
 
         public void ParseColors(string v)
         {
-            var strValues = v.Split(';');
+            var strValues = v.Split(';', '@');
             if (strValues.Length != 5) return;
 
             // Each colour is converted on its own, and a string the converter rejects keeps that
