@@ -26,6 +26,9 @@ namespace OblaRa.XYScanner.ViewModel
         private bool xyStopRequested;
         private bool zStopRequested;
         private bool rStopRequested;
+        private Task xyTask;
+        private Task zTask;
+        private Task rTask;
         private readonly MeasureSequenceView sequenceView;
         #endregion
 
@@ -116,7 +119,7 @@ namespace OblaRa.XYScanner.ViewModel
         {
             scanner.WaitBatchReady = false;
             scannerLink.VerifyTriggerMode();
-            Task.Run(XYSequenceTask);
+            xyTask = Task.Run(XYSequenceTask);
         }
 
         private void StartZSequence()
@@ -146,7 +149,7 @@ namespace OblaRa.XYScanner.ViewModel
             if (!scannerLink.MoveZAxis(zAxisTarget, 80000))
                 return;
 
-            Task.Run(ZSequenceTask);
+            zTask = Task.Run(ZSequenceTask);
         }
 
         private void StartRSequence()
@@ -175,7 +178,7 @@ namespace OblaRa.XYScanner.ViewModel
                 return;
             }
 
-            Task.Run(RSequenceTask);
+            rTask = Task.Run(RSequenceTask);
         }
         #endregion
         #region Task
@@ -218,7 +221,14 @@ namespace OblaRa.XYScanner.ViewModel
             }
 
             // The next step runs on the UI thread; a null dispatcher silently ends the loop.
-            Dispatcher?.Invoke(RunXYStep);
+            int? taskId = Task.CurrentId;
+            Dispatcher?.Invoke(() =>
+            {
+                if (!xyStopRequested && xyTask?.Id == taskId)
+                {
+                    RunXYStep();
+                }
+            });
         }
 
         private void ZSequenceTask()
@@ -234,7 +244,14 @@ namespace OblaRa.XYScanner.ViewModel
                 return;
             }
 
-            Dispatcher?.Invoke(RunZStep);
+            int? taskId = Task.CurrentId;
+            Dispatcher?.Invoke(() =>
+            {
+                if (!zStopRequested && zTask?.Id == taskId)
+                {
+                    RunZStep();
+                }
+            });
         }
 
         private void RSequenceTask()
@@ -250,7 +267,14 @@ namespace OblaRa.XYScanner.ViewModel
                 return;
             }
 
-            Dispatcher?.Invoke(RunRStep);
+            int? taskId = Task.CurrentId;
+            Dispatcher?.Invoke(() =>
+            {
+                if (!rStopRequested && rTask?.Id == taskId)
+                {
+                    RunRStep();
+                }
+            });
         }
         #endregion
         #endregion
