@@ -515,6 +515,8 @@ namespace OblaRa.XYScanner.ViewModel
             }
             else
             {
+                checkGroove = false;
+                checkConvex = false;
                 Description = StringTableLoader.GetString(24762);
             }
 
