@@ -428,6 +428,8 @@ namespace OblaRa.XYScanner.ViewModel
         public ICommand Reset45Command => _reset45Command ??
             (_reset45Command = new RelayCommand(_ => Reset(30, 45, 0), _ => true));
 
+        ColorSchemeView _colorSchemeView;
+
         /// <summary>
         /// Opens the color editor; in height mode the editor is seeded with the Y range and unit of
         /// the current data.
@@ -450,27 +452,29 @@ namespace OblaRa.XYScanner.ViewModel
 
             Settings();
 
-            // A new Completed handler is added on every open and none is removed, so all handlers
-            // added so far run on each completion.
-            _settings.Completed += () =>
-            {
-                _engine.ApplicationView.Close(colorSchemeView);
-
-                // Stop colors and offsets are stored only in height mode; the save happens only if
-                // the editor reports changes.
-                if (_coloringMode == PcdView.ColoringMode.Height)
+            // The Completed handler is added on the first open only; it closes the latest editor.
+            var firstOpen = _colorSchemeView == null;
+            _colorSchemeView = colorSchemeView;
+            if (firstOpen)
+                _settings.Completed += () =>
                 {
-                    AppServices.Settings.ColorScheme = _settings.GetStopColors();
-                    AppServices.Settings.ColorRanges = _settings.GetStopOffsets();
-                }
+                    _engine.ApplicationView.Close(_colorSchemeView);
 
-                if (_settings.HasChanges())
-                {
-                    AppServices.Settings.Save();
-                }
+                    // Stop colors and offsets are stored only in height mode; the save happens only if
+                    // the editor reports changes.
+                    if (_coloringMode == PcdView.ColoringMode.Height)
+                    {
+                        AppServices.Settings.ColorScheme = _settings.GetStopColors();
+                        AppServices.Settings.ColorRanges = _settings.GetStopOffsets();
+                    }
 
-                OnPropertyChanged(StringTableLoader.GetString(26706));
-            };
+                    if (_settings.HasChanges())
+                    {
+                        AppServices.Settings.Save();
+                    }
+
+                    OnPropertyChanged(StringTableLoader.GetString(26706));
+                };
 
             _engine.ApplicationView.ShowIndependently(colorSchemeView, true, true, false, null);
         }
