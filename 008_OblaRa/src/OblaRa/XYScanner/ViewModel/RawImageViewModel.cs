@@ -20,6 +20,7 @@ namespace OblaRa.XYScanner.ViewModel
         /// </summary>
         private int framesToSkip = 100;
         private int pendingThreshold;
+        private DispatcherTimer refreshTimer;
         private NLog.Logger Log => AppServices.Logger;
 
         public RawImageView View { get; set; }
@@ -91,9 +92,11 @@ namespace OblaRa.XYScanner.ViewModel
                 ++alignedWidth;
             imageWidth = alignedWidth * 32;
 
-            // Redraws every 20 ms with the values captured at this call; each call adds another
-            // timer that is never stopped.
+            // Redraws every 20 ms with the values captured at this call; any earlier timer is
+            // stopped first.
+            refreshTimer?.Stop();
             var delayTimer = new DispatcherTimer();
+            refreshTimer = delayTimer;
             delayTimer.Tick += (sender, eventArgs) => View.UpdateBitmap(gain, isSensorWide);
             delayTimer.Interval = new System.TimeSpan(0, 0, 0, 0, 20);
             delayTimer.Start();
