@@ -390,6 +390,9 @@ internal class ProfileScanner
         _intensities.Clear();
         _trackYValues.Clear();
         _tiltAngles.Clear();
+        _tiltSlopes.Clear();
+        _deviationProfiles.Clear();
+        PulseWidths.Clear();
     }
 
     /// <summary>
@@ -549,7 +552,7 @@ internal class ProfileScanner
             foreach (Tuple<double[], double[]> rawProfile in _allRawProfiles)
             {
                 // Samples with intensity below 0.1 are left out of the mean. The variance loop
-                // below still walks every sample.
+                // below leaves them out as well.
                 if (rawProfile.Item2[i] < 0.1)
                     continue;
 
@@ -574,6 +577,9 @@ internal class ProfileScanner
 
                 foreach (Tuple<double[], double[]> rawProfile in _allRawProfiles)
                 {
+                    if (rawProfile.Item2[i] < 0.1)
+                        continue;
+
                     double deltaMeanHeight = rawProfile.Item1[i] - averageProfileHeight;
                     deviations[i] += (deltaMeanHeight * deltaMeanHeight);
                     profileCount++;
@@ -584,8 +590,8 @@ internal class ProfileScanner
             }
         }
 
-        // Adding by key throws if the same step position is measured twice, because
-        // _deviationProfiles is not cleared in ResetBuffers.
+        // Adding by key throws if the same step position is measured twice within one
+        // calibration run.
         _deviationProfiles.Add(xPosition, deviations);
 
         return deviations;
