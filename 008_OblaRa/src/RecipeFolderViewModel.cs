@@ -19,9 +19,9 @@ class RecipeFolderViewModel : INotifyPropertyChanged
     public RecipeFolderViewModel(Scanner scanner)
     {
         _scanner = scanner;
-        // Default target keeps its trailing separator absent, so the "LDM\\" joins below only form
+        // Default target keeps its trailing separator, since the "LDM\\" joins below only form
         // a valid path when the folder ends with a backslash.
-        SelectedPath = @"D:\OblaRa_RCP_Import";
+        SelectedPath = @"D:\OblaRa_RCP_Import\";
     }
     private ICommand _selectPathCommand;
     public ICommand SelectPathCommand
