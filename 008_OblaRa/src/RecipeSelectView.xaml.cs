@@ -176,11 +176,11 @@ class RecipeSelectViewModel : INotifyPropertyChanged
     }
 
     /// <summary>
-    /// Cancel uses the same rule as OK, so it stays disabled until an item with a path is selected.
+    /// Cancel is available whenever IsCancelEnabled is set, independent of the selection.
     /// </summary>
     private bool CanCancel()
     {
-        return this.SelectedListViewItem?.FullPath != null;
+        return this.IsCancelEnabled;
     }
 
     #region INotifyPropertyChanged Members
