@@ -439,8 +439,8 @@ internal partial class RecipeViewModel : ViewModelBase, INotifyPropertyChanged
 		List<KeyValuePair<string, string>> textConfigList = new List<KeyValuePair<string, string>>();
 
 		doubleConfigList.Add(new KeyValuePair<string, double>("PulseWidthMicroSeconds", this.LedPulseWidth));
-		doubleConfigList.Add(new KeyValuePair<string, double>("PulseCurrentMiddle", this.recipe2.HeadParameters.PulseCurrentMiddle));
-		doubleConfigList.Add(new KeyValuePair<string, double>("PulseCurrentEdges", this.recipe2.HeadParameters.PulseCurrentEdges));
+		doubleConfigList.Add(new KeyValuePair<string, double>("PulseCurrentMiddle", recipeHeadParameters.PulseCurrentMiddle));
+		doubleConfigList.Add(new KeyValuePair<string, double>("PulseCurrentEdges", recipeHeadParameters.PulseCurrentEdges));
 
 		// Gain is written only when it can be read back and differs by more than 0.01, so an equal
 		// or unreadable gain is left untouched.
