@@ -173,11 +173,10 @@ internal class ResultExporter
             return false;
         }
 
-        // A node without a parent counts as found but leaves name, state and result unset. The
-        // caller then builds an item from a null holder.
+        // A node without a parent has no tolerance result and counts as not found.
         if (!reserveNode.HasParent())
         {
-            return true;
+            return false;
         }
 
         var lastNode = reserveNode.ParentArray?.GetNode(0) as IXReserveNode3;
@@ -211,7 +210,7 @@ internal class ResultExporter
             }
         }
 
-        return true;
+        return result != null;
     }
 
     private List<ResultItem> CollectResults(IResultHolderArray holders, Guid nodeGuid)
