@@ -136,10 +136,14 @@ class ScanFooterViewModel : INotifyPropertyChanged
             {
                 _isCameraOk = value;
 
-                if (_isCameraOk && AppServices.Measure.RecipesPanel.ActualHeight > 0.1)
-                    AppServices.EnableTabWhenIdle();
-                if (!_isCameraOk && AppServices.Measure.RecipesPanel.ActualHeight > 0.1)
-                    AppServices.DisableTabWhileSelected();
+                var recipesPanel = AppServices.Measure.RecipesPanel;
+                recipesPanel.Dispatcher.Invoke(() =>
+                {
+                    if (_isCameraOk && recipesPanel.ActualHeight > 0.1)
+                        AppServices.EnableTabWhenIdle();
+                    if (!_isCameraOk && recipesPanel.ActualHeight > 0.1)
+                        AppServices.DisableTabWhileSelected();
+                });
 
                 RaisePropertyChanged(StringTableLoader.GetString(5123));
             }
@@ -888,11 +892,17 @@ class ScanFooterViewModel : INotifyPropertyChanged
 
             try
             {
-                // If InitializeMeasurement throws, IsInitializing stays true. Only SEHException is
-                // caught, and the flag is not reset in that path.
+                // IsInitializing is reset even if InitializeMeasurement throws. Only SEHException is
+                // caught.
                 AppServices.Measure.IsInitializing = true;
-                InitializeMeasurement(false, true);
-                AppServices.Measure.IsInitializing = false;
+                try
+                {
+                    InitializeMeasurement(false, true);
+                }
+                finally
+                {
+                    AppServices.Measure.IsInitializing = false;
+                }
                 if (recipeSelectViewModel.ClearOblaRaMap && AppServices.State.IsOblaRaMap)
                 {
                     AppServices.State.MapView.OpenMountainsDocument();
