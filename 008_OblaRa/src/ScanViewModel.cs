@@ -242,8 +242,14 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
         return newVal;
     }
 
+    private DispatcherTimer _frameTimer;
+    private DispatcherTimer _graphTimer;
+
     void Initialize()
     {
+        _frameTimer?.Stop();
+        _graphTimer?.Stop();
+
         var apiReturnCode = api.SetProfileCallback(cameraId, Callback);
         api.SetLineCallback(cameraId, 0, LineDataCallback);
         _surfaceType = SurfaceType.All;
@@ -252,11 +258,13 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
         frameTimer.Tick += LookForNewFrames;
         frameTimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
         frameTimer.Start();
+        _frameTimer = frameTimer;
 
         DispatcherTimer timr = new DispatcherTimer();
         timr.Tick += UpdateGraphData;
         timr.Interval = new TimeSpan(0, 0, 0, 0, 200);
         timr.Start();
+        _graphTimer = timr;
     }
 
     internal enum FindStage
@@ -598,7 +606,7 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
         _bullshitFrames = 10;
 
         // Each call creates two new timers and registers the callbacks again. Earlier timers are
-        // not stopped here.
+        // stopped first.
         Initialize();
 
         HeightView.MaxZoomX = _scanner.CameraWidth;
