@@ -57,6 +57,8 @@ namespace OblaRa.Tests
         public void MovesToAPositionAndReadsItBack()
         {
             using var motor = new Motor();
+            // The stand-in answers the identification query UNMATCHED: no rotation.
+            Assert.False(motor.Link.IsRotationAvailable());
             Assert.True(motor.Link.MoveToPosition(10000, 20000));
             AssertAt(motor.Link, 10000, 20000);
             Assert.True(motor.Link.IsAtExpectedPosition());

@@ -1015,7 +1015,7 @@ internal class ScannerLink : DeviceBase
             this.rotationAvailable = false;
             string command4 = "IDENT ?";
             string str4 = this.SendCommand(command4);
-            if (str4.StartsWith("ERROR") || !str4.Contains("UNMATCHED"))
+            if (str4.StartsWith("ERROR") || str4.Contains("UNMATCHED"))
             {
                 this.rotationAvailable = false;
                 this.Log.Info("Camera identification is not supported: " + str4);
