@@ -1103,7 +1103,7 @@ internal class ScannerViewModel : ViewModelBase, INotifyPropertyChanged
             return;
         }
 
-        ScanningTimeLeft = ScanningTimeLeft - TimeSpan.FromSeconds(1);
+        ScanningTimeLeft = ScanningTimeLeft > TimeSpan.FromSeconds(1) ? ScanningTimeLeft - TimeSpan.FromSeconds(1) : TimeSpan.Zero;
         OnPropertyChanged(StringTableLoader.GetString(1887));
     }
     
