@@ -100,11 +100,11 @@ internal class PointCloud
         // 3.
         int increasingChunkSizeMaxValue = Count / _maxOneChartRenderingAxisPointsCount + 1;
 
-        int oneChunkPointsMaxCount = Count > _maxOneChartRenderingAxisPointsCount
-                                         ? increasingChunkSizeMaxValue * _maxOneAxisPointsCount
+        long oneChunkPointsMaxCount = Count > _maxOneChartRenderingAxisPointsCount
+                                         ? (long)increasingChunkSizeMaxValue * _maxOneAxisPointsCount
                                          : _maxOneAxisPointsCount;
 
-        int maxChunkCount = Count / oneChunkPointsMaxCount + ( Count % _maxOneAxisPointsCount == 0 ? 0 : 1 );
+        int maxChunkCount = (int)( Count / oneChunkPointsMaxCount + ( Count % oneChunkPointsMaxCount == 0 ? 0 : 1 ) );
 
         _axisPoints = new Dictionary<int, Point2>[maxChunkCount];
 
@@ -112,7 +112,7 @@ internal class PointCloud
 
         int axisPointsCount = 0;
 
-        using ( BinaryReader reader = new BinaryReader( File.Open( path, FileMode.Open ) ) )
+        using ( BinaryReader reader = new BinaryReader( File.Open( path, FileMode.Open, FileAccess.Read, FileShare.Read ) ) )
         {
             // force go to header end
             // header end "ry" 0xD 0xA
@@ -139,7 +139,7 @@ internal class PointCloud
                 Dictionary<int, Point2> axisPoints = new Dictionary<int, Point2>();
 
                 // last chunk case - it holds the remaining points only
-                int chunkPointCount = i == maxChunkCount - 1 ? Count % ( increasingChunkSizeMaxValue * _maxOneAxisPointsCount ) : increasingChunkSizeMaxValue * _maxOneAxisPointsCount;
+                int chunkPointCount = i == maxChunkCount - 1 ? (int)( Count % oneChunkPointsMaxCount ) : (int)oneChunkPointsMaxCount;
 
                 int chunkPointIndex = 0;
 
