@@ -20,7 +20,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	/// </summary>
 	public static readonly string CalibrationSavePath = AppServices.Settings.RecipeFolder + "./ZCompensation.json";
 
-	private static readonly string ImagePathPrefix = AppServices.Settings.RecipeFolder + "./ZDiffs.txt";
+	private static readonly string ImagePathPrefix = AppServices.Settings.RecipeFolder;
 
 	private readonly ScannerLink scannerLink;
 
@@ -658,11 +658,11 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 			CanSave = newRangeLength > 0;
 			CanStop = false;
 			RaisePropertyChanged();
-			if (zOffsets.Length != 0 && _calibrationDirection == Direction.X)
+			if (zOffsets.Length == 0 && _calibrationDirection == Direction.X)
 			{
 				Instruction = "Calibration fail. You have to reset the mechanical cell adjustment.";
 			}
-			if (zOffsets2.Length != 0 && _calibrationDirection == Direction.Y)
+			if (zOffsets2.Length == 0 && _calibrationDirection == Direction.Y)
 			{
 				Instruction = "Calibration fail. Please contact OblaRa.";
 			}
