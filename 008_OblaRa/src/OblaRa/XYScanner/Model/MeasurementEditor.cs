@@ -500,33 +500,29 @@ namespace OblaRa.XYScanner.Model
 
                 for (int i = 0; i < number; i++)
                 {
-                    // Before each tile column, X is pushed past the right edge of the annotations
-                    // already placed for the earlier levels and this one.
-                    for (int j = i; j >= 0; j--)
+                    // Before each tile column, X is pushed past the right edge of the tiles already
+                    // placed for this level, and Y starts again at the bottom.
+                    foreach (var tile in annotations[level].Values)
                     {
-                        for (int k = annotations[j].Values.Count - 1; k >= 0; k--)
+                        var item = tile.AxisValuesBoundaries.XMax;
+                        if (item > x)
                         {
-                            var item = annotations[j][k].AxisValuesBoundaries.XMax;
-                            if (item > x)
-                            {
-                                x = item;
-                            }
+                            x = item;
                         }
                     }
 
+                    y = 0;
+
                     for (int l = 0; l < number2; l++)
                     {
-                        // Y accumulates from the bottom edges of annotations at lower indices,
+                        // Y accumulates from the top edges of the tiles below in this column,
                         // which stacks the tile rows.
                         for (int m = l - 1; m >= 0; m--)
                         {
-                            for (int n = annotations[m].Values.Count - 1; n >= 0; n--)
+                            var item2 = annotations[level][i * number2 + m].AxisValuesBoundaries.YMax;
+                            if (item2 > y)
                             {
-                                var item2 = annotations[m][n].AxisValuesBoundaries.YMax;
-                                if (item2 > y)
-                                {
-                                    y = item2;
-                                }
+                                y = item2;
                             }
                         }
 
