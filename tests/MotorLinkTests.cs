@@ -9,7 +9,7 @@ using Xunit;
 
 namespace OblaRa.Tests
 {
-    // ScannerLink (008) over the motor stand-in stubs/MotorController, which each test starts on
+    // ScannerLink (OblaRa.XYScanner) over the motor stand-in stubs/MotorController, which each test starts on
     // 127.0.0.1:4001 (ScannerLink's fixed address) and stops again.
     [Collection("Program model")]
     public class MotorLinkTests

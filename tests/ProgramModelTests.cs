@@ -10,7 +10,7 @@ using Xunit;
 
 namespace OblaRa.Tests
 {
-    // 008's model classes that hold no WPF type. They share static state (Scanner's sensor type,
+    // The program's model classes that hold no WPF type. They share static state (Scanner's sensor type,
     // the settings file beside the test host), so they run in one collection with MotorLinkTests.
     [Collection("Program model")]
     public class ProgramModelTests

@@ -1,4 +1,4 @@
-// Stand-in for the chart library (Arction.Wpf.Charting): the enums 008 uses, with only the members it uses.
+// Stand-in for the chart library (Arction.Wpf.Charting): the enums the program uses, with only the members it uses.
 namespace Arction.Wpf.Charting
 {
     public enum Axis3DBinding { Primary }

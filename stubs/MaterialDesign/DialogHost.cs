@@ -1,5 +1,5 @@
 // Stand-in for MaterialDesignThemes.Wpf.DialogHost, its event args and Card (the dialog and card
-// library the views use): only what 008 sets or calls. Plain: the host shows its Content, and while
+// library the views use): only what the program sets or calls. Plain: the host shows its Content, and while
 // IsOpen is true its DialogContent in a popup centred over it. OpenDialogCommand and
 // CloseDialogCommand, routed to the host, set IsOpen; opening raises DialogOpened, closing raises
 // DialogClosing. The popup is a window of its own, so the dialog stays usable when the page around

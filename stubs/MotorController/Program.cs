@@ -1,4 +1,4 @@
-// Stand-in for the motor controller that ScannerLink (008) drives: a TCP server on 127.0.0.1
+// Stand-in for the motor controller that ScannerLink (OblaRa.XYScanner) drives: a TCP server on 127.0.0.1
 // speaking ScannerLink's plain-text protocol, one reply ending with CR per command. It answers the
 // commands ScannerLink sends, remembers the positions and values it is sent and reports them back
 // (Z as the sum of the relative Zmove steps); a command it does not know gets "UNMATCHED".

@@ -1,5 +1,5 @@
 // Stand-in for the external processing core (PilotSDK.Model.PilotCoreApi, its delegates and
-// enums): only the members 008 calls. Plain: it keeps the callbacks registered per key and clears
+// enums): only the members the program calls. Plain: it keeps the callbacks registered per key and clears
 // them when asked, and knows one sensor. Its licence check stays in force: PilotCoreInit answers
 // NoLicense, so the core never starts; what needs a started core answers "not initialized" or 0.
 using System.Collections.Generic;

@@ -1,9 +1,9 @@
-/* Stand-in for the native sensor driver Vevo.dll that 007 FsApi imports (cdecl, exports named as
+/* Stand-in for the native sensor driver Vevo.dll that FsApi (OblaRa.FsApiNet.Model) imports (cdecl, exports named as
  * the DllImports in FsApi.cs). Not the real driver: it knows one camera, keeps every parameter set
  * on it (int, float, double, string; plain and per layer 0-9) in memory, gives a serial number and
  * a version, describes itself as one sensor kind, keeps data written to the sensor memory, and
  * from StartGrabbing until StopGrabbing streams frames, computed from the parameters it holds,
- * through every registered callback. Calibration calls answer success and do nothing. Built by 007's project into libVevo.dll.so (not on Windows). */
+ * through every registered callback. Calibration calls answer success and do nothing. Built by OblaRa.FsApiNet.Model's project into libVevo.dll.so (not on Windows). */
 #define _GNU_SOURCE
 #include <pthread.h>
 #include <stdint.h>

@@ -366,7 +366,7 @@ namespace JalteVia.ViewModel
             AdvancedOperator,
             [Description("Admininstrator")]
             Admin,
-            // Names 008 gates its features with, each at the level its use implies.
+            // Names the program gates its features with, each at the level its use implies.
             [Description("Admininstrator")]
             Power = Admin,
             [Description("Admininstrator")]
