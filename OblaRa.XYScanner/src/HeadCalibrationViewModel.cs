@@ -911,11 +911,11 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
                     // calling directly when access is already granted.
                     if (System.Windows.Application.Current.Dispatcher.CheckAccess())
                     {
-                        MessageService.ge(message, "", null);
+                        MessageService.Show(message, "", null);
                     }
                     else
                     {
-                        System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => MessageService.ge(message, "", null)));
+                        System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => MessageService.Show(message, "", null)));
                     }
                     File.AppendAllLines(calibrationLogFile, new[] { DateTime.Now.ToString() + StringTableLoader.GetString(5262) });
                 }
@@ -945,7 +945,7 @@ class HeadCalibrationViewModel : ViewModelBase, INotifyPropertyChanged
         catch (UnauthorizedAccessException)
         {
         }
-        MessageService.ge(StringTableLoader.GetString(5288), StringTableLoader.GetString(5227), new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
+        MessageService.Show(StringTableLoader.GetString(5288), StringTableLoader.GetString(5227), new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
         currentStep = CalibrationStep.None;
     }
 

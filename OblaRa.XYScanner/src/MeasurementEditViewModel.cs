@@ -793,13 +793,13 @@ internal class MeasurementEditViewModel : ViewModelBase, INotifyPropertyChanged
 				OnPropertyChanged(StringTableLoader.GetString(949));
 				var options = new FSMessageBoxOptions
 				{
-					Style = (FSMessageBoxStyle)3,
-					Severity = default(FSMessageSeverity),
-					SpecialOption = (FSMessageBoxSpecialOption)1
+					Style = FSMessageBoxStyle.YesNoCancel,
+					Severity = FSMessageSeverity.Information,
+					SpecialOption = FSMessageBoxSpecialOption.DontShowAgainCheckbox
 				};
 				// Recalculation and the template draw mode only start when the dialog returns
-				// result 1.
-				if (MessageService.ge(StringTableLoader.GetString(836), StringTableLoader.GetString(932), options) == (FSMessageBoxResult)1)
+				// Yes.
+				if (MessageService.Show(StringTableLoader.GetString(836), StringTableLoader.GetString(932), options) == FSMessageBoxResult.Yes)
 				{
 					MiscRecalculateClicked();
 					// This blocks the UI thread for half a second after recalculating, before the
@@ -1030,7 +1030,7 @@ internal class MeasurementEditViewModel : ViewModelBase, INotifyPropertyChanged
 		}
 		catch (Exception ex)
 		{
-			MessageService.ge(StringTableLoader.GetString(455) + ex.Message, "", null);
+			MessageService.Show(StringTableLoader.GetString(455) + ex.Message, "", null);
 		}
 		Application.UseWaitCursor = false;
 		Cursor.Current = Cursors.Default;
@@ -1348,7 +1348,7 @@ internal class MeasurementEditViewModel : ViewModelBase, INotifyPropertyChanged
 			// swallowed, and whatever was parsed before it is still copied below.
 			if (ex is IOException)
 			{
-				MessageService.ge(StringTableLoader.GetString(3787) + resultFile + StringTableLoader.GetString(3712), "", null);
+				MessageService.Show(StringTableLoader.GetString(3787) + resultFile + StringTableLoader.GetString(3712), "", null);
 				return;
 			}
 		}
@@ -1428,7 +1428,7 @@ internal class MeasurementEditViewModel : ViewModelBase, INotifyPropertyChanged
 		referenceTarget.EndPosition = 400;
 		referenceTarget.EndPosition2 = 0;
 		referenceTarget.MinPoints = 0;
-		referenceTarget.StatisticsType = (StatisticsType)9;
+		referenceTarget.StatisticsType = StatisticsType.None;
 		recipe.ReferenceTarget = referenceTarget;
 		var roi = new Roi();
 		roi.StartPosition = 400;
@@ -1436,7 +1436,7 @@ internal class MeasurementEditViewModel : ViewModelBase, INotifyPropertyChanged
 		roi.EndPosition = 80;
 		roi.EndPosition2 = 0;
 		roi.MinPoints = 0;
-		roi.StatisticsType = (StatisticsType)9;
+		roi.StatisticsType = StatisticsType.None;
 		recipe.Roi = roi;
 		// Knee points use a profile line from the drawn start to end. Width 1.5 is the default
 		// band width.

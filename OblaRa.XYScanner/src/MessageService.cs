@@ -40,11 +40,6 @@ internal static class MessageService
         return Show(message, caption, options);
     }
 
-    public static FSMessageBoxResult ge(string message, string caption, FSMessageBoxOptions options)
-    {
-        return Show(message, caption, options);
-    }
-
     public static FSMessageBoxResult ThreadError(string message, string caption, FSMessageBoxOptions options)
     {
         return Show(message, caption, options);

@@ -88,12 +88,12 @@ internal class ResultExporter
             }
             catch (IOException popUpException)
             {
-                MessageService.ge(StringTableLoader.GetString(49222) + popUpException.Message, "", new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
+                MessageService.Show(StringTableLoader.GetString(49222) + popUpException.Message, "", new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
             }
         }
         catch (Exception popUpException)
         {
-            MessageService.ge(StringTableLoader.GetString(49261) + popUpException.Message, "", new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
+            MessageService.Show(StringTableLoader.GetString(49261) + popUpException.Message, "", new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
         }
     }
 

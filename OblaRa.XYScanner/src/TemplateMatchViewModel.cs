@@ -88,7 +88,7 @@ internal class TemplateMatchViewModel : ViewModelBase
         }
         catch (Exception ex)
         {
-            MessageService.ge(StringTableLoader.GetString(25258) + ex.Message, "", new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
+            MessageService.Show(StringTableLoader.GetString(25258) + ex.Message, "", new FSMessageBoxOptions { Severity = FSMessageSeverity.Error });
             return false;
         }
 
