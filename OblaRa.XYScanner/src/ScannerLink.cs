@@ -120,13 +120,13 @@ internal class ScannerLink : DeviceBase
     public bool StartBatch(Recipe recipe, Scanner scanner)
     {
         int sweepCount = recipe.BatchParameters.SweepCount;
-        long num = (long)recipe.BatchParameters.MaxLines * (long)recipe.BatchParameters.LineHeightInMicrometers;
+        long scanLength = recipe.BatchParameters.MaxLines * (long)recipe.BatchParameters.LineHeightInMicrometers;
         int heightInMicrometers = recipe.BatchParameters.LineHeightInMicrometers;
         this.cameraVersion = scanner.CameraFirmwareVersion;
         int sweeps = sweepCount;
         // Half a line height is added to the scan length; the integer division truncates odd
         // heights, e.g. 15 adds 7.
-        long lineLength = num + (long)(recipe.BatchParameters.LineHeightInMicrometers / 2);
+        long lineLength = scanLength + (long)(recipe.BatchParameters.LineHeightInMicrometers / 2);
         int lineHeight = heightInMicrometers;
         // StartPosSweep counts in sweeps, so it is multiplied by the sweep width and truncated to
         // int.
@@ -161,69 +161,69 @@ internal class ScannerLink : DeviceBase
         lock (this.syncRoot)
         {
             string command = "ccr_no " + ccr.ToString() + "\r";
-            string str = this.SendCommand(command);
-            this.Log.Info(string.Format("CCR value set to {0}.", (object)ccr));
-            if (!str.Contains("OK"))
+            string reply = this.SendCommand(command);
+            this.Log.Info(string.Format("CCR value set to {0}.", ccr));
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetCCR] - Response was '" + str + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetCCR] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
             command = "right " + right.ToString() + "\r";
-            str = this.SendCommand(command);
-            if (!str.Contains("OK"))
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetCCR] - Response was '" + str + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetCCR] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
             command = "left " + left.ToString() + "\r";
-            str = this.SendCommand(command);
-            if (!str.Contains("OK"))
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetCCR] - Response was '" + str + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetCCR] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
             command = "up " + up.ToString() + "\r";
-            str = this.SendCommand(command);
-            if (!str.Contains("OK"))
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetCCR] - Response was '" + str + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetCCR] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
             command = "down " + down.ToString() + "\r";
-            str = this.SendCommand(command);
-            if (!str.Contains("OK"))
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetCCR] - Response was '" + str + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetCCR] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
-            this.Log.Info(string.Format("Head position updated to {0} µm.", (object)(headPosition / 10000f)));
-            command = string.Format("OUT4 {0}\r", (object)headPosition);
-            str = this.SendCommand(command);
-            if (!str.Contains("OK"))
+            this.Log.Info(string.Format("Head position updated to {0} µm.", headPosition / 10000f));
+            command = string.Format("OUT4 {0}\r", headPosition);
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetCCR] - Response was '" + str + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetCCR] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
             int accelerationSpeed = AppServices.Settings.MotorAcceleration;
-            command = string.Format("ACCEL1 {0}\r", (object)accelerationSpeed);
-            str = this.SendCommand(command);
-            if (!str.Contains("OK"))
+            command = string.Format("ACCEL1 {0}\r", accelerationSpeed);
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetCCR] - Response was '" + str + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetCCR] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
-            command = string.Format("FnDecel 1 {0}\r", (object)accelerationSpeed);
-            str = this.SendCommand(command);
-            if (!str.Contains("OK"))
+            command = string.Format("FnDecel 1 {0}\r", accelerationSpeed);
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetCCR] - Response was '" + str + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetCCR] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
@@ -247,34 +247,34 @@ internal class ScannerLink : DeviceBase
         lock (this.syncRoot)
         {
             string command = "alloc " + sweepCount.ToString() + "\r";
-            string str1 = this.SendCommand(command);
-            this.Log.Info(string.Format("Number of lines set to {0}.", (object)sweepCount));
-            if (!str1.Contains("OK"))
+            string allocReply = this.SendCommand(command);
+            this.Log.Info(string.Format("Number of lines set to {0}.", sweepCount));
+            if (!allocReply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetControlData] - Response was '" + str1 + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetControlData] - Response was '" + allocReply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
             // The pitch sent covers the scan length plus the extra start and end distances.
             command = "linepitch " + (lineLength + (long)extraStart + (long)extraEnd).ToString() + "\r";
-            string str2 = this.SendCommand(command);
-            if (!str2.Contains("OK"))
+            string pitchReply = this.SendCommand(command);
+            if (!pitchReply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetControlData] - Response was '" + str2 + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetControlData] - Response was '" + pitchReply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
-            this.Log.Info(string.Format("Sweep width set to {0} pixels.", (object)scanner.SweepWidth));
+            this.Log.Info(string.Format("Sweep width set to {0} pixels.", scanner.SweepWidth));
             // Without stitching, the sweep position from the recipe is replaced by the
             // single-sweep X offset.
             if (!scanner.ScannerRecipe.IsStitchingEnabled)
                 sweepPosition = (int)scanner.ScannerRecipe.xOffsetForSingleSweep;
-            int num1 = sweepPosition + this.ScanAreaOffsetX;
-            command = "scanpos " + num1.ToString() + "\r";
-            string str3 = this.SendCommand(command);
-            if (!str3.Contains("OK"))
+            int scanPosition = sweepPosition + this.ScanAreaOffsetX;
+            command = "scanpos " + scanPosition.ToString() + "\r";
+            string scanPosReply = this.SendCommand(command);
+            if (!scanPosReply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetControlData] - Response was '" + str3 + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetControlData] - Response was '" + scanPosReply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
@@ -282,27 +282,27 @@ internal class ScannerLink : DeviceBase
             // as its Y limit before the offset.
             if (startY <= 0)
                 startY = 350000;
-            int num2 = startY + this.ScanAreaOffsetY;
+            int lineStart = startY + this.ScanAreaOffsetY;
             // The extra start distance moves the start line forward so that the extra lines come
             // before the requested start.
-            num2 += extraStart;
-            command = "linestart " + num2.ToString() + "\r";
-            string str4 = this.SendCommand(command);
-            if (!str4.Contains("OK"))
+            lineStart += extraStart;
+            command = "linestart " + lineStart.ToString() + "\r";
+            string lineStartReply = this.SendCommand(command);
+            if (!lineStartReply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetControlData] - Response was '" + str4 + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetControlData] - Response was '" + lineStartReply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
             // The angle parameter receives the Z movement begin position from the calibration
             // file, converted as degrees to radians; the jitter pitch is the sweep width divided
             // by its cosine.
-            double num3 = angle * 3.14159265 / 180.0;
-            command = "jitterpitch " + ((int)(scanner.SweepWidth / Math.Cos(num3))).ToString() + "\r";
-            string str5 = this.SendCommand(command);
-            if (!str5.Contains("OK"))
+            double radians = angle * 3.14159265 / 180.0;
+            command = "jitterpitch " + ((int)(scanner.SweepWidth / Math.Cos(radians))).ToString() + "\r";
+            string jitterReply = this.SendCommand(command);
+            if (!jitterReply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetControlData] - Response was '" + str5 + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetControlData] - Response was '" + jitterReply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
@@ -310,45 +310,45 @@ internal class ScannerLink : DeviceBase
             // pulse-delay bound divided by PulseCurrentMiddle; a PulseCurrentMiddle of zero gives
             // infinity here, so Math.Min ignores that term.
             this.FeedRate = ScannerLink.CalculateMaxFrameRate(headParameters, false);
-            double num4 = ScannerLink.GetPulseDelay(headParameters);
-            this.FeedRate = Math.Min(num4, this.FeedRate);
-            double num5 = num4 * 1.0 / headParameters.PulseCurrentMiddle;
-            this.FeedRate = Math.Min(num5, this.FeedRate);
+            double pulseDelay = ScannerLink.GetPulseDelay(headParameters);
+            this.FeedRate = Math.Min(pulseDelay, this.FeedRate);
+            double currentLimit = pulseDelay * 1.0 / headParameters.PulseCurrentMiddle;
+            this.FeedRate = Math.Min(currentLimit, this.FeedRate);
             // Line heights below 10 further scale the feed rate by 1 -
             // MotorMarginExtraForSmallSteps, floored at 0.1.
             if (lineHeight < 10)
             {
-                double num6 = 1.0 - AppServices.Settings.MotorMarginExtraForSmallSteps;
-                if (num6 < 0.1)
-                    num6 = 0.1;
-                this.FeedRate *= num6;
+                double factor = 1.0 - AppServices.Settings.MotorMarginExtraForSmallSteps;
+                if (factor < 0.1)
+                    factor = 0.1;
+                this.FeedRate *= factor;
             }
-            double num7 = ScannerLink.ClampPulseRate((double)lineHeight, this.FeedRate, out bool _);
-            this.Log.Info(string.Format("Pulses between lines {0}, motor speed is {1}.", (object)(num7 / 10000.0), (object)this.FeedRate));
-            command = string.Format("SCANSPEED {0}\r", (object)num7);
-            string str6 = this.SendCommand(command);
-            if (!str6.Contains("OK"))
+            double pulseRate = ScannerLink.ClampPulseRate((double)lineHeight, this.FeedRate, out bool _);
+            this.Log.Info(string.Format("Pulses between lines {0}, motor speed is {1}.", pulseRate / 10000.0, this.FeedRate));
+            command = string.Format("SCANSPEED {0}\r", pulseRate);
+            string reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetControlData] - Response was '" + str6 + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetControlData] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
             // Acceleration and deceleration both use the MotorAcceleration setting; FnDecel 0
             // applies to this axis, while SetScanParameters sends FnDecel 1.
             int decelerationSpeed = AppServices.Settings.MotorAcceleration;
-            command = string.Format("JITTERSPEED {0}\r", (object)decelerationSpeed);
-            str6 = this.SendCommand(command);
-            if (!str6.Contains("OK"))
+            command = string.Format("JITTERSPEED {0}\r", decelerationSpeed);
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetControlData] - Response was '" + str6 + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetControlData] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
-            command = string.Format("FnDecel 0 {0}\r", (object)decelerationSpeed);
-            str6 = this.SendCommand(command);
-            if (!str6.Contains("OK"))
+            command = string.Format("FnDecel 0 {0}\r", decelerationSpeed);
+            reply = this.SendCommand(command);
+            if (!reply.Contains("OK"))
             {
-                this.Log.Error("[Camera][SetControlData] - Response was '" + str6 + "' instead of 'OK' when sending '" + command);
+                this.Log.Error("[Camera][SetControlData] - Response was '" + reply + "' instead of 'OK' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
@@ -359,7 +359,7 @@ internal class ScannerLink : DeviceBase
 
     internal bool StartBatchJob(Recipe recipe, BatchJobsRecipe job, Scanner scanner)
     {
-        long heightInMicrometers = (long)job.MaxLines * (long)job.LineHeightInMicrometers;
+        long heightInMicrometers = job.MaxLines * (long)job.LineHeightInMicrometers;
         long lineLength = heightInMicrometers + job.LineHeightInMicrometers / 2;
         // The job's sweep start is relative to the recipe's sweep start.
         int sweepPosition = (int)((job.StartPosSweep + recipe.BatchParameters.StartPosSweep) * scanner.SweepWidth);
@@ -375,16 +375,16 @@ internal class ScannerLink : DeviceBase
         // The pulse rate is lineHeight/1000 * feedRate scaled by 10000, capped at MaxPulseRate
         // (5,000,000). Example: lineHeight 20, feedRate 1000 gives 20 * 10000 = 200,000, below the
         // cap.
-        double val1 = lineHeight / 1000.0 * feedRate;
-        double num = 10000.0 * val1;
-        if (num > (double)ScannerLink.MaxPulseRate)
+        double speed = lineHeight / 1000.0 * feedRate;
+        double pulseRate = 10000.0 * speed;
+        if (pulseRate > (double)ScannerLink.MaxPulseRate)
         {
-            num = (double)ScannerLink.MaxPulseRate;
+            pulseRate = (double)ScannerLink.MaxPulseRate;
             clamped = true;
-            return num;
+            return pulseRate;
         }
         clamped = false;
-        return num;
+        return pulseRate;
     }
 
     public static double GetPulseDelay(HeadParameters headParameters)
@@ -443,8 +443,8 @@ internal class ScannerLink : DeviceBase
         {
             // Non-high-speed rate is 1e6 / (32.58947368 + 2.715789528 * ROI height). Example:
             // height 100 gives 1e6 / 304.17 ≈ 3288 before the margin.
-            double num7 = 2.715789528 * headParameters.SensorRoi.Height;
-            rate = 1000000.0 / (32.58947368 + num7);
+            double readoutTime = 2.715789528 * headParameters.SensorRoi.Height;
+            rate = 1000000.0 / (32.58947368 + readoutTime);
             rate *= margin;
         }
         // Whichever branch ran, the result never exceeds the MaxImagingFrequency setting.
@@ -463,13 +463,13 @@ internal class ScannerLink : DeviceBase
         lock (this.syncRoot)
         {
             string command = "Zmov ?";
-            string str = this.SendCommand(command);
+            string reply = this.SendCommand(command);
             this.Log.Info("Wating for Z movment end...");
             if (!string.IsNullOrEmpty(description))
-                this.Log.Debug(string.Format("   Ignoire description: {0}", (object)description));
-            if (!str.Contains("YES"))
+                this.Log.Debug(string.Format("   Ignoire description: {0}", description));
+            if (!reply.Contains("YES"))
             {
-                this.Log.Error("[Camera][WaitForZMovementEnd] - Response was '" + str + "' instead of 'YES' when sending '" + command);
+                this.Log.Error("[Camera][WaitForZMovementEnd] - Response was '" + reply + "' instead of 'YES' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
@@ -487,13 +487,13 @@ internal class ScannerLink : DeviceBase
         lock (this.syncRoot)
         {
             string command = "LINEMOV ?";
-            string str = this.SendCommand(command);
+            string reply = this.SendCommand(command);
             this.Log.Info("Wating for line movment end...");
             if (!string.IsNullOrEmpty(description))
-                this.Log.Debug(string.Format("   Ignoire description: {0}", (object)description));
-            if (!str.Contains("YES"))
+                this.Log.Debug(string.Format("   Ignoire description: {0}", description));
+            if (!reply.Contains("YES"))
             {
-                this.Log.Error("[Camera][WaitForLineMovementEnd] - Response was '" + str + "' instead of 'YES' when sending '" + command);
+                this.Log.Error("[Camera][WaitForLineMovementEnd] - Response was '" + reply + "' instead of 'YES' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
@@ -513,11 +513,11 @@ internal class ScannerLink : DeviceBase
         lock (this.syncRoot)
         {
             string command = "start";
-            string str = this.SendCommand(command);
+            string reply = this.SendCommand(command);
             this.Log.Info("Starting...");
-            if (!str.Contains("Entered the scanning state"))
+            if (!reply.Contains("Entered the scanning state"))
             {
-                this.Log.Error("[Camera][StartScan] - Response was '" + str + "' instead of 'Entered the scanning state' when sending '" + command);
+                this.Log.Error("[Camera][StartScan] - Response was '" + reply + "' instead of 'Entered the scanning state' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
@@ -535,11 +535,11 @@ internal class ScannerLink : DeviceBase
         lock (this.syncRoot)
         {
             string command = "STOP";
-            string str = this.SendCommand(command);
+            string reply = this.SendCommand(command);
             this.Log.Info("Stopping...");
-            if (!str.Contains("Stop scanning state"))
+            if (!reply.Contains("Stop scanning state"))
             {
-                this.Log.Error("[Camera][BreakScan] - Response was '" + str + "' instead of 'Stop scanning state' when sending '" + command);
+                this.Log.Error("[Camera][BreakScan] - Response was '" + reply + "' instead of 'Stop scanning state' when sending '" + command);
                 this.communicationError = true;
                 this.scanning = true;
                 return false;
@@ -547,7 +547,7 @@ internal class ScannerLink : DeviceBase
             this.scanning = false;
             // Success is logged at error level, and the method returns the scanning flag, which is
             // false on success.
-            this.Log.Error(StringTableLoader.GetString(54030) + str + "' instead of 'Stop scanning state' when sending '" + command);
+            this.Log.Error(StringTableLoader.GetString(54030) + reply + "' instead of 'Stop scanning state' when sending '" + command);
         }
         return this.scanning;
     }
@@ -562,15 +562,15 @@ internal class ScannerLink : DeviceBase
         lock (this.syncRoot)
         {
             string command = "SHUTDOWN";
-            string str = this.SendCommand(command);
+            string reply = this.SendCommand(command);
             this.Log.Info("Disconnecting");
-            if (!str.Contains("MasterShutdown"))
+            if (!reply.Contains("MasterShutdown"))
             {
-                this.Log.Error("[Camera][Disconnect] - Response was '" + str + "' instead of 'MasterShutdown' when sending '" + command);
+                this.Log.Error("[Camera][Disconnect] - Response was '" + reply + "' instead of 'MasterShutdown' when sending '" + command);
                 this.communicationError = true;
                 return false;
             }
-            this.Log.Error("Disconnected received: " + str + "' instead of 'MasterShutdown' when sending '" + command);
+            this.Log.Error("Disconnected received: " + reply + "' instead of 'MasterShutdown' when sending '" + command);
         }
         AppServices.Image.ScanningStoppedVisibility = true;
         return true;
@@ -605,29 +605,29 @@ internal class ScannerLink : DeviceBase
             x = this.ScanAreaOffsetX;
         if (x > 230000)
             x = 230000;
-        this.Log.Info(string.Format("Sensor position set to X {0}, Y {1}.", (object)x, (object)y));
+        this.Log.Info(string.Format("Sensor position set to X {0}, Y {1}.", x, y));
         lock (this.syncRoot)
         {
             // X is queried before the move, and the move stops if that query fails.
             string command = "XPOS ?";
-            string str1 = this.SendCommand(command);
-            if (!this.ValidateResponse(str1, command))
+            string xReply = this.SendCommand(command);
+            if (!this.ValidateResponse(xReply, command))
                 return false;
             // The expected position is stored before the move command, so it is in place for
             // IsAtExpectedPosition even when the command fails.
             this.expectedPositionX = x;
             command = "XPOS " + x.ToString() + "\r";
-            str1 = this.SendCommand(command);
-            if (!this.ValidateResponse(str1, command))
+            xReply = this.SendCommand(command);
+            if (!this.ValidateResponse(xReply, command))
                 return false;
             this.expectedPositionY = y;
             command = "YPOS " + y.ToString() + "\r";
-            string str2 = this.SendCommand(command);
-            if (!this.ValidateResponse(str2, command))
+            string yReply = this.SendCommand(command);
+            if (!this.ValidateResponse(yReply, command))
                 return false;
             command = "GetErr\r";
-            string str3 = this.SendCommand(command);
-            if (!this.ValidateResponse(str3, command))
+            string errorReply = this.SendCommand(command);
+            if (!this.ValidateResponse(errorReply, command))
                 return false;
         }
         return true;
@@ -637,10 +637,10 @@ internal class ScannerLink : DeviceBase
     {
         lock (this.syncRoot)
         {
-            string s = "XPOS ?";
-            if (!this.TryQueryInt(s, out position))
+            string command = "XPOS ?";
+            if (!this.TryQueryInt(command, out position))
             {
-                this.Log.Error("[Camera][GetSensorOffsetX] - Response was '" + s + "' instead of 'OK'");
+                this.Log.Error("[Camera][GetSensorOffsetX] - Response was '" + command + "' instead of 'OK'");
                 position = 0;
                 return false;
             }
@@ -655,10 +655,10 @@ internal class ScannerLink : DeviceBase
     {
         lock (this.syncRoot)
         {
-            string s = "YPOS ?";
-            if (!this.TryQueryInt(s, out position))
+            string command = "YPOS ?";
+            if (!this.TryQueryInt(command, out position))
             {
-                this.Log.Error("[Camera][GetSensorOffsetY] - Response was '" + s + "' instead of 'OK'");
+                this.Log.Error("[Camera][GetSensorOffsetY] - Response was '" + command + "' instead of 'OK'");
                 position = 0;
                 return false;
             }
@@ -670,10 +670,10 @@ internal class ScannerLink : DeviceBase
     {
         lock (this.syncRoot)
         {
-            string s = "ZMOVPOS ?";
-            if (!this.TryQueryInt(s, out position))
+            string command = "ZMOVPOS ?";
+            if (!this.TryQueryInt(command, out position))
             {
-                this.Log.Error("[Camera][GetZPosition] - Response was '" + s + "' instead of 'OK'");
+                this.Log.Error("[Camera][GetZPosition] - Response was '" + command + "' instead of 'OK'");
                 position = 0;
                 return false;
             }
@@ -694,17 +694,17 @@ internal class ScannerLink : DeviceBase
             string command = "GetErr";
             if (this.expectedPositionX >= 0)
             {
-                string str = this.SendCommand(command);
-                this.Log.Debug(str);
-                string[] strArray = str.Split(' ');
-                if (strArray.Length < 2)
+                string reply = this.SendCommand(command);
+                this.Log.Debug(reply);
+                string[] fields = reply.Split(' ');
+                if (fields.Length < 2)
                     return false;
                 // Example: a target of 1000 is expected back as -1000.
                 int expected = -1 * this.expectedPositionX;
-                int result;
-                if (!int.TryParse(strArray[1], out result) || expected != result)
+                int actual;
+                if (!int.TryParse(fields[1], out actual) || expected != actual)
                 {
-                    this.Log.Debug(string.Format("Read error diff! sent=xpos {0} recv={1}", (object)expected, (object)strArray[1]));
+                    this.Log.Debug(string.Format("Read error diff! sent=xpos {0} recv={1}", expected, fields[1]));
                     return false;
                 }
                 this.expectedPositionX = -1;
@@ -713,16 +713,16 @@ internal class ScannerLink : DeviceBase
         lock (this.syncRoot)
         {
             string command = "GETYPOS";
-            string str = this.SendCommand(command);
-            this.Log.Debug(str);
-            string[] strArray = str.Split(' ');
-            if (strArray.Length < 2)
+            string reply = this.SendCommand(command);
+            this.Log.Debug(reply);
+            string[] fields = reply.Split(' ');
+            if (fields.Length < 2)
                 return false;
             int expected = this.expectedPositionY;
-            int result;
-            if (!int.TryParse(strArray[1], out result) || expected != result)
+            int actual;
+            if (!int.TryParse(fields[1], out actual) || expected != actual)
             {
-                this.Log.Debug(string.Format("Read error diff! sent=xpos {0} recv={1}", (object)expected, (object)strArray[1]));
+                this.Log.Debug(string.Format("Read error diff! sent=xpos {0} recv={1}", expected, fields[1]));
                 return false;
             }
         }
@@ -791,18 +791,18 @@ internal class ScannerLink : DeviceBase
         // Positions whose magnitude is over 1,000,000 are rejected without sending anything.
         if (Math.Abs(position) > 1000000)
             return false;
-        bool flag;
+        bool success;
         lock (this.syncRoot)
         {
             string command = "Zdest " + destination.ToString() + "\r";
-            flag = this.ValidateResponse(this.SendCommand(command), command);
-            if (!flag)
+            success = this.ValidateResponse(this.SendCommand(command), command);
+            if (!success)
                 return false;
             command = "Zmove " + position.ToString() + "\r";
-            flag = this.ValidateResponse(this.SendCommand(command), command);
+            success = this.ValidateResponse(this.SendCommand(command), command);
         }
         Thread.Sleep(100);
-        return flag;
+        return success;
     }
 
     public bool CheckMotorReady()
@@ -826,7 +826,7 @@ internal class ScannerLink : DeviceBase
             string command = "STARTMODE 0";
             if (!this.ValidateResponse(this.SendCommand(command), command))
                 return false;
-            command = string.Format("ROT {0}", (object)AppServices.Settings.RotationVelocity);
+            command = string.Format("ROT {0}", AppServices.Settings.RotationVelocity);
             return this.ValidateResponse(this.SendCommand(command), command);
         }
     }
@@ -853,13 +853,13 @@ internal class ScannerLink : DeviceBase
     /// </summary>
     private static bool ContainsCarriageReturn(int length, byte[] buffer)
     {
-        bool flag = false;
+        bool found = false;
         for (int index = 0; index < length; ++index)
         {
             if ((int)buffer[index] == 13)
                 return true;
         }
-        return flag;
+        return found;
     }
 
     /// <summary>
@@ -868,13 +868,13 @@ internal class ScannerLink : DeviceBase
     /// </summary>
     private bool TryQueryInt(string command, out int value)
     {
-        string[] tagArray = this.SendCommand(command).Split(' ');
-        if (tagArray.Length < 2)
+        string[] fields = this.SendCommand(command).Split(' ');
+        if (fields.Length < 2)
         {
             value = 0;
             return false;
         }
-        return int.TryParse(tagArray[1], out value);
+        return int.TryParse(fields[1], out value);
     }
 
     /// <summary>
@@ -883,9 +883,9 @@ internal class ScannerLink : DeviceBase
     /// </summary>
     private string SendCommand(string command)
     {
-        string str = string.Empty;
+        string response = string.Empty;
         if (this.closed)
-            return str;
+            return response;
         // A dropped or missing client triggers a reconnect to the local address. Connect itself
         // sends commands through this method while reading device info.
         if (this.client == null || !this.client.Connected)
@@ -895,7 +895,7 @@ internal class ScannerLink : DeviceBase
         if (!this.client.Connected)
         {
             this.Log.Error("[Camera][SendCommand] - client not connected and reconnect failed.");
-            return str;
+            return response;
         }
         this.Log.Debug("Send command: " + command);
         byte[] bytes = Encoding.ASCII.GetBytes(command);
@@ -922,7 +922,7 @@ internal class ScannerLink : DeviceBase
                 int length = stream.Read(bytes, 0, bytes.Length);
                 if (!ScannerLink.ContainsCarriageReturn(length, bytes))
                 {
-                    this.Log.Debug(string.Format("This is only a partial response - readlength {0}", (object)length));
+                    this.Log.Debug(string.Format("This is only a partial response - readlength {0}", length));
                     Thread.Sleep(300);
                     byte[] rest = new byte[256];
                     // The second read is limited to the space still free in the 256-byte buffer so
@@ -934,19 +934,19 @@ internal class ScannerLink : DeviceBase
                         bytes[length + index] = rest[index];
                     length += count;
                 }
-                str = Encoding.ASCII.GetString(bytes, 0, length);
+                response = Encoding.ASCII.GetString(bytes, 0, length);
                 break;
             }
             catch (IOException)
             {
-                str = string.Empty;
+                response = string.Empty;
                 Thread.Sleep(50);
             }
         }
-        if (str.Length == 0)
+        if (response.Length == 0)
             this.Log.Error("Read error on command '" + command);
-        this.Log.Debug("Camera response: " + str);
-        return str;
+        this.Log.Debug("Camera response: " + response);
+        return response;
     }
 
     private bool ValidateResponse(string response, string command)
@@ -973,14 +973,14 @@ internal class ScannerLink : DeviceBase
             if (!this.client.ConnectAsync(address, port).Wait(2000))
             {
                 this.client = null;
-                this.Log.Error(string.Format("connection to address {0} with port {1} - failed...", (object)address, (object)port));
+                this.Log.Error(string.Format("connection to address {0} with port {1} - failed...", address, port));
                 return;
             }
         }
         catch (Exception)
         {
             this.client = null;
-            this.Log.Error(string.Format("connection to address {0} with port {1} - failed...", (object)address, (object)port));
+            this.Log.Error(string.Format("connection to address {0} with port {1} - failed...", address, port));
             return;
         }
         this.ReadDeviceInfo();
@@ -991,47 +991,46 @@ internal class ScannerLink : DeviceBase
     {
         lock (this.syncRoot)
         {
-            string command1 = "CAMTYPE";
-            string str1 = this.SendCommand(command1);
+            string typeCommand = "CAMTYPE";
+            string typeReply = this.SendCommand(typeCommand);
             // The "OK: " prefix has four characters, but only two are stripped, so the stored text
             // keeps ": ".
-            this.Log.Info(str1.StartsWith("OK: ") ? "Camera type is " + str1.Substring(2) : "Camera version not recognized");
-            if (!str1.Contains("ERROR") && !str1.Contains("UNMATCHED") && str1.StartsWith("OK: "))
-                this.cameraType = str1.Substring(2);
+            this.Log.Info(typeReply.StartsWith("OK: ") ? "Camera type is " + typeReply.Substring(2) : "Camera version not recognized");
+            if (!typeReply.Contains("ERROR") && !typeReply.Contains("UNMATCHED") && typeReply.StartsWith("OK: "))
+                this.cameraType = typeReply.Substring(2);
             this.initialized = false;
-            string command2 = "VERSION";
-            string str2 = this.SendCommand(command2);
-            this.Log.Info(str2.StartsWith("OK: ") ? "Camera version is " + str2.Substring(2) : "Camera version not recognized");
-            if (!str2.Contains("ERROR") && !str2.Contains("UNMATCHED") && str2.StartsWith("OK: "))
-                this.firmwareVersion = (object)str2.Substring(2);
+            string versionCommand = "VERSION";
+            string versionReply = this.SendCommand(versionCommand);
+            this.Log.Info(versionReply.StartsWith("OK: ") ? "Camera version is " + versionReply.Substring(2) : "Camera version not recognized");
+            if (!versionReply.Contains("ERROR") && !versionReply.Contains("UNMATCHED") && versionReply.StartsWith("OK: "))
+                this.firmwareVersion = versionReply.Substring(2);
             // Initialized and rotation-enabled both depend only on the VERSION reply starting with
             // "OK: ".
-            this.initialized = this.rotationEnabled = str2.StartsWith("OK: ");
+            this.initialized = this.rotationEnabled = versionReply.StartsWith("OK: ");
             if (this.rotationEnabled && AppServices.Settings.RotationAsTrigger)
             {
-                string command3 = "STARTMODE 0";
-                this.SendCommand(command3);
+                this.SendCommand("STARTMODE 0");
             }
             this.rotationAvailable = false;
-            string command4 = "IDENT ?";
-            string str4 = this.SendCommand(command4);
-            if (str4.StartsWith("ERROR") || str4.Contains("UNMATCHED"))
+            string identCommand = "IDENT ?";
+            string identReply = this.SendCommand(identCommand);
+            if (identReply.StartsWith("ERROR") || identReply.Contains("UNMATCHED"))
             {
                 this.rotationAvailable = false;
-                this.Log.Info("Camera identification is not supported: " + str4);
+                this.Log.Info("Camera identification is not supported: " + identReply);
             }
             else
             {
                 this.rotationAvailable = true;
-                this.Log.Info("Camera identification is supported: " + str4);
-                string command5 = StringTableLoader.GetString(55039);
-                string str5 = this.SendCommand(command5);
-                this.Log.Info(str5.StartsWith("OK: ") ? "Camera identification returned: " + str5.Substring(2) : "Camera version not recognized");
-                if (str5.StartsWith("OK: "))
+                this.Log.Info("Camera identification is supported: " + identReply);
+                string idCommand = StringTableLoader.GetString(55039);
+                string idReply = this.SendCommand(idCommand);
+                this.Log.Info(idReply.StartsWith("OK: ") ? "Camera identification returned: " + idReply.Substring(2) : "Camera version not recognized");
+                if (idReply.StartsWith("OK: "))
                 {
-                    this.identification = str5.Substring(2);
+                    this.identification = idReply.Substring(2);
                     this.rotationAvailable = true;
-                    this.Log.Info("Camera identification is supported: " + str5);
+                    this.Log.Info("Camera identification is supported: " + idReply);
                 }
             }
             // isController is forced true so that the following SetRotationMode(false) always
@@ -1082,7 +1081,7 @@ internal class ScannerLink : DeviceBase
     {
         if (this.firmwareVersion == null)
             return "";
-        if (this.firmwareVersion.Equals((object)this.identification))
+        if (this.firmwareVersion.Equals(this.identification))
             return "FPGA version: " + this.firmwareVersion?.ToString();
         return "camera " + this.firmwareVersion?.ToString();
     }
@@ -1143,7 +1142,7 @@ internal class ScannerLink : DeviceBase
             sweepCount = (double)batchJobRecipe.SweepCount;
             maxLines = batchJobRecipe.MaxLines;
         }
-        double num4 = 0.9;
+        double secondsPerSweep = 0.9;
         // A zero line height makes ClampPulseRate return 0, so speed would be 0 and the division
         // below would yield infinity; the early return avoids that.
         if (lineHeight == 0)
@@ -1152,7 +1151,7 @@ internal class ScannerLink : DeviceBase
         // per sweep is lineHeight/1000 * maxLines and speed is the clamped pulse rate scaled back
         // down by 10000. Example: 2 sweeps, lineHeight 20, 1000 lines, speed 100 gives 1 + 1.8 +
         // 2*20/1000*1000/100 = 3.2 s.
-        double seconds = 1.0 + sweepCount * num4 + sweepCount * (double)lineHeight / 1000.0 * (double)maxLines / speed;
+        double seconds = 1.0 + sweepCount * secondsPerSweep + sweepCount * (double)lineHeight / 1000.0 * (double)maxLines / speed;
         // TimeSpan.FromSeconds throws for NaN, and for values beyond TimeSpan's range it throws an
         // ArgumentException-derived exception; either case is reported as zero duration.
         try
@@ -1298,24 +1297,24 @@ internal class ScannerLink : DeviceBase
         if (this.savedIntParameters != null)
             return;
         this.scanMode = mode;
-        List<KeyValuePair<string, double>> list1 = new List<KeyValuePair<string, double>>();
-        List<KeyValuePair<string, int>> list2 = new List<KeyValuePair<string, int>>();
-        List<KeyValuePair<string, int>> list3 = new List<KeyValuePair<string, int>>();
+        List<KeyValuePair<string, double>> doubleParameters = new List<KeyValuePair<string, double>>();
+        List<KeyValuePair<string, int>> intParameters = new List<KeyValuePair<string, int>>();
+        List<KeyValuePair<string, int>> resetParameters = new List<KeyValuePair<string, int>>();
         double level = this.scanMode == ScanMode._200um ? 200.0 : 500.0;
-        list1.Add(new KeyValuePair<string, double>("Z2ndTriggerLevel", level));
-        list1.Add(new KeyValuePair<string, double>("Total000", 1.0));
-        list1.Add(new KeyValuePair<string, double>("total", 1.0));
-        list2.Add(new KeyValuePair<string, int>("z2nd_mask_begin0", 0));
-        list3.Add(new KeyValuePair<string, int>("Z2NDTRGJUDGEENGERATH2", 0));
-        list2.Add(new KeyValuePair<string, int>("z2nd_mask_end0", 600));
-        list2.Add(new KeyValuePair<string, int>("Z2NDTRGJUDGEENGERATH2", 200));
+        doubleParameters.Add(new KeyValuePair<string, double>("Z2ndTriggerLevel", level));
+        doubleParameters.Add(new KeyValuePair<string, double>("Total000", 1.0));
+        doubleParameters.Add(new KeyValuePair<string, double>("total", 1.0));
+        intParameters.Add(new KeyValuePair<string, int>("z2nd_mask_begin0", 0));
+        resetParameters.Add(new KeyValuePair<string, int>("Z2NDTRGJUDGEENGERATH2", 0));
+        intParameters.Add(new KeyValuePair<string, int>("z2nd_mask_end0", 600));
+        intParameters.Add(new KeyValuePair<string, int>("Z2NDTRGJUDGEENGERATH2", 200));
         // Current device values are read before new ones are written, so StopAutoFocus can restore
         // them.
-        this.savedDoubleParameters = AppServices.Stage.ReadDoubleParameters(list1);
-        this.savedIntParameters = AppServices.Stage.ReadIntParameters(list2);
-        AppServices.Stage.WriteIntParameters(list3);
-        AppServices.Stage.WriteDoubleParameters(list1);
-        AppServices.Stage.WriteIntParameters(list2);
+        this.savedDoubleParameters = AppServices.Stage.ReadDoubleParameters(doubleParameters);
+        this.savedIntParameters = AppServices.Stage.ReadIntParameters(intParameters);
+        AppServices.Stage.WriteIntParameters(resetParameters);
+        AppServices.Stage.WriteDoubleParameters(doubleParameters);
+        AppServices.Stage.WriteIntParameters(intParameters);
         this.searchingSurface = true;
         this.focusing = false;
         AppServices.Stage.LineDataReceived += new ScanViewModel.LineDataHandler(this.ProcessFrame);
@@ -1332,33 +1331,31 @@ internal class ScannerLink : DeviceBase
             ready = true;
             return true;
         }
-        int result;
+        int state;
         lock (this.syncRoot)
         {
-            string s = "WaitForInput ?";
-            if (!this.TryQueryInt(s, out result))
+            if (!this.TryQueryInt("WaitForInput ?", out state))
             {
                 ready = false;
                 return false;
             }
         }
-        ready = result == 0;
+        ready = state == 0;
         return true;
     }
 
     public bool TryCheckFlag(out bool stopped)
     {
-        int result;
+        int state;
         lock (this.syncRoot)
         {
-            string s = "Zmov ?";
-            if (!this.TryQueryInt(s, out result))
+            if (!this.TryQueryInt("Zmov ?", out state))
             {
                 stopped = false;
                 return false;
             }
         }
-        stopped = result == 0;
+        stopped = state == 0;
         return true;
     }
 
@@ -1473,8 +1470,7 @@ internal class ScannerLink : DeviceBase
     {
         for (int index = 0; index < 200; ++index)
         {
-            int delay = 50;
-            Thread.Sleep(delay);
+            Thread.Sleep(50);
             bool stopped;
             if (this.TryCheckFlag(out stopped) && stopped)
                 break;
