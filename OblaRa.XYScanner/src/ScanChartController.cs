@@ -264,7 +264,7 @@ internal class ScanChartController
 
     if (aOpacity > 0)
     {
-      Polygon3DPoint[] array =
+      Polygon3DPoint[] areaPoints =
 
       {
         new Polygon3DPoint( rectArea.Left ,rectArea.Top ),
@@ -273,7 +273,7 @@ internal class ScanChartController
         new Polygon3DPoint( rectArea.Right ,rectArea.Top ),
       };
 
-      Polygon3D polygon = createPolygon(chart, Colors.Green, array, currentZ, maxHeight, aOpacity);
+      Polygon3D polygon = createPolygon(chart, Colors.Green, areaPoints, currentZ, maxHeight, aOpacity);
       // The scan-area polygon is registered under a fixed label, so clicking it reports that label
       // as the job name.
       _polygonsArl.Add(polygon, StringTableLoader.GetString(3407));
@@ -282,20 +282,20 @@ internal class ScanChartController
     foreach (KeyValuePair<string, BatchJobsRecipe> member in aRecipe.BatchParameters.BatchJobs)
     {
       string keystring = member.Key;
-      BatchJobsRecipe value = member.Value;
+      BatchJobsRecipe jobRecipe = member.Value;
 
       // Job positions are relative to the batch: the job's Y is subtracted from the batch start
       // and its sweep index is added to the batch sweep index before the same mirroring is
       // applied.
-      int aStartPosY = aRecipe.BatchParameters.StartPosY - value.StartPosY;
-      int startPosSweep = aRecipe.BatchParameters.StartPosSweep + value.StartPosSweep;
+      int aStartPosY = aRecipe.BatchParameters.StartPosY - jobRecipe.StartPosY;
+      int startPosSweep = aRecipe.BatchParameters.StartPosSweep + jobRecipe.StartPosSweep;
 
       RectArea jobRect = new RectArea()
       {
         Left = (double)(STAGE_REAL_POINTS_IN_Y_DIR - aStartPosY),
-        Right = (double)(STAGE_REAL_POINTS_IN_Y_DIR - aStartPosY + value.MaxLines * value.LineHeightInMicrometers),
+        Right = (double)(STAGE_REAL_POINTS_IN_Y_DIR - aStartPosY + jobRecipe.MaxLines * jobRecipe.LineHeightInMicrometers),
 
-        Top = (startPosSweep + value.SweepCount) * aRecipe.BatchParameters.SweepInPixels * aRecipe.HeadParameters.Filtering.XResolution,
+        Top = (startPosSweep + jobRecipe.SweepCount) * aRecipe.BatchParameters.SweepInPixels * aRecipe.HeadParameters.Filtering.XResolution,
         Bottom = (startPosSweep) * aRecipe.BatchParameters.SweepInPixels * aRecipe.HeadParameters.Filtering.XResolution,
       };
 
@@ -329,11 +329,11 @@ internal class ScanChartController
         rectArea.Top = jobRect.Top;
       }
 
-      height = value.HeadParameters.SensorRoi.Height * scanner.SensorZStepInaccurate;
+      height = jobRecipe.HeadParameters.SensorRoi.Height * scanner.SensorZStepInaccurate;
 
       // A job block starts at its HeightToBase and rises by its sensor height. The tallest block
       // top sets the Y range.
-      double renderedHeight = currentZ + m2p.ScaleToCoarseUnits(value.HeightToBase + height);
+      double renderedHeight = currentZ + m2p.ScaleToCoarseUnits(jobRecipe.HeightToBase + height);
       if (renderedHeight > maxHeight)
       {
         maxHeight = renderedHeight;
@@ -341,7 +341,7 @@ internal class ScanChartController
 
       if (aOpacity > 0)
       {
-        Polygon3DPoint[] array2 =
+        Polygon3DPoint[] jobPoints =
 
         {
           new Polygon3DPoint(jobRect.Left, jobRect.Top),
@@ -349,8 +349,8 @@ internal class ScanChartController
           new Polygon3DPoint(jobRect.Right, jobRect.Bottom),
           new Polygon3DPoint(jobRect.Right, jobRect.Top),
         };
-        Polygon3D polygon2 = createPolygon(chart, Colors.DodgerBlue, array2, currentZ + m2p.ScaleToCoarseUnits(value.HeightToBase), renderedHeight, aOpacity);
-        _polygonsArl.Add(polygon2, keystring);
+        Polygon3D jobPolygon = createPolygon(chart, Colors.DodgerBlue, jobPoints, currentZ + m2p.ScaleToCoarseUnits(jobRecipe.HeightToBase), renderedHeight, aOpacity);
+        _polygonsArl.Add(jobPolygon, keystring);
       }
     }
 
@@ -495,15 +495,15 @@ internal class ScanChartController
     {
       return;
     }
-    RectArea a = new RectArea();
+    RectArea arrowRect = new RectArea();
     //y
-    a.Left = currentSelectedJobSweep - 300;
-    a.Right = currentSelectedJobSweep + 300;
+    arrowRect.Left = currentSelectedJobSweep - 300;
+    arrowRect.Right = currentSelectedJobSweep + 300;
 
     //x
-    a.Top = currentSelectedJobLineX;
-    a.Bottom = currentSelectedJobLineX + 2000 * scanner.stepX;
-    m2p.ConvertRectToCoarse(a);
+    arrowRect.Top = currentSelectedJobLineX;
+    arrowRect.Bottom = currentSelectedJobLineX + 2000 * scanner.stepX;
+    m2p.ConvertRectToCoarse(arrowRect);
     {
       // The fixed marker height of 40000 is converted like the other heights, so it may rise above
       // the Y range set for the blocks.
@@ -515,10 +515,10 @@ internal class ScanChartController
         Material = { DiffuseColor = Color.FromArgb(0xbc, _2dJobColor.R, _2dJobColor.G, _2dJobColor.B) },
         Points = new Polygon3DPoint[]
         {
-          new Polygon3DPoint(a.Left ,a.Top),
-          new Polygon3DPoint(a.Left , a.Bottom ),
-          new Polygon3DPoint( a.Right , a.Bottom ),
-          new Polygon3DPoint(a.Right , a.Top),
+          new Polygon3DPoint(arrowRect.Left ,arrowRect.Top),
+          new Polygon3DPoint(arrowRect.Left , arrowRect.Bottom ),
+          new Polygon3DPoint( arrowRect.Right , arrowRect.Bottom ),
+          new Polygon3DPoint(arrowRect.Right , arrowRect.Top),
         },
         YMin = 0,
         YMax = m2p.ScaleToCoarseUnits(height)
@@ -538,11 +538,10 @@ internal class ScanChartController
     };
 
     {
-      Polygon3D polygon = result;
       // Every polygon from this method is clickable, and polygon_mouseClick resolves it through
       // _polygonsArl. The marker arrow is not created here, so it raises no job selection.
-      polygon.MouseClick += new MouseEventHandler(polygon_mouseClick);
-      chart.View3D.Polygons.Add(polygon);
+      result.MouseClick += new MouseEventHandler(polygon_mouseClick);
+      chart.View3D.Polygons.Add(result);
     }
 
     return result;

@@ -357,9 +357,9 @@ namespace OblaRa.XYScanner.Model
                     // second pass can scale every point against the global minimum and maximum.
                     for (int i = 0; i < count; i++)
                     {
-                        int num = i == count - 1 ? pointCloud.Count % PointCloud.MaxBlockSize : PointCloud.MaxBlockSize;
+                        int blockSize = i == count - 1 ? pointCloud.Count % PointCloud.MaxBlockSize : PointCloud.MaxBlockSize;
 
-                        for (int j = 0; j < num; j++)
+                        for (int j = 0; j < blockSize; j++)
                         {
                             var item = pointCloud.GetPoint(i * PointCloud.MaxBlockSize + j);
                             SetRange(item.Intensity);
@@ -368,11 +368,11 @@ namespace OblaRa.XYScanner.Model
 
                     for (int i = 0; i < count; i++)
                     {
-                        int num = i == count - 1 ? pointCloud.Count % PointCloud.MaxBlockSize : PointCloud.MaxBlockSize;
+                        int blockSize = i == count - 1 ? pointCloud.Count % PointCloud.MaxBlockSize : PointCloud.MaxBlockSize;
 
-                        SeriesPointCompactColored3D[] series3DCmoactColored = new SeriesPointCompactColored3D[num];
+                        SeriesPointCompactColored3D[] series3DCmoactColored = new SeriesPointCompactColored3D[blockSize];
 
-                        for (int j = 0; j < num; j++)
+                        for (int j = 0; j < blockSize; j++)
                         {
                             var item = pointCloud.GetPoint(i * PointCloud.MaxBlockSize + j);
 
@@ -417,9 +417,9 @@ namespace OblaRa.XYScanner.Model
                 return null;
             }
 
-            var dix = annotations[z];
+            var levelAnnotations = annotations[z];
 
-            if (dix == null)
+            if (levelAnnotations == null)
             {
                 annotations[z] = new Dictionary<int, AnnotationXY>();
             }
@@ -477,10 +477,10 @@ namespace OblaRa.XYScanner.Model
             {
                 for (int j = annotations[i].Values.Count - 1; j >= 0; j--)
                 {
-                    var item = annotations[i][j].AxisValuesBoundaries.XMax;
-                    if (item > x)
+                    var xMax = annotations[i][j].AxisValuesBoundaries.XMax;
+                    if (xMax > x)
                     {
-                        x = item;
+                        x = xMax;
                     }
                 }
             }
@@ -493,54 +493,54 @@ namespace OblaRa.XYScanner.Model
                 // This is ceiling division, giving the number of tiles needed to stay within the
                 // texture limit. For example, a width of 40000 with a limit of 16384 gives
                 // 39999/16384+1 = 3 tiles across.
-                int number = (image.Width - 1) / width + 1;
-                int number2 = (image.Height - 1) / height + 1;
+                int tileColumns = (image.Width - 1) / width + 1;
+                int tileRows = (image.Height - 1) / height + 1;
 
-                Bitmap[] array = new Bitmap[number * number2];
+                Bitmap[] tiles = new Bitmap[tileColumns * tileRows];
 
-                for (int i = 0; i < number; i++)
+                for (int i = 0; i < tileColumns; i++)
                 {
                     // Before each tile column, X is pushed past the right edge of the tiles already
                     // placed for this level, and Y starts again at the bottom.
                     foreach (var tile in annotations[level].Values)
                     {
-                        var item = tile.AxisValuesBoundaries.XMax;
-                        if (item > x)
+                        var xMax = tile.AxisValuesBoundaries.XMax;
+                        if (xMax > x)
                         {
-                            x = item;
+                            x = xMax;
                         }
                     }
 
                     y = 0;
 
-                    for (int l = 0; l < number2; l++)
+                    for (int l = 0; l < tileRows; l++)
                     {
                         // Y accumulates from the top edges of the tiles below in this column,
                         // which stacks the tile rows.
                         for (int m = l - 1; m >= 0; m--)
                         {
-                            var item2 = annotations[level][i * number2 + m].AxisValuesBoundaries.YMax;
-                            if (item2 > y)
+                            var yMax = annotations[level][i * tileRows + m].AxisValuesBoundaries.YMax;
+                            if (yMax > y)
                             {
-                                y = item2;
+                                y = yMax;
                             }
                         }
 
-                        var index = i * number2 + l;
-                        array[index] = new Bitmap(imageName);
+                        var index = i * tileRows + l;
+                        tiles[index] = new Bitmap(imageName);
 
                         // This is the physical size in millimetres of one tile: pixels × 25.4 /
                         // dpi, divided by the tile count. For example, 3000 px at 300 dpi is 254
                         // mm, or 127 mm per tile with 2 tiles.
-                        double num5 = array[index].Width * 25.4 / array[index].HorizontalResolution / number;
-                        double num6 = array[index].Height * 25.4 / array[index].VerticalResolution / number2;
+                        double tileWidthMm = tiles[index].Width * 25.4 / tiles[index].HorizontalResolution / tileColumns;
+                        double tileHeightMm = tiles[index].Height * 25.4 / tiles[index].VerticalResolution / tileRows;
 
                         // The source crop rectangle is taken from the full image, one tile's share
                         // of its width and height.
-                        var precrop = new Size(image.Width / number, image.Height / number2);
-                        var pointPre = new System.Drawing.Point(i * image.Width / number, l * image.Height / number2);
-                        Size size = new Size(array[index].Width / number, array[index].Height / number2);
-                        array[index].Dispose();
+                        var precrop = new Size(image.Width / tileColumns, image.Height / tileRows);
+                        var pointPre = new System.Drawing.Point(i * image.Width / tileColumns, l * image.Height / tileRows);
+                        Size size = new Size(tiles[index].Width / tileColumns, tiles[index].Height / tileRows);
+                        tiles[index].Dispose();
                         var point = new System.Drawing.Point(0, 0);
                         Bitmap bitmap = new Bitmap(size.Width, size.Height);
 
@@ -550,21 +550,19 @@ namespace OblaRa.XYScanner.Model
                             // tile is cut out.
                             graphics.InterpolationMode = InterpolationMode.NearestNeighbor;
 
-                            Rectangle destRect = new Rectangle(pointPre.X, pointPre.Y, precrop.Width, precrop.Height);
-                            Rectangle destRect2 = new Rectangle(point.X, point.Y, size.Width, size.Height);
+                            Rectangle sourceRect = new Rectangle(pointPre.X, pointPre.Y, precrop.Width, precrop.Height);
+                            Rectangle destRect = new Rectangle(point.X, point.Y, size.Width, size.Height);
 
-                            graphics.DrawImage(image, destRect2, destRect, GraphicsUnit.Pixel);
+                            graphics.DrawImage(image, destRect, sourceRect, GraphicsUnit.Pixel);
                         }
-
-                        Bitmap bitmap2 = bitmap;
 
                         var memoryStream = new MemoryStream();
 
                         // The tile is PNG-encoded into memory, and the stream is rewound so
                         // BitmapFrame.Create reads it from the start.
-                        bitmap2.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
+                        bitmap.Save(memoryStream, System.Drawing.Imaging.ImageFormat.Png);
                         memoryStream.Position = 0L;
-                        bitmap2.Dispose();
+                        bitmap.Dispose();
 
                         AnnotationXY annotationXY;
 
@@ -583,7 +581,7 @@ namespace OblaRa.XYScanner.Model
                         {
                             // Borders are hidden when the image is tiled, so the tiles do not show
                             // seams.
-                            if (number > 1 || number2 > 1)
+                            if (tileColumns > 1 || tileRows > 1)
                             {
                                 annotationXY.BorderVisible = false;
                             }
@@ -591,7 +589,7 @@ namespace OblaRa.XYScanner.Model
                             annotationXY.Fill.Bitmap.Image = BitmapFrame.Create(memoryStream);
                             // The boundaries are given in axis units: the millimetre size × 1000
                             // goes through ScaleToFine, placed at the running x and y offsets.
-                            annotationXY.AxisValuesBoundaries.SetValues(x, x + mmToUnitConverter.ScaleToFine(num5 * 1000), y, y + mmToUnitConverter.ScaleToFine(num6 * 1000));
+                            annotationXY.AxisValuesBoundaries.SetValues(x, x + mmToUnitConverter.ScaleToFine(tileWidthMm * 1000), y, y + mmToUnitConverter.ScaleToFine(tileHeightMm * 1000));
                         }
                     }
                 }
@@ -737,11 +735,11 @@ namespace OblaRa.XYScanner.Model
 
                 // The view distance is 110% of the larger of the X and Z spans. For example, spans
                 // of 100 and 60 give 110.
-                var num = 1.1 * Math.Max(point3DMinMax.XMax - point3DMinMax.XMin, point3DMinMax.ZMax - point3DMinMax.ZMin);
+                var distance = 1.1 * Math.Max(point3DMinMax.XMax - point3DMinMax.XMin, point3DMinMax.ZMax - point3DMinMax.ZMin);
 
                 // With update false, the camera is set without its own BeginUpdate/EndUpdate,
                 // because the callers of ZoomToFit already wrap it in one.
-                UpdateRotation(90, 90, 90, num, false);
+                UpdateRotation(90, 90, 90, distance, false);
                 RotationUpdatedEvent?.Invoke(rotationX, rotationY, rotationZ, viewDistace, viewPointX, viewPointY, viewPointZ);
 
                 LcUltimate.View3D.ZoomToFit(ZoomArea3D.Dimensions);
@@ -1384,9 +1382,9 @@ namespace OblaRa.XYScanner.Model
 
                     if (AreaResults.ContainsKey(recipeSemi) && AreaResults.ContainsKey(recipeMirror))
                     {
-                        float result = (float)mmToUnitConverter.ScaleToCoarse(AreaResults[recipe.Name][0]);
-                        float result1 = (float)mmToUnitConverter.ScaleToCoarse(AreaResults[recipe.Name][1]);
-                        float result2 = (float)mmToUnitConverter.ScaleToCoarse(AreaResults[recipe.Name][2]);
+                        float resultX = (float)mmToUnitConverter.ScaleToCoarse(AreaResults[recipe.Name][0]);
+                        float resultY = (float)mmToUnitConverter.ScaleToCoarse(AreaResults[recipe.Name][1]);
+                        float resultZ = (float)mmToUnitConverter.ScaleToCoarse(AreaResults[recipe.Name][2]);
 
                         var point3d = new PointLineSeries3D
                         {
@@ -1395,7 +1393,7 @@ namespace OblaRa.XYScanner.Model
                             {
                                 new SeriesPoint3D
                                 {
-                                    X = result, Y = result2, Z = result1, Color = System.Windows.Media.Colors.Yellow
+                                    X = resultX, Y = resultZ, Z = resultY, Color = System.Windows.Media.Colors.Yellow
                                 }
                             },
                             Visible = true,
@@ -1765,12 +1763,12 @@ namespace OblaRa.XYScanner.Model
                         break;
                 }
 
-                if (measurement.Value is CSVOut out2)
+                if (measurement.Value is CSVOut csvOut)
                 {
                     newOut = new CSVOut
                     {
-                        Level =  out2.Level,
-                        Name = out2.Name
+                        Level =  csvOut.Level,
+                        Name = csvOut.Name
                     };
                 }
 
@@ -2235,18 +2233,18 @@ namespace OblaRa.XYScanner.Model
 
         private float ViewPointInMillimeter(double point, double axisMinimum, double axisMaximum)
         {
-            var a = Math.Max(Math.Abs(axisMinimum), Math.Abs(axisMaximum));
+            var maxExtent = Math.Max(Math.Abs(axisMinimum), Math.Abs(axisMaximum));
             // A percentage is converted to an axis value using the larger extent magnitude. For
             // example, 50% with min -20 and max 80 gives 40.
-            return (float)(point / 100.0 * a);
+            return (float)(point / 100.0 * maxExtent);
         }
 
         private double ViewPointInPercent(float point, double axisMinimum, double axisMaximum)
         {
-            var a = Math.Max(Math.Abs(axisMinimum), Math.Abs(axisMaximum));
+            var maxExtent = Math.Max(Math.Abs(axisMinimum), Math.Abs(axisMaximum));
             // This is the inverse of ViewPointInMillimeter, clamped to -100..100. For example, 120
             // with max 80 gives 150, which is clamped to 100.
-            var percent = point / a * 100.0;
+            var percent = point / maxExtent * 100.0;
 
             if (percent <= 0)
             {
@@ -2633,9 +2631,9 @@ namespace OblaRa.XYScanner.Model
 
         SeriesPointCompactColored3D Get3DMouseLocation(Polygon3D poly3D)
         {
-            var p = poly3D.Points.Length;
+            var pointCount = poly3D.Points.Length;
 
-            if (p == 0)
+            if (pointCount == 0)
             {
                 return new SeriesPointCompactColored3D(0, 0, 0, System.Drawing.Color.FromName("Transparent").ToArgb());
             }

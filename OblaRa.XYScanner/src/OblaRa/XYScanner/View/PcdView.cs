@@ -304,15 +304,15 @@ namespace OblaRa.XYScanner.View
 			PointCloud pointCloud = new PointCloud(fileName, PointLimit * Mebi);
 			// One block more than the whole blocks, so the remainder fits. When Count is an exact
 			// multiple of MaxBlockSize, the last block holds zero points.
-			int num = pointCloud.Count / PointCloud.MaxBlockSize + 1;
+			int blockCount = pointCloud.Count / PointCloud.MaxBlockSize + 1;
 			// The first pass only gathers ranges. The palette below needs the full height and
 			// intensity range before any point can be coloured.
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < blockCount; i++)
 			{
 				// Only the last block is partial. Its size is the remainder, e.g. Count 2500 with
 				// MaxBlockSize 1000 gives blocks of 1000, 1000 and 500.
-				int num2 = ((i == num - 1) ? (pointCloud.Count % PointCloud.MaxBlockSize) : PointCloud.MaxBlockSize);
-				for (int j = 0; j < num2; j++)
+				int blockSize = ((i == blockCount - 1) ? (pointCloud.Count % PointCloud.MaxBlockSize) : PointCloud.MaxBlockSize);
+				for (int j = 0; j < blockSize; j++)
 				{
 					PointCloud.Point2 point = pointCloud.GetPoint(i * PointCloud.MaxBlockSize + j);
 					UpdateMinMaxIntensity(point.Intensity);
@@ -344,35 +344,35 @@ namespace OblaRa.XYScanner.View
 				break;
 			}
 			Color color = default(Color);
-			for (int k = 0; k < num; k++)
+			for (int k = 0; k < blockCount; k++)
 			{
-				int num3 = ((k == num - 1) ? (pointCloud.Count % PointCloud.MaxBlockSize) : PointCloud.MaxBlockSize);
-				SeriesPointCompactColored3D[] array = new SeriesPointCompactColored3D[num3];
-				for (int l = 0; l < num3; l++)
+				int blockSize = ((k == blockCount - 1) ? (pointCloud.Count % PointCloud.MaxBlockSize) : PointCloud.MaxBlockSize);
+				SeriesPointCompactColored3D[] blockPoints = new SeriesPointCompactColored3D[blockSize];
+				for (int l = 0; l < blockSize; l++)
 				{
-					PointCloud.Point2 point2 = pointCloud.GetPoint(k * PointCloud.MaxBlockSize + l);
-					array[l].X = (float)unitConverter.ScaleToCoarse(point2.X);
-					array[l].Z = (float)unitConverter.ScaleToCoarse(0f - point2.Y);
-					array[l].Y = (float)unitConverter.ScaleToCoarse(0f - point2.Z);
+					PointCloud.Point2 point = pointCloud.GetPoint(k * PointCloud.MaxBlockSize + l);
+					blockPoints[l].X = (float)unitConverter.ScaleToCoarse(point.X);
+					blockPoints[l].Z = (float)unitConverter.ScaleToCoarse(0f - point.Y);
+					blockPoints[l].Y = (float)unitConverter.ScaleToCoarse(0f - point.Z);
 					// Intensity mode colours by raw intensity. The other modes colour by the
 					// converted chart height, which is what the palette range was built from.
-					double value = ((ColorMode == ColoringMode.Intensity) ? point2.Intensity : ((double)array[l].Y));
-					palette.GetColorByValue(value, ref color);
+					double colorValue = ((ColorMode == ColoringMode.Intensity) ? point.Intensity : ((double)blockPoints[l].Y));
+					palette.GetColorByValue(colorValue, ref color);
 					if (ColorMode == ColoringMode.Weighted)
 					{
 						// Weighted mode darkens the height colour by intensity, e.g. intensity 128
 						// and R 200 give 128 / 255 * 200 = 100. This assumes intensity stays
 						// within 0..255.
-						color.R = (byte)(point2.Intensity / 255.0 * (double)(int)color.R);
-						color.G = (byte)(point2.Intensity / 255.0 * (double)(int)color.G);
-						color.B = (byte)(point2.Intensity / 255.0 * (double)(int)color.B);
+						color.R = (byte)(point.Intensity / 255.0 * (double)(int)color.R);
+						color.G = (byte)(point.Intensity / 255.0 * (double)(int)color.G);
+						color.B = (byte)(point.Intensity / 255.0 * (double)(int)color.B);
 					}
-					array[l].Color = color.ToWinFormsColor().ToArgb();
+					blockPoints[l].Color = color.ToWinFormsColor().ToArgb();
 				}
 				// Each block gets its own series, so no single series holds more than MaxBlockSize
 				// points.
 				AddPointSeries();
-				pointSeries[pointSeries.Count - 1].PointsCompactColored = array;
+				pointSeries[pointSeries.Count - 1].PointsCompactColored = blockPoints;
 			}
 			// Reset cleared every 3D point-line series, distanceLine included, so it is added
 			// again here. Adding it last keeps it as the final series, which PixelSize relies on
@@ -405,21 +405,21 @@ namespace OblaRa.XYScanner.View
 			{
 				// Leaves a 10% margin past the furthest point, e.g. XMax 40 gives an axis and
 				// dimension of 0..44. The axis always starts at 0, not at XMin.
-				float num = (float)(1.1 * MinMax3D.XMax);
-				Chart.View3D.XAxisPrimary3D.SetRange(0.0, num);
-				Chart.View3D.Dimensions.X = num;
+				float xExtent = (float)(1.1 * MinMax3D.XMax);
+				Chart.View3D.XAxisPrimary3D.SetRange(0.0, xExtent);
+				Chart.View3D.Dimensions.X = xExtent;
 			}
 			if (IsValidMax(MinMax3D.ZMax))
 			{
-				float num2 = (float)(1.1 * MinMax3D.ZMax);
-				Chart.View3D.ZAxisPrimary3D.SetRange(0.0, num2);
-				Chart.View3D.Dimensions.Z = num2;
+				float zExtent = (float)(1.1 * MinMax3D.ZMax);
+				Chart.View3D.ZAxisPrimary3D.SetRange(0.0, zExtent);
+				Chart.View3D.Dimensions.Z = zExtent;
 			}
 			if (IsValidMax(MinMax3D.YMax))
 			{
-				float num3 = (float)(1.1 * MinMax3D.YMax);
-				Chart.View3D.YAxisPrimary3D.SetRange(0.0, num3);
-				Chart.View3D.Dimensions.Y = num3;
+				float yExtent = (float)(1.1 * MinMax3D.YMax);
+				Chart.View3D.YAxisPrimary3D.SetRange(0.0, yExtent);
+				Chart.View3D.Dimensions.Y = yExtent;
 			}
 			Chart.View3D.Camera.SetEulerAngles(cameraPitch, cameraYaw, cameraRoll);
 			// Aims the camera at the centre of the bounding box.
@@ -561,13 +561,13 @@ namespace OblaRa.XYScanner.View
 				// used for firstPoint and secondPoint.
 				p.Z = (p.Y = (p.X = float.MinValue));
 				Cursor = Cursors.Wait;
-				foreach (PointLineSeries3D item in pointSeries)
+				foreach (PointLineSeries3D series in pointSeries)
 				{
-					SeriesPointCompactColored3D[] pointsCompactColored = item.PointsCompactColored;
+					SeriesPointCompactColored3D[] pointsCompactColored = series.PointsCompactColored;
 					for (int i = 0; i < pointsCompactColored.Length; i++)
 					{
 						SeriesPointCompactColored3D point = pointsCompactColored[i];
-						PointInt pointInt = Chart.View3D.ConvertSeriesValueToScreenCoord(item, point.X, point.Y, point.Z);
+						PointInt pointInt = Chart.View3D.ConvertSeriesValueToScreenCoord(series, point.X, point.Y, point.Z);
 						if (!(Math.Abs(pointInt.X - pos.X) > 1.0) && !(Math.Abs(pointInt.Y - pos.Y) > 1.0))
 						{
 							p.X = point.X;
@@ -583,18 +583,18 @@ namespace OblaRa.XYScanner.View
 				// nearest points but still allows picks in sparse areas.
 				if (Math.Abs(p.X - float.MinValue) < float.Epsilon)
 				{
-					foreach (PointLineSeries3D item2 in pointSeries)
+					foreach (PointLineSeries3D series in pointSeries)
 					{
-						SeriesPointCompactColored3D[] pointsCompactColored = item2.PointsCompactColored;
+						SeriesPointCompactColored3D[] pointsCompactColored = series.PointsCompactColored;
 						for (int i = 0; i < pointsCompactColored.Length; i++)
 						{
-							SeriesPointCompactColored3D point2 = pointsCompactColored[i];
-							PointInt pointInt = Chart.View3D.ConvertSeriesValueToScreenCoord(item2, point2.X, point2.Y, point2.Z);
+							SeriesPointCompactColored3D point = pointsCompactColored[i];
+							PointInt pointInt = Chart.View3D.ConvertSeriesValueToScreenCoord(series, point.X, point.Y, point.Z);
 							if (!(Math.Abs(pointInt.X - pos.X) > 2.0) && !(Math.Abs(pointInt.Y - pos.Y) > 2.0))
 							{
-								p.X = point2.X;
-								p.Y = point2.Y;
-								p.Z = point2.Z;
+								p.X = point.X;
+								p.Y = point.Y;
+								p.Z = point.Z;
 								break;
 							}
 						}
@@ -627,12 +627,12 @@ namespace OblaRa.XYScanner.View
 						}
 						else
 						{
-							int num = missedClickCount;
-							missedClickCount = num + 1;
+							int previousMissedClicks = missedClickCount;
+							missedClickCount = previousMissedClicks + 1;
 							// The post-increment makes the fifth rejected click (old count 4)
 							// clear the whole measurement. The count is reset only by
 							// ClearMeasurement.
-							if (num > 3)
+							if (previousMissedClicks > 3)
 							{
 								ClearMeasurement();
 							}
@@ -648,28 +648,28 @@ namespace OblaRa.XYScanner.View
 						};
 						distanceLine.Visible = true;
 						// The full 3D distance, e.g. dX 3, dZ 4 and dY 12 give 13.
-						double num2 = Math.Sqrt(Math.Pow(Math.Abs(secondPoint.X - firstPoint.X), 2.0) + Math.Pow(Math.Abs(secondPoint.Y - firstPoint.Y), 2.0) + Math.Pow(Math.Abs(secondPoint.Z - firstPoint.Z), 2.0));
+						double distance = Math.Sqrt(Math.Pow(Math.Abs(secondPoint.X - firstPoint.X), 2.0) + Math.Pow(Math.Abs(secondPoint.Y - firstPoint.Y), 2.0) + Math.Pow(Math.Abs(secondPoint.Z - firstPoint.Z), 2.0));
 						// The distance in the horizontal X-Z plane, since chart Y is height. The
 						// same example gives 5.
-						double num3 = Math.Sqrt(Math.Pow(Math.Abs(secondPoint.X - firstPoint.X), 2.0) + Math.Pow(Math.Abs(secondPoint.Z - firstPoint.Z), 2.0));
-						double num4 = Math.Abs(secondPoint.X - firstPoint.X);
-						double num5 = Math.Abs(secondPoint.Z - firstPoint.Z);
-						double num6 = Math.Abs(secondPoint.Y - firstPoint.Y);
-						Annotation3D annotation3D2 = Chart.View3D.Annotations[annotationIndex];
-						annotation3D2.TargetAxisValues.SetValues(secondPoint.X, secondPoint.Y, secondPoint.Z);
+						double planeDistance = Math.Sqrt(Math.Pow(Math.Abs(secondPoint.X - firstPoint.X), 2.0) + Math.Pow(Math.Abs(secondPoint.Z - firstPoint.Z), 2.0));
+						double deltaX = Math.Abs(secondPoint.X - firstPoint.X);
+						double deltaZ = Math.Abs(secondPoint.Z - firstPoint.Z);
+						double deltaY = Math.Abs(secondPoint.Y - firstPoint.Y);
+						Annotation3D annotation3D = Chart.View3D.Annotations[annotationIndex];
+						annotation3D.TargetAxisValues.SetValues(secondPoint.X, secondPoint.Y, secondPoint.Z);
 						// Labels list X, Z, Y in that order, so the scanner's horizontal axes come
 						// first and height last.
-						annotation3D2.Text = string.Format(StringTableLoader.GetString(21320), secondPoint.X, secondPoint.Z, secondPoint.Y, Environment.NewLine) + string.Format(StringTableLoader.GetString(21352), num4, num5, num6, Environment.NewLine) + string.Format(StringTableLoader.GetString(21253), num2, Unit, num3, Unit);
-						annotation3D2.Visible = true;
+						annotation3D.Text = string.Format(StringTableLoader.GetString(21320), secondPoint.X, secondPoint.Z, secondPoint.Y, Environment.NewLine) + string.Format(StringTableLoader.GetString(21352), deltaX, deltaZ, deltaY, Environment.NewLine) + string.Format(StringTableLoader.GetString(21253), distance, Unit, planeDistance, Unit);
+						annotation3D.Visible = true;
 						// Clearing the first point lets the next even click start a new pair.
 						firstPoint.X = (firstPoint.Y = (firstPoint.Z = float.MinValue));
 						annotationIndex++;
 					}
 					else
 					{
-						int num7 = missedClickCount;
-						missedClickCount = num7 + 1;
-						if (num7 > 3)
+						int previousMissedClicks = missedClickCount;
+						missedClickCount = previousMissedClicks + 1;
+						if (previousMissedClicks > 3)
 						{
 							ClearMeasurement();
 						}
@@ -765,7 +765,7 @@ namespace OblaRa.XYScanner.View
 				MinValue = min,
 				ShowMinValueLegendLabel = true
 			};
-			double num = max - min;
+			double range = max - min;
 			palette.Steps.Clear();
 			// Custom stops are used only when exactly five are given. Otherwise the palette has no
 			// steps.
@@ -774,9 +774,9 @@ namespace OblaRa.XYScanner.View
 				palette.Steps.Add(new PaletteStep(palette, PaletteSteps[0].Color, min));
 				// Each inner step sits halfway between its own offset and the next one, with
 				// offsets in percent, e.g. offsets 25 and 50 put the step at 37.5% of the range.
-				palette.Steps.Add(new PaletteStep(palette, PaletteSteps[1].Color, min + num * (double)(PaletteSteps[2].Offset + PaletteSteps[1].Offset) / 200.0));
-				palette.Steps.Add(new PaletteStep(palette, PaletteSteps[2].Color, min + num * (double)(PaletteSteps[3].Offset + PaletteSteps[2].Offset) / 200.0));
-				palette.Steps.Add(new PaletteStep(palette, PaletteSteps[3].Color, min + num * (double)(PaletteSteps[4].Offset + PaletteSteps[3].Offset) / 200.0));
+				palette.Steps.Add(new PaletteStep(palette, PaletteSteps[1].Color, min + range * (PaletteSteps[2].Offset + PaletteSteps[1].Offset) / 200.0));
+				palette.Steps.Add(new PaletteStep(palette, PaletteSteps[2].Color, min + range * (PaletteSteps[3].Offset + PaletteSteps[2].Offset) / 200.0));
+				palette.Steps.Add(new PaletteStep(palette, PaletteSteps[3].Color, min + range * (PaletteSteps[4].Offset + PaletteSteps[3].Offset) / 200.0));
 				palette.Steps.Add(new PaletteStep(palette, PaletteSteps[4].Color, max));
 			}
 			return palette;
@@ -786,7 +786,7 @@ namespace OblaRa.XYScanner.View
 		{
 			// The pair number selects the colour. Pairs from the fourth onward are white.
 			Color color = GetAnnotationColor(Chart.View3D.Annotations.Count / 2);
-			Annotation3D item = new Annotation3D(Chart.View3D, Axis3DBinding.Primary, Axis3DBinding.Primary, Axis3DBinding.Primary)
+			Annotation3D firstAnnotation = new Annotation3D(Chart.View3D, Axis3DBinding.Primary, Axis3DBinding.Primary, Axis3DBinding.Primary)
 			{
 				TargetCoordinateSystem = AnnotationTargetCoordinates.AxisValues,
 				LocationCoordinateSystem = CoordinateSystem.RelativeCoordinatesToTarget,
@@ -808,7 +808,7 @@ namespace OblaRa.XYScanner.View
 					GradientColor = ChartTools.CalcGradient(color, Colors.White, 50.0)
 				}
 			};
-			Annotation3D item2 = new Annotation3D(Chart.View3D, Axis3DBinding.Primary, Axis3DBinding.Primary, Axis3DBinding.Primary)
+			Annotation3D secondAnnotation = new Annotation3D(Chart.View3D, Axis3DBinding.Primary, Axis3DBinding.Primary, Axis3DBinding.Primary)
 			{
 				TargetCoordinateSystem = AnnotationTargetCoordinates.AxisValues,
 				LocationCoordinateSystem = CoordinateSystem.RelativeCoordinatesToTarget,
@@ -830,8 +830,8 @@ namespace OblaRa.XYScanner.View
 					GradientColor = ChartTools.CalcGradient(color, Colors.White, 50.0)
 				}
 			};
-			Chart.View3D.Annotations.Add(item);
-			Chart.View3D.Annotations.Add(item2);
+			Chart.View3D.Annotations.Add(firstAnnotation);
+			Chart.View3D.Annotations.Add(secondAnnotation);
 		}
 
 		private void ClearMeasurement()
@@ -876,20 +876,20 @@ namespace OblaRa.XYScanner.View
 		{
 			// A percentage of the largest absolute bound, e.g. min -20, max 50 and 40% give 0.4 *
 			// 50 = 20.
-			double num = Math.Max(Math.Abs(min), Math.Abs(max));
-			return (float)(percent / 100.0 * num);
+			double maxExtent = Math.Max(Math.Abs(min), Math.Abs(max));
+			return (float)(percent / 100.0 * maxExtent);
 		}
 
 		private double ValueToPercent(float value, double min, double max)
 		{
-			double num = Math.Max(Math.Abs(min), Math.Abs(max));
+			double maxExtent = Math.Max(Math.Abs(min), Math.Abs(max));
 			// The inverse of PercentToValue, clamped to -100..100 so slider values stay in range.
-			double num2 = (double)value / num * 100.0;
-			if (num2 > 0.0)
+			double percent = (double)value / maxExtent * 100.0;
+			if (percent > 0.0)
 			{
-				return Math.Min(100.0, num2);
+				return Math.Min(100.0, percent);
 			}
-			return Math.Max(-100.0, num2);
+			return Math.Max(-100.0, percent);
 		}
 
 		public int PixelSize
