@@ -80,21 +80,21 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
             {
                 return 0.0;
             }
-            double result;
-            double result2;
-            double result3;
+            double minZ;
+            double maxZ;
+            double zStep;
             // The Z span is read for the rows YOffset to YOffset+Height and converted from
             // millimetres to micrometres, so a span of 0.5 gives 500.
-            this.scanner.GetCalibrationPropertiesZRange(headParameters.SensorRoi.YOffset, headParameters.SensorRoi.YOffset + headParameters.SensorRoi.Height, out result, out result2, out result3);
-            return (result2 - result) * 1000.0;
+            this.scanner.GetCalibrationPropertiesZRange(headParameters.SensorRoi.YOffset, headParameters.SensorRoi.YOffset + headParameters.SensorRoi.Height, out minZ, out maxZ, out zStep);
+            return (maxZ - minZ) * 1000.0;
         }
         set
         {
             OblaRa.Pilot.Recipe.HeadParameters headParameters = this.GetSelectedHeadParameters();
             if (headParameters != null)
             {
-                int num = this.scanner.FindZeroCrossingLine();
-                int num2 = headParameters.SensorRoi.Height;
+                int zeroCrossingLine = this.scanner.FindZeroCrossingLine();
+                int originalHeight = headParameters.SensorRoi.Height;
                 int yOffset = headParameters.SensorRoi.YOffset;
                 // Searches ROI heights from 1400 rows down in steps of 2, centred on the
                 // zero-crossing line, until the calibrated Z span falls below the requested value;
@@ -104,24 +104,24 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
                     // Centres the ROI on the zero-crossing line; the offset is clamped at 0, so
                     // near the top of the sensor the window is no longer centred and extends
                     // further downward.
-                    headParameters.SensorRoi.YOffset = num - i / 2;
+                    headParameters.SensorRoi.YOffset = zeroCrossingLine - i / 2;
                     if (headParameters.SensorRoi.YOffset < 0)
                     {
                         headParameters.SensorRoi.YOffset = 0;
                     }
                     headParameters.SensorRoi.Height = i;
-                    double num3;
-                    double num4;
-                    double num5;
-                    this.scanner.GetCalibrationPropertiesZRange(headParameters.SensorRoi.YOffset, headParameters.SensorRoi.YOffset + headParameters.SensorRoi.Height, out num3, out num4, out num5);
+                    double minZ;
+                    double maxZ;
+                    double zStep;
+                    this.scanner.GetCalibrationPropertiesZRange(headParameters.SensorRoi.YOffset, headParameters.SensorRoi.YOffset + headParameters.SensorRoi.Height, out minZ, out maxZ, out zStep);
                     // The calibration span is in millimetres while value is in micrometres, hence
                     // the division by 1000; for example a request of 800 compares against 0.8.
-                    if (num4 - num3 < value / 1000.0)
+                    if (maxZ - minZ < value / 1000.0)
                     {
                         // The current height is already too small, so step back one increment to
                         // the last height that still covered the requested range and stop there.
                         i += 2;
-                        headParameters.SensorRoi.YOffset = num - i / 2;
+                        headParameters.SensorRoi.YOffset = zeroCrossingLine - i / 2;
                         if (headParameters.SensorRoi.YOffset < 0)
                         {
                             headParameters.SensorRoi.YOffset = 0;
@@ -132,9 +132,9 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
                     // minZ, maxZ and the step are updated only for heights that still cover the
                     // request, so after the loop they describe the last covering height and not
                     // the rejected one.
-                    this.scanner.minZ = num3 * 1000.0;
-                    this.scanner.maxZ = num4 * 1000.0;
-                    this.scanner.SensorZStepInaccurate = num5 * 1000.0;
+                    this.scanner.minZ = minZ * 1000.0;
+                    this.scanner.maxZ = maxZ * 1000.0;
+                    this.scanner.SensorZStepInaccurate = zStep * 1000.0;
                 }
                 this.OnPropertyChanged("ZRange");
                 // The hardware and controller are updated only after the search, so intermediate
@@ -147,7 +147,7 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
                 }
                 // HasChanges is set only when the ROI actually moved, so a request that lands on
                 // the same height and offset leaves the recipe unmodified.
-                if (num2 != headParameters.SensorRoi.Height || yOffset != headParameters.SensorRoi.YOffset)
+                if (originalHeight != headParameters.SensorRoi.Height || yOffset != headParameters.SensorRoi.YOffset)
                 {
                     this.HasChanges = true;
                 }
@@ -641,9 +641,9 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
                 // Leaving stitching reduces every job to a single sweep and stores the current
                 // start sweep as an absolute X offset, which the branch above restores when
                 // stitching is switched on again.
-                foreach (KeyValuePair<string, OblaRa.Pilot.Recipe.BatchJobsRecipe> current in this.recipe2.BatchParameters.BatchJobs)
+                foreach (KeyValuePair<string, OblaRa.Pilot.Recipe.BatchJobsRecipe> job in this.recipe2.BatchParameters.BatchJobs)
                 {
-                    current.Value.SweepCount = 1;
+                    job.Value.SweepCount = 1;
                 }
                 this.UpdateEstimatedTime();
                 this.scannerRecipe.xOffsetForSingleSweep = this.recipe2.BatchParameters.StartPosSweep * this.WidthInterval;
@@ -797,19 +797,19 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
         {
             return;
         }
-        foreach (KeyValuePair<string, OblaRa.Pilot.Recipe.BatchJobsRecipe> current in this.recipe2.BatchParameters.BatchJobs)
+        foreach (KeyValuePair<string, OblaRa.Pilot.Recipe.BatchJobsRecipe> job in this.recipe2.BatchParameters.BatchJobs)
         {
             // The Y limit depends only on the batch start, so it is the same for every job.
             int maxPosY = 310000 - (350000 - this.recipe2.BatchParameters.StartPosY);
-            if (current.Value.StartPosY + current.Value.MaxLines * current.Value.LineHeightInMicrometers > maxPosY)
+            if (job.Value.StartPosY + job.Value.MaxLines * job.Value.LineHeightInMicrometers > maxPosY)
             {
                 // Cuts the line count to what fits below the limit; if not even one line fits, the
                 // job is reset to start Y 0 with 10 lines.
-                current.Value.MaxLines = (long)((maxPosY - current.Value.StartPosY) / current.Value.LineHeightInMicrometers);
-                if (current.Value.MaxLines < 1L)
+                job.Value.MaxLines = (long)((maxPosY - job.Value.StartPosY) / job.Value.LineHeightInMicrometers);
+                if (job.Value.MaxLines < 1L)
                 {
-                    current.Value.MaxLines = 10L;
-                    current.Value.StartPosY = 0;
+                    job.Value.MaxLines = 10L;
+                    job.Value.StartPosY = 0;
                 }
             }
         }
@@ -821,22 +821,22 @@ internal partial class RecipeViewModel : OblaRa.XYScanner.ViewModel.ViewModelBas
         {
             return;
         }
-        foreach (KeyValuePair<string, OblaRa.Pilot.Recipe.BatchJobsRecipe> current in this.recipe2.BatchParameters.BatchJobs)
+        foreach (KeyValuePair<string, OblaRa.Pilot.Recipe.BatchJobsRecipe> job in this.recipe2.BatchParameters.BatchJobs)
         {
-            int startPosSweep = current.Value.StartPosSweep;
-            int sweepCount = current.Value.SweepCount;
+            int startPosSweep = job.Value.StartPosSweep;
+            int sweepCount = job.Value.SweepCount;
             // The sweep count that fits across 231000 after the batch's starting sweep offset; the
             // integer cast drops any partial sweep.
             int maxSweeps = (int)((231000.0 - this.WidthInterval * this.recipe2.BatchParameters.StartPosSweep) / this.WidthInterval);
             if (startPosSweep + sweepCount > maxSweeps)
             {
-                current.Value.SweepCount = maxSweeps - current.Value.StartPosSweep;
+                job.Value.SweepCount = maxSweeps - job.Value.StartPosSweep;
                 // When the job's start sweep already exceeds the limit, it falls back to one sweep
                 // at position 0.
-                if (current.Value.SweepCount < 1)
+                if (job.Value.SweepCount < 1)
                 {
-                    current.Value.SweepCount = 1;
-                    current.Value.StartPosSweep = 0;
+                    job.Value.SweepCount = 1;
+                    job.Value.StartPosSweep = 0;
                 }
             }
         }

@@ -131,15 +131,14 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	{
 		get
 		{
-			object obj = _closeCommand;
-			if (obj == null)
+			ICommand command = _closeCommand;
+			if (command == null)
 			{
-				RelayCommand val = new RelayCommand(Close, (object p) => true);
-				object obj2 = val;
-				_closeCommand = val;
-				obj = obj2;
+				RelayCommand relayCommand = new RelayCommand(Close, (object p) => true);
+				_closeCommand = relayCommand;
+				command = relayCommand;
 			}
-			return (ICommand)obj;
+			return command;
 		}
 	}
 
@@ -147,15 +146,14 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	{
 		get
 		{
-			object obj = _startXCommand;
-			if (obj == null)
+			ICommand command = _startXCommand;
+			if (command == null)
 			{
-				RelayCommand val = new RelayCommand(StartX, (object p) => true);
-				object obj2 = val;
-				_startXCommand = val;
-				obj = obj2;
+				RelayCommand relayCommand = new RelayCommand(StartX, (object p) => true);
+				_startXCommand = relayCommand;
+				command = relayCommand;
 			}
-			return (ICommand)obj;
+			return command;
 		}
 	}
 
@@ -163,15 +161,14 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	{
 		get
 		{
-			object obj = _startYCommand;
-			if (obj == null)
+			ICommand command = _startYCommand;
+			if (command == null)
 			{
-				RelayCommand val = new RelayCommand(StartY, (object p) => true);
-				object obj2 = val;
-				_startYCommand = val;
-				obj = obj2;
+				RelayCommand relayCommand = new RelayCommand(StartY, (object p) => true);
+				_startYCommand = relayCommand;
+				command = relayCommand;
 			}
-			return (ICommand)obj;
+			return command;
 		}
 	}
 
@@ -179,15 +176,14 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	{
 		get
 		{
-			object obj = _stopCommand;
-			if (obj == null)
+			ICommand command = _stopCommand;
+			if (command == null)
 			{
-				RelayCommand val = new RelayCommand(Stop, (object p) => true);
-				object obj2 = val;
-				_stopCommand = val;
-				obj = obj2;
+				RelayCommand relayCommand = new RelayCommand(Stop, (object p) => true);
+				_stopCommand = relayCommand;
+				command = relayCommand;
 			}
-			return (ICommand)obj;
+			return command;
 		}
 	}
 
@@ -195,15 +191,14 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	{
 		get
 		{
-			object obj = _saveCommand;
-			if (obj == null)
+			ICommand command = _saveCommand;
+			if (command == null)
 			{
-				RelayCommand val = new RelayCommand(Save, (object p) => true);
-				object obj2 = val;
-				_saveCommand = val;
-				obj = obj2;
+				RelayCommand relayCommand = new RelayCommand(Save, (object p) => true);
+				_saveCommand = relayCommand;
+				command = relayCommand;
 			}
-			return (ICommand)obj;
+			return command;
 		}
 	}
 
@@ -468,7 +463,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		scannerLink.VerifyStageDevice("");
 		// Removes up to 50 of the latest stored Y levels, so that a fresh Y run does not add to
 		// the old ones.
-		for (int num3 = 0; num3 < 50; num3++)
+		for (int i = 0; i < 50; i++)
 		{
 			fsApi.ZCompensationCalibrationRemoveLatest(deviceId, ToCalibrationDirection(Direction.Y));
 		}
@@ -491,16 +486,16 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		PilotCoreApi.ZCompensationCalibrationNew(deviceId);
 		if (directionType == Direction.X)
 		{
-			float value = 20f;
+			float maxZChange = 20f;
 			if (Scanner.SensorType == 400 || Scanner.SensorType == 401)
 			{
-				value = 300f;
+				maxZChange = 300f;
 			}
 			else if (Scanner.SensorType == 1620 || Scanner.SensorType == 1600)
 			{
-				value = 10f;
+				maxZChange = 10f;
 			}
-			fsApi.SetParameter(deviceId, "ZCompensation.Max Change Z-Stage (µm)", value);
+			fsApi.SetParameter(deviceId, "ZCompensation.Max Change Z-Stage (µm)", maxZChange);
 		}
 		else
 		{
@@ -564,10 +559,10 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	private void timer_Tick(object sender, EventArgs e)
 	{
 		ZCompensationCalibrationStatus zCompensationCalibrationStatus = fsApi.ZCompensationCalibrationGetStatus(deviceId);
-		ZCompensationCalibrationStatus num = _CalibrationStatus;
+		ZCompensationCalibrationStatus previousStatus = _CalibrationStatus;
 		// Each status is handled once. Repeated polls with an unchanged status do nothing, and
 		// None and CameraNotCalibrated never update the cached status.
-		if (num == zCompensationCalibrationStatus)
+		if (previousStatus == zCompensationCalibrationStatus)
 		{
 			return;
 		}
@@ -604,10 +599,10 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 			{
 				// Each successful X level records its encoder height with the relative depth.
 				// UpdateFocusPosition later draws on these for the Y run.
-				if (fsApi.GetParameter(deviceId, "ZCompensation.c_Relative/Depth_0", out float value) == 0)
+				if (fsApi.GetParameter(deviceId, "ZCompensation.c_Relative/Depth_0", out float relativeDepth) == 0)
 				{
-					Tuple<int, float> item = new Tuple<int, float>(index, value);
-					desiredHeights.Add(item);
+					Tuple<int, float> heightSample = new Tuple<int, float>(index, relativeDepth);
+					desiredHeights.Add(heightSample);
 				}
 				// After the first Succeeded status in X, one more level is started at the same
 				// height before the Z step logic runs. The flag makes the next report go on to the
@@ -626,11 +621,11 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		}
 		_newCalibrationLevel = false;
 		CanStop = true;
-		fsApi.ZCompensationCalibrationProgress(deviceId, TempImagePath, out var zOffsets, out var zOffsets2);
+		fsApi.ZCompensationCalibrationProgress(deviceId, TempImagePath, out var zOffsetsX, out var zOffsetsY);
 		PreviewImage = TempImagePath;
-		XDirectionZRange = ShowZ(zOffsets);
-		YDirectionZRange = ShowZ(zOffsets2);
-		int newRangeLength = zOffsets.Length + zOffsets2.Length;
+		XDirectionZRange = ShowZ(zOffsetsX);
+		YDirectionZRange = ShowZ(zOffsetsY);
+		int newRangeLength = zOffsetsX.Length + zOffsetsY.Length;
 		// Encoder distance from the Z position read when the run started; its negation returns Z
 		// to that start point. Example: start 1000, now 1400 gives -400.
 		int reTryCount = index - _focusPosition;
@@ -643,10 +638,10 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		{
 			// Go back to the start height. Only the upper bound is checked here, unlike the Abs
 			// checks for level moves.
-			int num2 = -reTryCount;
-			if (num2 < Scanner.GetRangeMax())
+			int startHeight = -reTryCount;
+			if (startHeight < Scanner.GetRangeMax())
 			{
-				scannerLink.MoveZAxis(num2, 80000);
+				scannerLink.MoveZAxis(startHeight, 80000);
 			}
 			if (_calibrationDirection == Direction.Y && scannerLink.TryReadPositionX(out var positionX))
 			{
@@ -658,11 +653,11 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 			CanSave = newRangeLength > 0;
 			CanStop = false;
 			RaisePropertyChanged();
-			if (zOffsets.Length == 0 && _calibrationDirection == Direction.X)
+			if (zOffsetsX.Length == 0 && _calibrationDirection == Direction.X)
 			{
 				Instruction = "Calibration fail. You have to reset the mechanical cell adjustment.";
 			}
-			if (zOffsets2.Length == 0 && _calibrationDirection == Direction.Y)
+			if (zOffsetsY.Length == 0 && _calibrationDirection == Direction.Y)
 			{
 				Instruction = "Calibration fail. Please contact OblaRa.";
 			}
@@ -675,30 +670,30 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		_calibrationCount++;
 		if (_calibrationCount % 2 == 0)
 		{
-			int num3 = -reTryCount + (int)((double)Scanner.GetRangeMax() * _cellStep / 2.0);
+			int upperHeight = -reTryCount + (int)((double)Scanner.GetRangeMax() * _cellStep / 2.0);
 			// A target beyond the axis range is skipped, so that level is measured at the current
 			// height.
-			if (Math.Abs(num3) < Scanner.GetRangeMax())
+			if (Math.Abs(upperHeight) < Scanner.GetRangeMax())
 			{
-				scannerLink.MoveZAndWait(num3, 80000);
+				scannerLink.MoveZAndWait(upperHeight, 80000);
 			}
 		}
 		else
 		{
 			_cellStep += 0.1;
-			int num4 = -reTryCount - (int)((double)Scanner.GetRangeMax() * _cellStep / 2.0);
-			if (Math.Abs(num4) < Scanner.GetRangeMax())
+			int lowerHeight = -reTryCount - (int)((double)Scanner.GetRangeMax() * _cellStep / 2.0);
+			if (Math.Abs(lowerHeight) < Scanner.GetRangeMax())
 			{
-				scannerLink.MoveZAndWait(num4, 80000);
+				scannerLink.MoveZAndWait(lowerHeight, 80000);
 			}
 		}
 		File.Delete(YDirectionCurrentImagePath);
-		if (zOffsets2.Length != 0 && fsApi.ZCompensationCalibrationVisualizeCurrent(deviceId, ToCalibrationDirection(Direction.Y), "", YDirectionCurrentImagePath) && File.Exists(YDirectionCurrentImagePath))
+		if (zOffsetsY.Length != 0 && fsApi.ZCompensationCalibrationVisualizeCurrent(deviceId, ToCalibrationDirection(Direction.Y), "", YDirectionCurrentImagePath) && File.Exists(YDirectionCurrentImagePath))
 		{
 			YDirectionCurrentImage = YDirectionCurrentImagePath;
 		}
 		File.Delete(XDirectionCurrentImagePath);
-		if (zOffsets.Length != 0 && fsApi.ZCompensationCalibrationVisualizeCurrent(deviceId, ToCalibrationDirection(Direction.X), "", XDirectionCurrentImagePath) && File.Exists(XDirectionCurrentImagePath))
+		if (zOffsetsX.Length != 0 && fsApi.ZCompensationCalibrationVisualizeCurrent(deviceId, ToCalibrationDirection(Direction.X), "", XDirectionCurrentImagePath) && File.Exists(XDirectionCurrentImagePath))
 		{
 			XDirectionCurrentImage = XDirectionCurrentImagePath;
 		}
@@ -729,20 +724,20 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		}
 		scannerLink.TryReadEncoderValue(out var originalPositoion);
 		AppServices.Logger.Debug($"Original position is {originalPositoion}");
-		int num = int.MaxValue;
-		float num2 = 10f;
+		int closestDistance = int.MaxValue;
+		float closestDepth = 10f;
 		foreach (Tuple<int, float> desiredHeight in desiredHeights)
 		{
 			AppServices.Logger.Debug($"Desired height at sampling point is {desiredHeight.Item1} calculated from Z Compensation, and corresponding {desiredHeight.Item2}.");
-			int num3 = Math.Abs(desiredHeight.Item1 - originalPositoion);
-			if (num3 < num)
+			int distance = Math.Abs(desiredHeight.Item1 - originalPositoion);
+			if (distance < closestDistance)
 			{
-				num = num3;
-				num2 = desiredHeight.Item2;
+				closestDistance = distance;
+				closestDepth = desiredHeight.Item2;
 			}
 		}
-		AppServices.Logger.Debug($"closet height {num2}");
-		fsApi.SetParameter(deviceId, "ZCompensation.No Adaptation Layer Focus Position (ADDAs)", num2);
+		AppServices.Logger.Debug($"closet height {closestDepth}");
+		fsApi.SetParameter(deviceId, "ZCompensation.No Adaptation Layer Focus Position (ADDAs)", closestDepth);
 	}
 
 	/// <summary>
@@ -752,16 +747,16 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	private static string ShowZ(double[] zList)
 	{
 		Array.Sort(zList);
-		string text = "";
+		string rangeText = "";
 		if (zList.Length != 0)
 		{
-			text = text + zList[0].ToString("0.##") + " µm";
+			rangeText = rangeText + zList[0].ToString("0.##") + " µm";
 			if (zList.Length > 1)
 			{
-				text = text + "(Unfixable) in " + zList[zList.Length - 1].ToString("0.##") + " µm";
+				rangeText = rangeText + "(Unfixable) in " + zList[zList.Length - 1].ToString("0.##") + " µm";
 			}
 		}
-		return text;
+		return rangeText;
 	}
 
 	/// <summary>
@@ -770,8 +765,8 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 	/// </summary>
 	private void Stop(object prop)
 	{
-		string text = "It stops calibration. Results what you calibrated until next process is saved at input field of \"Calibration File\". Click ok to close.";
-		Instruction = text;
+		string message = "It stops calibration. Results what you calibrated until next process is saved at input field of \"Calibration File\". Click ok to close.";
+		Instruction = message;
 		CanClose = false;
 		forceFail = true;
 		RaisePropertyChanged();
