@@ -277,7 +277,7 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
         High
     }
 
-    int _bullshitFrames = 100;
+    int _warmUpFrames = 100;
 
     private double _pFps;
     Stopwatch _stopWatch;
@@ -302,7 +302,7 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
         // Frames are dropped while the warm-up counter is positive. This callback never decrements
         // it; only the line callbacks count it down, so the frame-rate measurement starts only
         // after enough line data has arrived.
-        if (_bullshitFrames > 0)
+        if (_warmUpFrames > 0)
         {
             return;
         }
@@ -351,9 +351,9 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
 
     void LineDataCallback(int lineIndex, float[] intensities, float[] positions, int pointCount, double timestamp, FsApi.Header header)
     {
-        if (_bullshitFrames > 0)
+        if (_warmUpFrames > 0)
         {
-            _bullshitFrames--;
+            _warmUpFrames--;
             return;
         }
 
@@ -376,9 +376,9 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
 
     void LineCallback(int index, float[] cloud, float[] res, int length, double timestamp, FsApi.Header header)
     {
-        if (_bullshitFrames > 0)
+        if (_warmUpFrames > 0)
         {
-            _bullshitFrames--;
+            _warmUpFrames--;
             return;
         }
 
@@ -603,7 +603,7 @@ internal class ScanViewModel : ViewModelBase, INotifyPropertyChanged
 
         // Restarts the warm-up count, so the first 10 line callbacks after a scan starts are
         // dropped before any data reaches the chart or the frame counter.
-        _bullshitFrames = 10;
+        _warmUpFrames = 10;
 
         // Each call creates two new timers and registers the callbacks again. Earlier timers are
         // stopped first.
