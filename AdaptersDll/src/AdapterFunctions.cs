@@ -37,11 +37,9 @@ namespace AdaptersDll
                 }
             }
 
-            List<string> list = return_list;
-            strout = list.ToArray();
+            strout = return_list.ToArray();
             count = System.Linq.Enumerable.Count<string>(strout);
-            List<string> list2 = description_list;
-            desc = list2.ToArray();
+            desc = description_list.ToArray();
 
             // This always returns 0, even when no adapter is found. In that case count is 0 and
             // both arrays are empty.

@@ -371,17 +371,16 @@ internal class ResultExporter
 
     private int CountResults(ResultNode node)
     {
-        int tempInt;
+        int count;
         List<ResultItem> results = node.Results;
         if (results != null)
         {
-            tempInt = results.Count;
+            count = results.Count;
         }
         else
         {
-            tempInt = 0;
+            count = 0;
         }
-        int count = tempInt;
         foreach (ResultNode child in node.Children)
         {
             count += CountResults(child);
@@ -406,10 +405,9 @@ internal class ResultExporter
                 {
                     if (r.TextValue.Length == 0)
                     {
-                        double num = r.Value;
                         // Values below 0.01 in magnitude use a different format string than larger
                         // values, so small numbers keep their significant digits.
-                        f = num.ToString(Math.Abs(r.Value) < 0.01 ? StringTableLoader.GetString(49191) : StringTableLoader.GetString(49197));
+                        f = r.Value.ToString(Math.Abs(r.Value) < 0.01 ? StringTableLoader.GetString(49191) : StringTableLoader.GetString(49197));
                     }
                     else
                     {
@@ -454,27 +452,27 @@ internal class ResultExporter
             }
         }
 
-        bool tempBool1 = true;
+        bool hasContent = true;
         if (node.Depth < level)
         {
-            tempBool1 = false;
+            hasContent = false;
             foreach (ResultNode child in node.Children)
-                tempBool1 |= AppendHeader(child, level, ref header);
+                hasContent |= AppendHeader(child, level, ref header);
         }
 
         if (node.Depth == level)
         {
             header = header + node.Name + StringTableLoader.GetString(49206);
-            int num = CountResults(node);
+            int resultCount = CountResults(node);
             // Starts at 1 because the name itself fills the first column. A node with 4 results
             // adds 3 more empty cells.
-            for (int i = 1; i < num; i++)
+            for (int i = 1; i < resultCount; i++)
             {
                 header += StringTableLoader.GetString(49206);
             }
         }
 
-        if (!tempBool1)
+        if (!hasContent)
         {
             return false;
         }
@@ -482,16 +480,16 @@ internal class ResultExporter
         if (node.Children.Count <= 0)
         {
             var results = node.Results;
-            bool tempBool3;
+            bool hasResults;
             if (results == null)
             {
-                tempBool3 = false;
+                hasResults = false;
             }
             else
             {
-                tempBool3 = results.Count > 0;
+                hasResults = results.Count > 0;
             }
-            if (!tempBool3)
+            if (!hasResults)
             {
                 // A leaf with no results keeps its branch active only while the level has not yet
                 // reached its depth, so its name still gets written.

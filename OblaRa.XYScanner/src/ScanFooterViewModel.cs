@@ -454,8 +454,7 @@ class ScanFooterViewModel : INotifyPropertyChanged
         get { return _isMeasuring; }
         set
         {
-            var v = value;
-            if (v != _isMeasuring)
+            if (value != _isMeasuring)
             {
                 _isMeasuring = value;
                 RaisePropertyChanged(nameof(IsMeasuring));

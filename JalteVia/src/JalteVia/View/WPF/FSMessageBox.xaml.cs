@@ -286,7 +286,7 @@ namespace JalteVia.View.WPF
             {
                 return;
             }
-            this.PropertyChanged((object)this, new PropertyChangedEventArgs(propertyName));
+            this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -232,15 +232,14 @@ namespace OblaRa.XYScanner.View
                 ann.Tag = i + "-" + j;
             }
 
-            var res = ann;
             // Zero-size until a fragment is loaded, so an unused tile does not show.
-            res.AxisValuesBoundaries.SetValues(0, 0, 0, 0);
+            ann.AxisValuesBoundaries.SetValues(0, 0, 0, 0);
 
-            _annotationMatrix[i].Add(j, res);
+            _annotationMatrix[i].Add(j, ann);
 
-            view.Annotations.Add(res);
+            view.Annotations.Add(ann);
 
-            return res;
+            return ann;
         }
 
         /// <summary>
@@ -336,13 +335,12 @@ namespace OblaRa.XYScanner.View
                             graphics.DrawImage(image, targetRectangle, sourceRectangle, GraphicsUnit.Pixel);
 
                         }
-                        var bmp = newImage;
 
                         // PNG in memory gives BitmapFrame a stream it can decode for the WPF fill.
                         var memoryStream = new MemoryStream();
-                        bmp.Save(memoryStream, ImageFormat.Png);
+                        newImage.Save(memoryStream, ImageFormat.Png);
                         memoryStream.Position = 0;
-                        bmp.Dispose();
+                        newImage.Dispose();
 
                         var ann = index == 0 ? _annotationMatrix[xIndex][0] : CreateAnnotation(xIndex, index, Chart.ViewXY);
                         if (ann != null)

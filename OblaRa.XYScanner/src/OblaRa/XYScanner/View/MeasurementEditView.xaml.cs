@@ -437,8 +437,7 @@ namespace OblaRa.XYScanner.View
             _moveX = moveX;
             _moveY = moveY;
 
-            bool flag = !_timerStarted && on;
-            if (flag)
+            if (!_timerStarted && on)
             {
                 _timer.Elapsed += MoveItem;
                 _timer.Interval = 500;
