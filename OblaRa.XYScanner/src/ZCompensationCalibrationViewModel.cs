@@ -592,7 +592,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		}
 		// The encoder value read here is both the height recorded with the X depth sample and the
 		// basis for the next Z move.
-		scannerLink.TryReadEncoderValue(out var index);
+		scannerLink.TryReadEncoderValue(out var encoderValue);
 		if (zCompensationCalibrationStatus == ZCompensationCalibrationStatus.ZCompensationCalibrationStatusSucceeded || zCompensationCalibrationStatus == ZCompensationCalibrationStatus.ZCompensationCalibrationStatusCompleted)
 		{
 			if (_calibrationDirection == Direction.X)
@@ -601,7 +601,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 				// UpdateFocusPosition later draws on these for the Y run.
 				if (fsApi.GetParameter(deviceId, "ZCompensation.c_Relative/Depth_0", out float relativeDepth) == 0)
 				{
-					Tuple<int, float> heightSample = new Tuple<int, float>(index, relativeDepth);
+					Tuple<int, float> heightSample = new Tuple<int, float>(encoderValue, relativeDepth);
 					desiredHeights.Add(heightSample);
 				}
 				// After the first Succeeded status in X, one more level is started at the same
@@ -628,7 +628,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		int newRangeLength = zOffsetsX.Length + zOffsetsY.Length;
 		// Encoder distance from the Z position read when the run started; its negation returns Z
 		// to that start point. Example: start 1000, now 1400 gives -400.
-		int reTryCount = index - _focusPosition;
+		int offsetFromStart = encoderValue - _focusPosition;
 		// The timer is stopped while the axis moves and images are drawn, so the next tick cannot
 		// start before this level is done.
 		timer.Stop();
@@ -638,7 +638,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		{
 			// Go back to the start height. Only the upper bound is checked here, unlike the Abs
 			// checks for level moves.
-			int startHeight = -reTryCount;
+			int startHeight = -offsetFromStart;
 			if (startHeight < Scanner.GetRangeMax())
 			{
 				scannerLink.MoveZAxis(startHeight, 80000);
@@ -670,7 +670,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		_calibrationCount++;
 		if (_calibrationCount % 2 == 0)
 		{
-			int upperHeight = -reTryCount + (int)((double)Scanner.GetRangeMax() * _cellStep / 2.0);
+			int upperHeight = -offsetFromStart + (int)((double)Scanner.GetRangeMax() * _cellStep / 2.0);
 			// A target beyond the axis range is skipped, so that level is measured at the current
 			// height.
 			if (Math.Abs(upperHeight) < Scanner.GetRangeMax())
@@ -681,7 +681,7 @@ internal class ZCompensationCalibrationViewModel : ViewModelBase, INotifyPropert
 		else
 		{
 			_cellStep += 0.1;
-			int lowerHeight = -reTryCount - (int)((double)Scanner.GetRangeMax() * _cellStep / 2.0);
+			int lowerHeight = -offsetFromStart - (int)((double)Scanner.GetRangeMax() * _cellStep / 2.0);
 			if (Math.Abs(lowerHeight) < Scanner.GetRangeMax())
 			{
 				scannerLink.MoveZAndWait(lowerHeight, 80000);
