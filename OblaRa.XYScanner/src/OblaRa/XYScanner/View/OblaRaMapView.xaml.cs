@@ -131,26 +131,12 @@ namespace OblaRa.XYScanner.View
         /// <param name="file">File Path of FIle</param>
         public void OpenSurFile(string file, bool substitute = false, string miniDoc = null)
         {
-            // Stays 0 when no studiable node matches the current studiable; 0 forces a plain load
-            // instead of a substitution and is also what ApplyMinidoc receives.
-            int id = 0;
-
             if (_mountains == null)
                 CreateMountains();
 
-            //Search through all Nodes
-            for (int i = 0; i < _mountains.axMountainX1.Document.NodeArray.count; i++)
-            {
-                // Get a reference to the node and see if it is a studiablenode
-                IXDocumentNode node = (_mountains.axMountainX1.Document.NodeArray.GetNode(i));
-
-                if (node is IXStudiableNode)
-                {
-                    IXStudiableNode studiableNode = (IXStudiableNode)node;
-                    if (studiableNode.Studiable == _mountains.axMountainX1.Document.CurrentStudiable)
-                        id = studiableNode.BankID;
-                }
-            }
+            // Stays 0 when no studiable node matches the current studiable; 0 forces a plain load
+            // instead of a substitution and is also what ApplyMinidoc receives.
+            int id = GetCurrentStudiableId();
 
             //If there is already a document, substitute active one
             if ((id > 0) && substitute)
@@ -170,11 +156,19 @@ namespace OblaRa.XYScanner.View
         private int GetCurrentStudiableId()
         {
             int id = 0;
+
+            //Search through all Nodes
             for (int i = 0; i < _mountains.axMountainX1.Document.NodeArray.count; i++)
             {
-                IXStudiableNode studiableNode = _mountains.axMountainX1.Document.NodeArray.GetNode(i) as IXStudiableNode;
-                if (studiableNode != null && studiableNode.Studiable == _mountains.axMountainX1.Document.CurrentStudiable)
-                    id = studiableNode.BankID;
+                // Get a reference to the node and see if it is a studiablenode
+                IXDocumentNode node = (_mountains.axMountainX1.Document.NodeArray.GetNode(i));
+
+                if (node is IXStudiableNode)
+                {
+                    IXStudiableNode studiableNode = (IXStudiableNode)node;
+                    if (studiableNode.Studiable == _mountains.axMountainX1.Document.CurrentStudiable)
+                        id = studiableNode.BankID;
+                }
             }
             return id;
         }
