@@ -99,6 +99,7 @@ namespace OblaRa.Tests
             Assert.Null(copy.PeakCore);
             Assert.NotSame(head.Layers, copy.Layers);
             Assert.Equal(head.GetHashCode(), copy.GetHashCode());
+            Assert.Equal(head, copy);
             Assert.Null(new HeadParameters(new HeadParameters { Layers = null }).Layers);
         }
 
@@ -160,6 +161,8 @@ namespace OblaRa.Tests
             Assert.Same(plane, batch.FindBatchMeasurementRecipe("Fit[3]"));
             Assert.Null(batch.FindBatchMeasurementRecipe("Height_z"));
             Assert.Null(batch.FindBatchMeasurementRecipe("Fit[4]"));
+            // A profile measurement without its profile still compares.
+            Assert.Equal(new BatchProfileMeasurementRecipe { Name = "P" }, new BatchProfileMeasurementRecipe { Name = "P" });
         }
     }
 }

@@ -3,8 +3,7 @@ using System.Xml.Serialization;
 namespace OblaRa.Pilot.Recipe
 {
     /// <summary>
-    /// The kneepoint subtype is listed for XmlSerializer. BatchProfile must be non-null on this
-    /// instance for Equals.
+    /// The kneepoint subtype is listed for XmlSerializer.
     /// </summary>
     [XmlInclude(typeof(BatchKneepointRecipe))]
     public class BatchProfileMeasurementRecipe : BatchMeasurementRecipe
@@ -14,7 +13,7 @@ namespace OblaRa.Pilot.Recipe
         public override bool Equals(object obj)
         {
             if (!(obj is BatchProfileMeasurementRecipe recipe)) return false;
-            if (!BatchProfile.Equals(recipe.BatchProfile)) return false;
+            if (!Equals(BatchProfile, recipe.BatchProfile)) return false;
             if (!base.Equals(recipe)) return false;
             return true;
         }

@@ -120,14 +120,13 @@ namespace OblaRa.Pilot.Recipe
                 return false;
             }
 
-            // Nested groups are compared by value. This throws if this head's group is null, and
-            // returns false if only the other head's group is null.
-            if (!this.SensorRoi.Equals(other.SensorRoi))
+            // Nested groups are compared by value; the ROI and peak groups may be absent on both.
+            if (!Equals(this.SensorRoi, other.SensorRoi))
             {
                 return false;
             }
 
-            if (!this.PeakCore.Equals(other.PeakCore))
+            if (!Equals(this.PeakCore, other.PeakCore))
             {
                 return false;
             }
