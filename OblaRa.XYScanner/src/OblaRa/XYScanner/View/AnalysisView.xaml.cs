@@ -68,12 +68,13 @@ namespace OblaRa.XYScanner.View
         public void ShowBitmapViewer()
         {
             // Exactly one of the three rows gets star height and the others get zero. The Reset
-            // methods use a nonzero height as the sign that a viewer is currently shown.
+            // methods use a nonzero height as the sign that a viewer is currently shown, so the
+            // viewer being left is reset before the heights change.
+            ResetPcdViewer();
+
             GridAnalysis.RowDefinitions[0].Height = new GridLength(1, GridUnitType.Star);
             GridAnalysis.RowDefinitions[1].Height = new GridLength(0);
             GridAnalysis.RowDefinitions[2].Height = new GridLength(0);
-
-            ResetPcdViewer();
         }
 
         /// <summary>
@@ -94,13 +95,11 @@ namespace OblaRa.XYScanner.View
         /// </summary>
         public void ShowPcdViewer()
         {
-            // The heights are changed before the reset, so the bitmap row is already zero and
-            // ResetBitmapViewer does nothing here.
+            ResetBitmapViewer();
+
             GridAnalysis.RowDefinitions[0].Height = new GridLength(0);
             GridAnalysis.RowDefinitions[1].Height = new GridLength(1, GridUnitType.Star);
             GridAnalysis.RowDefinitions[2].Height = new GridLength(0);
-
-            ResetBitmapViewer();
         }
 
         /// <summary>
@@ -108,14 +107,12 @@ namespace OblaRa.XYScanner.View
         /// </summary>
         public void ShowOblaRaMap()
         {
+            ResetBitmapViewer();
+            ResetPcdViewer();
+
             GridAnalysis.RowDefinitions[0].Height = new GridLength(0);
             GridAnalysis.RowDefinitions[1].Height = new GridLength(0);
             GridAnalysis.RowDefinitions[2].Height = new GridLength(1, GridUnitType.Star);
-
-            // Both resets follow the height changes, so neither finds its row visible and neither
-            // resets.
-            ResetBitmapViewer();
-            ResetPcdViewer();
         }
 
         /// <summary>
