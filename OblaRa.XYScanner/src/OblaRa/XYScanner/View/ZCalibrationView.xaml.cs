@@ -418,8 +418,8 @@ namespace OblaRa.XYScanner.View
 
             var x = view3d.XAxisPrimary3D;
             double min = 0.0;
-            // X always starts at 0 and gets 10% headroom. Y is padded 10% on both sides, and both
-            // Z bounds are multiplied by 1.1.
+            // X always starts at 0 and gets 10% headroom. Y is padded 10% on both sides, and Z by a
+            // tenth of its span on both sides.
             double max = 1.1 * minMax.XMax;
 
             if (IsValid(minMax.XMax))
@@ -428,7 +428,7 @@ namespace OblaRa.XYScanner.View
             }
 
             if (IsValid(minMax.ZMax))
-                view3d.ZAxisPrimary3D.SetRange(1.1 * minMax.ZMin, 1.1 * minMax.ZMax);
+                view3d.ZAxisPrimary3D.SetRange(minMax.ZMin - 0.1 * (minMax.ZMax - minMax.ZMin), minMax.ZMax + 0.1 * (minMax.ZMax - minMax.ZMin));
             if (IsValid(minMax.YMax))
                 view3d.YAxisPrimary3D.SetRange(0.9 * minMax.YMin, 1.1 * minMax.YMax);
 
