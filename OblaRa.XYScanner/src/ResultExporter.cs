@@ -185,11 +185,12 @@ internal class ResultExporter
             return false;
         }
 
-        // Every tolerance is scanned and no break occurs, so when several tolerances match, the
-        // last one sets name, result and state.
+        // A tolerance matches when its result belongs to the parent node. Every tolerance is
+        // scanned and no break occurs, so when several tolerances match, the last one sets name,
+        // result and state.
         for (int i = 0; i < resultManager.Tolerances.count; i++)
         {
-            if (resultManager.Tolerances[i].Result != null)
+            if ((resultManager.Tolerances[i].Result as IResultHolder3)?.ReserveNode?.NodeGUID == lastNode.NodeGUID)
             {
                 int j;
                 for (j = 0; j < resultManager.Results.count; j++)
