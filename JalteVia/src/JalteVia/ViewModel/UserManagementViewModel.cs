@@ -28,7 +28,7 @@ namespace JalteVia.ViewModel
 
         public UserManagementView View { get; set; }
 
-        private readonly ObservableCollection<User> users = new ObservableCollection<User>();
+        private readonly ObservableCollection<User> users = new ObservableCollection<User> { new User("Installer", "Install1234!", AccessLevel.Admin) };
         public ObservableCollection<User> Users
         {
             get { return this.users; }
@@ -48,7 +48,6 @@ namespace JalteVia.ViewModel
             if (!File.Exists(applicationIndx))
             {
                 ApplicationEngine.Logger.Info("User file not found, using 'Installer' as default");
-                Users.Add(new User("Installer", "Install1234!", AccessLevel.Admin));
                 return;
             }
 
